@@ -86,7 +86,7 @@ namespace Rain
             try
             {
                 
-                return new Bitmap(new MemoryStream(imageData));
+                return (Bitmap)Image.FromStream(new MemoryStream(imageData));
             }
             catch
             {
