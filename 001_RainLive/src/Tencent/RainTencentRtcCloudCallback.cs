@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 
-using Rain.Core;
 
 namespace Rain.Live.Tencent
 {
