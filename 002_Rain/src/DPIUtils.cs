@@ -94,6 +94,7 @@ namespace Rain
                         int y = dm.dmPosition.y;
 
                         Rect rect = new Rect( x, y, width, height);
+                        if (totle.IsEmpty) totle = rect; // Mono 6.8's Rect.Union of Rect.Empty gives NaN sizes
                         totle.Union(rect);
 
                         deviceName = d.DeviceName;
