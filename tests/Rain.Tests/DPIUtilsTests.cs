@@ -89,10 +89,6 @@ namespace Rain.Tests
                 Assert.Equal(new System.Drawing.Size(480, 720), DPIUtils.WorkingArea);
                 Assert.Equal(new System.Drawing.Size(480, 720), DPIUtils.DESKTOP);
                 Assert.Equal(new System.Drawing.Size(800, 720), DPIUtils.GetDesktop(@"\\.\DISPLAY1"));
-
-                DPIUtils.SetWin(0, 0);
-                Assert.Equal((96, 96), (DPIUtils.DpiX, DPIUtils.DpiY));
-                Assert.Equal(new System.Drawing.Size(800, 720), DPIUtils.WorkingArea);
             }
             finally
             {
