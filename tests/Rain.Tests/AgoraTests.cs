@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Rain.Agora;
 using Rain.Live.Agora;
 using Xunit;
@@ -13,6 +14,18 @@ namespace Rain.Tests
         private static AgoraRtcEngine Sdk(RainAgoraRtcEngine engine)
         {
             return (AgoraRtcEngine)engine.Instance;
+        }
+
+        private static RainAgoraRtcEngine Initialized()
+        {
+            var engine = new RainAgoraRtcEngine();
+            engine.Initialize("agora-app");
+            return engine;
+        }
+
+        private static string NewChannel()
+        {
+            return Guid.NewGuid().ToString("N");
         }
 
         [Fact]
@@ -30,6 +43,52 @@ namespace Rain.Tests
             Assert.True(sdk.Disposed);
 
             Assert.False(new RainAgoraRtcEngine().Initialize(""));
+        }
+    
+        [Fact]
+        public void L2_JoinAndLeaveAChannelWithTheirEvents()
+        {
+            string channel = NewChannel(), other = NewChannel();
+            using (RainAgoraRtcEngine engine = Initialized())
+            {
+                var events = new List<string>();
+                engine.OnJoinChannelSuccess += () => events.Add("joined");
+                engine.OnLeaveChannel += () => events.Add("left");
+                engine.EngineContext.OnJoinChannelSuccess += (ch, uid, elapsed) => events.Add(ch + "/" + uid);
+                Assert.True(engine.JoinChannel(null, channel, "1001", null));
+                Assert.True(engine.IsJoined());
+                Assert.True(engine.LeaveChannel());
+                Assert.False(engine.IsJoined());
+                Assert.Equal(new[] { channel + "/1001", "joined", "left" }, events);
+
+                events.Clear();
+                engine.EngineContext.OnLeaveChannel += stats => events.Add("stats of " + stats.UserCount);
+                Assert.Equal(0, engine.JoinChannel("token-1", channel, "info", 1002));
+                Assert.Equal(0, engine.SwitchChannel("token-2", other));
+                Assert.Equal(0, engine.RenewToken("token-3"));
+                Assert.Equal("token-3", Sdk(engine).Token);
+                Assert.Equal(0, engine.iLeaveChannel());
+                Assert.Equal(new[] { channel + "/1002", "joined", "stats of 1", "left", other + "/1002", "joined", "stats of 1", "left" }, events);
+            }
+        }
+
+        [Fact]
+        public void L2_JoinAndLeaveAreRefusedWhereTheyCannotBe()
+        {
+            string channel = NewChannel();
+            using (RainAgoraRtcEngine first = Initialized(), second = Initialized())
+            {
+                var errors = new List<int>();
+                second.OnError += (code, msg) => errors.Add(code);
+                Assert.False(first.JoinChannel(null, channel, "teacher", null));
+                Assert.True(first.LeaveChannel());
+                Assert.True(first.iLeaveChannel() < 0);
+                Assert.True(first.SwitchChannel(null, channel) < 0);
+                Assert.True(first.JoinChannel(null, channel, "7", null));
+                Assert.False(second.JoinChannel(null, channel, "7", null));
+                Assert.Equal(new[] { 17 }, errors);
+                Assert.False(second.IsJoined());
+            }
         }
     }
 }

@@ -405,11 +405,11 @@ namespace Rain.Live.Agora
             if (OnLeaveChannel != null && stat != null)
             {
                 OnLeaveChannel(new RainAgoraRtcStats(stat));
-                //Engine's event
-                if (Engine != null)
-                {
-                    Engine.DoLeaveChannel();
-                }
+            }
+            //Engine's event
+            if (Engine != null)
+            {
+                Engine.DoLeaveChannel();
             }
         }
 

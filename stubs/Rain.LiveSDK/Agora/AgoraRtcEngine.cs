@@ -1,6 +1,9 @@
 // Stand-in for the vendor SDK wrapper: Agora's engine class (Rain.Agora.AgoraRtcEngine). It keeps the
 // state the calls set and fires the callbacks through the context it was initialised with.
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using Rain.LiveSDK;
 
 namespace Rain.Agora
 {
@@ -10,7 +13,16 @@ namespace Rain.Agora
         internal const int ERR_INVALID_ARGUMENT = 2;
         internal const int ERR_NOT_READY = 3;
         internal const int ERR_NOT_INITIALIZED = 7;
+        internal const int ERR_JOIN_CHANNEL_REJECTED = 17;
+        internal const int ERR_LEAVE_CHANNEL_REJECTED = 18;
         internal const int ERR_INVALID_APP_ID = 101;
+        internal const int ERR_INVALID_CHANNEL_NAME = 102;
+
+        private readonly object _lock = new object();
+        private Member _me;
+        private string _callId;
+        private readonly Stopwatch _inChannel = new Stopwatch();
+        private readonly Dictionary<uint, Remote> _remotes = new Dictionary<uint, Remote>();
 
         public static AgoraRtcEngine CreateAgoraRtcEngine()
         {
@@ -40,10 +52,21 @@ namespace Rain.Agora
         public bool LocalVideoEnabled { get; private set; }
         public bool LocalAudioMuted { get; private set; }
         public bool LocalVideoMuted { get; private set; }
+        public string Channel { get; private set; }
+        public uint UId { get; private set; }
+        public string Token { get; private set; }
+        public string Info { get; private set; }
         #endregion
 
+        /// <summary>
+        /// Releases the engine; in a channel, it leaves it without a callback.
+        /// </summary>
         public void Dispose()
         {
+            if (_me != null)
+            {
+                Leave();
+            }
             Context = null;
             Disposed = true;
         }
@@ -106,6 +129,214 @@ namespace Rain.Agora
         public int MuteLocalVideoStream(bool mute)
         {
             return Call(() => LocalVideoMuted = mute);
+        }
+
+        #region Channel
+        public int JoinChannel(string token, string channelId, string info, uint uid)
+        {
+            return Try(() =>
+            {
+                if (string.IsNullOrEmpty(channelId))
+                {
+                    return -ERR_INVALID_CHANNEL_NAME;
+                }
+                if (_me != null)
+                {
+                    return -ERR_JOIN_CHANNEL_REJECTED;
+                }
+                Token = token;
+                Info = info;
+                return Join(channelId, uid);
+            });
+        }
+
+        public int LeaveChannel()
+        {
+            return Try(() =>
+            {
+                if (_me == null)
+                {
+                    return -ERR_LEAVE_CHANNEL_REJECTED;
+                }
+                Raise("OnLeaveChannel", Leave());
+                return 0;
+            });
+        }
+
+        /// <summary>
+        /// Leaves the channel and joins another with the same uid: a leave and a join callback.
+        /// </summary>
+        public int SwitchChannel(string token, string channelId)
+        {
+            return Try(() =>
+            {
+                if (_me == null)
+                {
+                    return -ERR_NOT_READY;
+                }
+                if (string.IsNullOrEmpty(channelId))
+                {
+                    return -ERR_INVALID_CHANNEL_NAME;
+                }
+                uint uid = UId;
+                Raise("OnLeaveChannel", Leave());
+                Token = token;
+                return Join(channelId, uid);
+            });
+        }
+
+        public int RenewToken(string token)
+        {
+            return Try(() =>
+            {
+                if (string.IsNullOrEmpty(token))
+                {
+                    return -ERR_INVALID_ARGUMENT;
+                }
+                Token = token;
+                return 0;
+            });
+        }
+
+        /// <summary>
+        /// The id of the current call; empty outside a channel.
+        /// </summary>
+        public string GetCallId()
+        {
+            return _callId ?? string.Empty;
+        }
+
+        private int Join(string channelId, uint uid)
+        {
+            Stopwatch joining = Stopwatch.StartNew();
+            if (uid == 0)
+            {
+                // Agora picks a uid where the caller gives none
+                uid = (uint)new Random().Next(1, int.MaxValue);
+            }
+            var me = new Member(this) { UserId = uid.ToString() };
+            if (Array.Exists(ChannelTable.Agora.Others(channelId, me), m => m.UserId == me.UserId))
+            {
+                Raise("OnError", ERR_JOIN_CHANNEL_REJECTED, "uid " + uid + " is in channel " + channelId + " already");
+                return -ERR_JOIN_CHANNEL_REJECTED;
+            }
+            Channel = channelId;
+            UId = uid;
+            _callId = Guid.NewGuid().ToString();
+            _me = me;
+            _inChannel.Restart();
+            Raise("OnJoinChannelSuccess", channelId, uid, (int)joining.ElapsedMilliseconds);
+            ChannelTable.Agora.Join(channelId, me);
+            return 0;
+        }
+
+        /// <summary>
+        /// Leaves the channel; the statistics of the call.
+        /// </summary>
+        private AgoraRtcStats Leave()
+        {
+            AgoraRtcStats stats = RtcStats();
+            ChannelTable.Agora.Leave(Channel, _me);
+            _me = null;
+            _callId = null;
+            Channel = null;
+            _inChannel.Reset();
+            lock (_lock)
+            {
+                _remotes.Clear();
+            }
+            return stats;
+        }
+        #endregion
+
+        #region Remote users
+        /// <summary>
+        /// A user in the same channel, as this engine sees it.
+        /// </summary>
+        private sealed class Remote
+        {
+            internal Remote(Member member, TimeSpan since)
+            {
+                Member = member;
+                Since = since;
+            }
+
+            internal Member Member { get; private set; }
+            internal TimeSpan Since { get; private set; }
+        }
+
+        private static uint UidOf(ChannelMember member)
+        {
+            return uint.Parse(member.UserId);
+        }
+
+        private void PeerJoined(Member peer)
+        {
+            lock (_lock)
+            {
+                _remotes[UidOf(peer)] = new Remote(peer, _inChannel.Elapsed);
+            }
+        }
+
+        private void PeerLeft(Member peer)
+        {
+            lock (_lock)
+            {
+                _remotes.Remove(UidOf(peer));
+            }
+        }
+
+        private void PeerAudioChanged(Member peer)
+        {
+        }
+
+        private void PeerVideoChanged(Member peer)
+        {
+        }
+
+        /// <summary>
+        /// This engine in the channel table.
+        /// </summary>
+        private sealed class Member : ChannelMember
+        {
+            internal Member(AgoraRtcEngine engine)
+            {
+                Engine = engine;
+            }
+
+            internal AgoraRtcEngine Engine { get; private set; }
+
+            internal override void PeerJoined(ChannelMember peer) { Engine.PeerJoined((Member)peer); }
+            internal override void PeerLeft(ChannelMember peer) { Engine.PeerLeft((Member)peer); }
+            internal override void PeerAudioChanged(ChannelMember peer) { Engine.PeerAudioChanged((Member)peer); }
+            internal override void PeerVideoChanged(ChannelMember peer) { Engine.PeerVideoChanged((Member)peer); }
+        }
+        #endregion
+
+        #region Statistics
+        private AgoraRtcStats RtcStats()
+        {
+            lock (_lock)
+            {
+                return new AgoraRtcStats
+                {
+                    Duration = (uint)_inChannel.Elapsed.TotalSeconds,
+                    UserCount = (uint)_remotes.Count + 1
+                };
+            }
+        }
+        #endregion
+
+        /// <summary>
+        /// Fires a callback through the context, if the engine has one.
+        /// </summary>
+        private void Raise(string name, params object[] args)
+        {
+            AgoraRtcEngineContext context = Context;
+            if (context != null)
+            {
+                context.Raise(name, args);
+            }
         }
 
         /// <summary>
