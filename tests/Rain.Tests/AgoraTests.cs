@@ -90,5 +90,28 @@ namespace Rain.Tests
                 Assert.False(second.IsJoined());
             }
         }
+    
+        [Fact]
+        public void L3_LocalAudioAndVideoAreEnabledMutedAndPreviewedOnAWindow()
+        {
+            using (RainAgoraRtcEngine engine = Initialized())
+            {
+                var events = new List<string>();
+                engine.OnMuteLocalAudio += muted => events.Add("audio muted " + muted);
+                engine.OnMuteLocalVideo += muted => events.Add("video muted " + muted);
+                Assert.True(engine.EnableLocalVideo(true));
+                Assert.True(engine.EnableLocalAudio(false));
+                Assert.True(engine.MuteLocalAudio(true));
+                Assert.True(engine.MuteLocalVideo(false));
+                Assert.True(engine.SetupLocalVideo(new IntPtr(0x5a1)));
+                Assert.True(engine.StartPreview());
+                AgoraRtcEngine sdk = Sdk(engine);
+                Assert.Equal(new object[] { true, false, true, false, new IntPtr(0x5a1), true },
+                    new object[] { sdk.LocalVideoEnabled, sdk.LocalAudioEnabled, sdk.LocalAudioMuted, sdk.LocalVideoMuted, sdk.LocalCanvas.View, sdk.Previewing });
+                Assert.True(engine.StopPreview());
+                Assert.False(sdk.Previewing);
+                Assert.Equal(new[] { "video muted False", "audio muted True" }, events);
+            }
+        }
     }
 }

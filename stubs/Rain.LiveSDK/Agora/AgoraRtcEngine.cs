@@ -56,6 +56,8 @@ namespace Rain.Agora
         public uint UId { get; private set; }
         public string Token { get; private set; }
         public string Info { get; private set; }
+        public AgoraVideoCanvas LocalCanvas { get; private set; }
+        public bool Previewing { get; private set; }
         #endregion
 
         /// <summary>
@@ -101,35 +103,125 @@ namespace Rain.Agora
             });
         }
 
+        #region Local audio and video
+        // LOCAL_AUDIO_STREAM_STATE / LOCAL_VIDEO_STREAM_STATE
+        internal const int LOCAL_STATE_STOPPED = 0;
+        internal const int LOCAL_STATE_CAPTURING = 1;
+
         public int EnableAudio(bool enable)
         {
-            return Call(() => AudioEnabled = enable);
+            return Call(() => { AudioEnabled = enable; MediaChanged(); });
         }
 
         public int EnableVideo(bool enable)
         {
-            return Call(() => VideoEnabled = enable);
+            return Call(() => { VideoEnabled = enable; MediaChanged(); });
         }
 
+        /// <summary>
+        /// Starts or stops the microphone: the local audio state changes.
+        /// </summary>
         public int EnableLocalAudio(bool enable)
         {
-            return Call(() => LocalAudioEnabled = enable);
+            return Call(() =>
+            {
+                if (LocalAudioEnabled != enable)
+                {
+                    LocalAudioEnabled = enable;
+                    Raise("OnLocalAudioStateChanged", enable ? LOCAL_STATE_CAPTURING : LOCAL_STATE_STOPPED, 0);
+                    MediaChanged();
+                }
+            });
         }
 
+        /// <summary>
+        /// Starts or stops the camera: the local video state changes.
+        /// </summary>
         public int EnableLocalVideo(bool enable)
         {
-            return Call(() => LocalVideoEnabled = enable);
+            return Call(() =>
+            {
+                if (LocalVideoEnabled != enable)
+                {
+                    LocalVideoEnabled = enable;
+                    Raise("OnLocalVideoStateChanged", enable ? LOCAL_STATE_CAPTURING : LOCAL_STATE_STOPPED, 0);
+                    MediaChanged();
+                }
+            });
         }
 
         public int MuteLocalAudioStream(bool mute)
         {
-            return Call(() => LocalAudioMuted = mute);
+            return Call(() => { LocalAudioMuted = mute; MediaChanged(); });
         }
 
         public int MuteLocalVideoStream(bool mute)
         {
-            return Call(() => LocalVideoMuted = mute);
+            return Call(() => { LocalVideoMuted = mute; MediaChanged(); });
         }
+
+        public int SetupLocalVideo(AgoraVideoCanvas canvas)
+        {
+            return Try(() =>
+            {
+                if (canvas == null)
+                {
+                    return -ERR_INVALID_ARGUMENT;
+                }
+                LocalCanvas = canvas.Copy();
+                return 0;
+            });
+        }
+
+        /// <summary>
+        /// Previews the local video; the video module must be on.
+        /// </summary>
+        public int StartPreview()
+        {
+            return Try(() =>
+            {
+                if (!VideoEnabled)
+                {
+                    return -ERR_NOT_READY;
+                }
+                Previewing = true;
+                return 0;
+            });
+        }
+
+        public int StopPreview()
+        {
+            return Call(() => Previewing = false);
+        }
+
+        /// <summary>
+        /// Whether the others in the channel get this engine's audio and video.
+        /// </summary>
+        private bool SendsAudio { get { return AudioEnabled && LocalAudioEnabled && !LocalAudioMuted; } }
+        private bool SendsVideo { get { return VideoEnabled && LocalVideoEnabled && !LocalVideoMuted; } }
+
+        /// <summary>
+        /// Tells the channel when what this engine sends has changed.
+        /// </summary>
+        private void MediaChanged()
+        {
+            Member me = _me;
+            if (me == null)
+            {
+                return;
+            }
+            if (me.AudioMuted == SendsAudio)
+            {
+                me.AudioMuted = !SendsAudio;
+                ChannelTable.Agora.AudioChanged(Channel, me);
+            }
+            if (me.VideoMuted == SendsVideo)
+            {
+                me.VideoMuted = !SendsVideo;
+                ChannelTable.Agora.VideoChanged(Channel, me);
+            }
+        }
+        #endregion
 
         #region Channel
         public int JoinChannel(string token, string channelId, string info, uint uid)
@@ -214,7 +306,7 @@ namespace Rain.Agora
                 // Agora picks a uid where the caller gives none
                 uid = (uint)new Random().Next(1, int.MaxValue);
             }
-            var me = new Member(this) { UserId = uid.ToString() };
+            var me = new Member(this) { UserId = uid.ToString(), AudioMuted = !SendsAudio, VideoMuted = !SendsVideo };
             if (Array.Exists(ChannelTable.Agora.Others(channelId, me), m => m.UserId == me.UserId))
             {
                 Raise("OnError", ERR_JOIN_CHANNEL_REJECTED, "uid " + uid + " is in channel " + channelId + " already");
