@@ -113,5 +113,44 @@ namespace Rain.Tests
                 Assert.Equal(new[] { "video muted False", "audio muted True" }, events);
             }
         }
+    
+        [Fact]
+        public void L4_RemoteUsersArriveChangeAreMutedAndLeave()
+        {
+            string channel = NewChannel();
+            using (RainAgoraRtcEngine teacher = Initialized(), student = Initialized())
+            {
+                var seen = new List<string>();
+                var reasons = new List<int>();
+                teacher.OnUserJoined += uid => seen.Add("joined " + uid);
+                teacher.OnRemoteAudioStateChanged += (uid, on) => seen.Add("audio " + uid + " " + on);
+                teacher.OnRemoteVideoStateChanged += (uid, on) => seen.Add("video " + uid + " " + on);
+                teacher.OnUserOffline += (uid, reason) => seen.Add("offline " + uid);
+                teacher.EngineContext.OnRemoteAudioStateChanged += (uid, state, reason, elapsed) => reasons.Add((int)reason);
+                Assert.True(teacher.JoinChannel(null, channel, "1", null));
+                Assert.True(student.JoinChannel(null, channel, "2", null));
+                Assert.True(student.EnableLocalVideo(true));
+                Assert.True(student.MuteLocalVideo(false));
+                Assert.True(teacher.MuteRemoteAudio("2", true));
+                Assert.True(teacher.MuteAllRemoteVideo(true));
+                Assert.True(teacher.SetupRemoteVideo("2", new IntPtr(0x5a2)));
+                Assert.Equal(new IntPtr(0x5a2), Sdk(teacher).RemoteCanvas(2).View);
+                Assert.True(student.LeaveChannel());
+                Assert.Equal(new[] { "joined 2", "audio 2 True", "video 2 False", "video 2 True", "audio 2 False", "video 2 False",
+                    "audio 2 False", "video 2 False", "offline 2" }, seen);
+                Assert.Equal(new[] { 0, 3, 7 }, reasons);
+            }
+        }
+
+        [Fact]
+        public void L4_RemoteCallsRefuseANonNumericUserId()
+        {
+            using (RainAgoraRtcEngine engine = Initialized())
+            {
+                Assert.False(engine.SetupRemoteVideo("student", new IntPtr(0x5a3)));
+                Assert.False(engine.MuteRemoteAudio("student", true));
+                Assert.False(engine.MuteRemoteVideo("student", true));
+            }
+        }
     }
 }

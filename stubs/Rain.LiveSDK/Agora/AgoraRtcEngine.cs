@@ -23,6 +23,9 @@ namespace Rain.Agora
         private string _callId;
         private readonly Stopwatch _inChannel = new Stopwatch();
         private readonly Dictionary<uint, Remote> _remotes = new Dictionary<uint, Remote>();
+        private readonly Dictionary<uint, AgoraVideoCanvas> _remoteCanvases = new Dictionary<uint, AgoraVideoCanvas>();
+        private readonly HashSet<uint> _mutedAudio = new HashSet<uint>();
+        private readonly HashSet<uint> _mutedVideo = new HashSet<uint>();
 
         public static AgoraRtcEngine CreateAgoraRtcEngine()
         {
@@ -58,6 +61,20 @@ namespace Rain.Agora
         public string Info { get; private set; }
         public AgoraVideoCanvas LocalCanvas { get; private set; }
         public bool Previewing { get; private set; }
+        public bool AllRemoteAudioMuted { get; private set; }
+        public bool AllRemoteVideoMuted { get; private set; }
+
+        /// <summary>
+        /// The canvas set up for that remote user, or null.
+        /// </summary>
+        public AgoraVideoCanvas RemoteCanvas(uint uid)
+        {
+            lock (_lock)
+            {
+                AgoraVideoCanvas canvas;
+                return _remoteCanvases.TryGetValue(uid, out canvas) ? canvas : null;
+            }
+        }
         #endregion
 
         /// <summary>
@@ -342,6 +359,119 @@ namespace Rain.Agora
         #endregion
 
         #region Remote users
+        // REMOTE_AUDIO_STATE / REMOTE_VIDEO_STATE and their reasons, USER_OFFLINE_REASON_TYPE
+        internal const int REMOTE_STATE_STOPPED = 0;
+        internal const int REMOTE_STATE_DECODING = 2;
+        internal const int REMOTE_REASON_INTERNAL = 0;
+        internal const int REMOTE_REASON_LOCAL_MUTED = 3;
+        internal const int REMOTE_REASON_LOCAL_UNMUTED = 4;
+        internal const int REMOTE_REASON_REMOTE_MUTED = 5;
+        internal const int REMOTE_REASON_REMOTE_UNMUTED = 6;
+        internal const int REMOTE_REASON_REMOTE_OFFLINE = 7;
+        internal const int USER_OFFLINE_QUIT = 0;
+
+        public int SetupRemoteVideo(AgoraVideoCanvas canvas)
+        {
+            return Try(() =>
+            {
+                if (canvas == null || canvas.UId == 0)
+                {
+                    return -ERR_INVALID_ARGUMENT;
+                }
+                lock (_lock)
+                {
+                    _remoteCanvases[canvas.UId] = canvas.Copy();
+                }
+                return 0;
+            });
+        }
+
+        public int MuteRemoteAudioStream(uint uid, bool mute)
+        {
+            return Call(() => MuteRemote(_mutedAudio, uid, mute, RemoteAudio));
+        }
+
+        public int MuteRemoteVideoStream(uint uid, bool mute)
+        {
+            return Call(() => MuteRemote(_mutedVideo, uid, mute, RemoteVideo));
+        }
+
+        public int MuteAllRemoteAudioStreams(bool mute)
+        {
+            return Call(() =>
+            {
+                AllRemoteAudioMuted = mute;
+                Array.ForEach(Remotes(), peer => RemoteAudio(peer, mute ? REMOTE_REASON_LOCAL_MUTED : REMOTE_REASON_LOCAL_UNMUTED));
+            });
+        }
+
+        public int MuteAllRemoteVideoStreams(bool mute)
+        {
+            return Call(() =>
+            {
+                AllRemoteVideoMuted = mute;
+                Array.ForEach(Remotes(), peer => RemoteVideo(peer, mute ? REMOTE_REASON_LOCAL_MUTED : REMOTE_REASON_LOCAL_UNMUTED));
+            });
+        }
+
+        /// <summary>
+        /// Stops or resumes taking one user's stream; a user in the channel changes state.
+        /// </summary>
+        private void MuteRemote(HashSet<uint> muted, uint uid, bool mute, Action<Member, int> changed)
+        {
+            Remote remote;
+            lock (_lock)
+            {
+                if (mute) muted.Add(uid); else muted.Remove(uid);
+                _remotes.TryGetValue(uid, out remote);
+            }
+            if (remote != null)
+            {
+                changed(remote.Member, mute ? REMOTE_REASON_LOCAL_MUTED : REMOTE_REASON_LOCAL_UNMUTED);
+            }
+        }
+
+        private Member[] Remotes()
+        {
+            lock (_lock)
+            {
+                return new List<Remote>(_remotes.Values).ConvertAll(r => r.Member).ToArray();
+            }
+        }
+
+        /// <summary>
+        /// Whether this engine takes the peer's audio / video: the peer sends it and it is not muted here.
+        /// </summary>
+        private bool Hears(Member peer)
+        {
+            lock (_lock)
+            {
+                return !peer.AudioMuted && !AllRemoteAudioMuted && !_mutedAudio.Contains(UidOf(peer));
+            }
+        }
+
+        private bool Sees(Member peer)
+        {
+            lock (_lock)
+            {
+                return !peer.VideoMuted && !AllRemoteVideoMuted && !_mutedVideo.Contains(UidOf(peer));
+            }
+        }
+
+        private void RemoteAudio(Member peer, int reason)
+        {
+            Raise("OnRemoteAudioStateChanged", UidOf(peer), Hears(peer) ? REMOTE_STATE_DECODING : REMOTE_STATE_STOPPED, reason, Elapsed);
+        }
+
+        private void RemoteVideo(Member peer, int reason)
+        {
+            Raise("OnRemoteVideoStateChanged", UidOf(peer), Sees(peer) ? REMOTE_STATE_DECODING : REMOTE_STATE_STOPPED, reason, Elapsed);
+        }
+
+        /// <summary>
+        /// Milliseconds since this engine joined the channel.
+        /// </summary>
+        private int Elapsed { get { return (int)_inChannel.ElapsedMilliseconds; } }
         /// <summary>
         /// A user in the same channel, as this engine sees it.
         /// </summary>
@@ -368,6 +498,9 @@ namespace Rain.Agora
             {
                 _remotes[UidOf(peer)] = new Remote(peer, _inChannel.Elapsed);
             }
+            Raise("OnUserJoined", UidOf(peer), Elapsed);
+            RemoteAudio(peer, peer.AudioMuted ? REMOTE_REASON_REMOTE_MUTED : REMOTE_REASON_INTERNAL);
+            RemoteVideo(peer, peer.VideoMuted ? REMOTE_REASON_REMOTE_MUTED : REMOTE_REASON_INTERNAL);
         }
 
         private void PeerLeft(Member peer)
@@ -376,14 +509,20 @@ namespace Rain.Agora
             {
                 _remotes.Remove(UidOf(peer));
             }
+            Raise("OnRemoteAudioStateChanged", UidOf(peer), REMOTE_STATE_STOPPED, REMOTE_REASON_REMOTE_OFFLINE, Elapsed);
+            Raise("OnRemoteVideoStateChanged", UidOf(peer), REMOTE_STATE_STOPPED, REMOTE_REASON_REMOTE_OFFLINE, Elapsed);
+            Raise("OnUserOffline", UidOf(peer), USER_OFFLINE_QUIT);
         }
 
         private void PeerAudioChanged(Member peer)
         {
+            RemoteAudio(peer, peer.AudioMuted ? REMOTE_REASON_REMOTE_MUTED : REMOTE_REASON_REMOTE_UNMUTED);
         }
 
         private void PeerVideoChanged(Member peer)
         {
+            Raise("OnUserMuteVideo", UidOf(peer), peer.VideoMuted);
+            RemoteVideo(peer, peer.VideoMuted ? REMOTE_REASON_REMOTE_MUTED : REMOTE_REASON_REMOTE_UNMUTED);
         }
 
         /// <summary>
