@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
+using Rain.Live;
 using Rain.Agora;
 using Rain.Live.Agora;
 using Xunit;
@@ -150,6 +152,65 @@ namespace Rain.Tests
                 Assert.False(engine.SetupRemoteVideo("student", new IntPtr(0x5a3)));
                 Assert.False(engine.MuteRemoteAudio("student", true));
                 Assert.False(engine.MuteRemoteVideo("student", true));
+            }
+        }
+    
+        [Fact]
+        public void L5_MicrophonesAndSpeakersAreListedChosenSetAndTested()
+        {
+            using (RainAgoraRtcEngine engine = Initialized())
+            {
+                RainAudioDeviceManager devices = engine.AudioDeviceManager;
+                Assert.Equal(new[] { "microphone-1", "microphone-2" }, devices.GetMicDevices().ConvertAll(d => d.Id));
+                Assert.Equal(new[] { "Virtual Speaker 1", "Virtual Speaker 2" }, devices.GetSpeakerDevices().ConvertAll(d => d.Name));
+                Assert.True(devices.SetMicDevice("microphone-2"));
+                Assert.True(devices.SetSpeakerDevice("speaker-2"));
+                Assert.Equal("microphone-2", devices.GetMicDevice());
+                Assert.Equal("speaker-2", devices.GetSpeakerDevice());
+
+                var volumes = new List<string>();
+                engine.OnAudioDeviceCaptureVolumeChanged += (volume, muted) => volumes.Add("mic " + volume);
+                engine.OnAudioDevicePlayoutVolumeChanged += (volume, muted) => volumes.Add("speaker " + volume);
+                Assert.True(devices.SetMicDeviceVolume(20));
+                Assert.True(devices.SetSpeakerDeviceVolume(60));
+                Assert.Equal(20, devices.GetMicDeviceVolume());
+                Assert.Equal(60, devices.GetSpeakerDeviceVolume());
+                Assert.Equal(new[] { "mic 20", "speaker 60" }, volumes);
+
+                // the speaker test reports the speaker as uid 1 through Agora's own event
+                var played = new SemaphoreSlim(0);
+                engine.EngineContext.OnAudioVolumeIndication += (speakers, count, total) =>
+                {
+                    if (speakers[0].UId == 1 && speakers[0].Volume == 153) played.Release();
+                };
+                Assert.True(devices.StartSpeakerDeviceTest("ring.wav"));
+                Assert.True(played.Wait(5000));
+                Assert.True(devices.StopSpeakerDeviceTest());
+
+                // the microphone test reports the microphone to the test volume events
+                int mic = -1, speaker = -1;
+                var heard = new CountdownEvent(2);
+                engine.OnTestMicVolume += volume => { if (Interlocked.Exchange(ref mic, volume) < 0) heard.Signal(); };
+                engine.OnTestSpeakerVolume += volume => { if (Interlocked.Exchange(ref speaker, volume) < 0) heard.Signal(); };
+                Assert.True(devices.StartMicDeviceTest(50));
+                Assert.True(heard.Wait(5000));
+                Assert.True(devices.StopMicDeviceTest());
+                Assert.Equal(new[] { 20, 20 }, new[] { mic, speaker });
+            }
+        }
+
+        [Fact]
+        public void L5_L6_UnknownDevicesAreRefusedAndVolumesKeptInRange()
+        {
+            using (RainAgoraRtcEngine engine = Initialized())
+            {
+                Assert.False(engine.AudioDeviceManager.SetMicDevice("microphone-9"));
+                Assert.False(engine.AudioDeviceManager.SetSpeakerDevice("speaker-9"));
+                Assert.Equal("microphone-1", engine.AudioDeviceManager.GetMicDevice());
+                Assert.True(engine.AudioDeviceManager.SetMicDeviceVolume(-5));
+                Assert.True(engine.AudioDeviceManager.SetSpeakerDeviceVolume(150));
+                Assert.Equal(0, engine.AudioDeviceManager.GetMicDeviceVolume());
+                Assert.Equal(100, engine.AudioDeviceManager.GetSpeakerDeviceVolume());
             }
         }
     }

@@ -94,6 +94,7 @@ namespace Rain.Live.Agora
                 EventHelper.AddEventHandler(CurReflectedType, "OnRemoteAudioStateChanged", _instance, this, "DoRemoteAudioStateChanged");
                 EventHelper.AddEventHandler(CurReflectedType, "OnRemoteVideoStateChanged", _instance, this, "DoRemoteVideoStateChanged");
                 EventHelper.AddEventHandler(CurReflectedType, "OnActiveSpeaker", _instance, this, "DoActiveSpeaker");
+                EventHelper.AddEventHandler(CurReflectedType, "OnAudioDeviceVolumeChanged", _instance, this, "DoAudioDeviceVolumeChanged");
             }
         }
 
@@ -130,6 +131,7 @@ namespace Rain.Live.Agora
             EventHelper.ClearEventHandler(curType, "OnRemoteAudioStateChanged", this);
             EventHelper.ClearEventHandler(curType, "OnRemoteVideoStateChanged", this);
             EventHelper.ClearEventHandler(curType, "OnActiveSpeaker", this);
+            EventHelper.ClearEventHandler(curType, "OnAudioDeviceVolumeChanged", this);
         }
 
         public string AppId

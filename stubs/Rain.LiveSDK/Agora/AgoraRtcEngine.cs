@@ -26,6 +26,7 @@ namespace Rain.Agora
         private readonly Dictionary<uint, AgoraVideoCanvas> _remoteCanvases = new Dictionary<uint, AgoraVideoCanvas>();
         private readonly HashSet<uint> _mutedAudio = new HashSet<uint>();
         private readonly HashSet<uint> _mutedVideo = new HashSet<uint>();
+        private AgoraAudioDeviceManager _audioDevices;
 
         public static AgoraRtcEngine CreateAgoraRtcEngine()
         {
@@ -85,6 +86,10 @@ namespace Rain.Agora
             if (_me != null)
             {
                 Leave();
+            }
+            if (_audioDevices != null)
+            {
+                _audioDevices.Dispose();
             }
             Context = null;
             Disposed = true;
@@ -239,6 +244,11 @@ namespace Rain.Agora
             }
         }
         #endregion
+
+        public AgoraAudioDeviceManager AudioDeviceManager
+        {
+            get { return _audioDevices ?? (_audioDevices = new AgoraAudioDeviceManager(this)); }
+        }
 
         #region Channel
         public int JoinChannel(string token, string channelId, string info, uint uid)
@@ -559,9 +569,19 @@ namespace Rain.Agora
         #endregion
 
         /// <summary>
+        /// Reports the volumes of speakers (0 to 255) with their sum, in one callback.
+        /// </summary>
+        internal void IndicateVolumes(List<AgoraAudioVolumeInfo> speakers)
+        {
+            uint total = 0;
+            speakers.ForEach(s => total += s.Volume);
+            Raise("OnAudioVolumeIndication", new AgoraAudioVolumeInfos(speakers), (uint)speakers.Count, (int)Math.Min(total, AgoraAudioDeviceManager.MAX_VOLUME));
+        }
+
+        /// <summary>
         /// Fires a callback through the context, if the engine has one.
         /// </summary>
-        private void Raise(string name, params object[] args)
+        internal void Raise(string name, params object[] args)
         {
             AgoraRtcEngineContext context = Context;
             if (context != null)
