@@ -207,10 +207,37 @@ namespace Rain.Tests
                 Assert.False(engine.AudioDeviceManager.SetMicDevice("microphone-9"));
                 Assert.False(engine.AudioDeviceManager.SetSpeakerDevice("speaker-9"));
                 Assert.Equal("microphone-1", engine.AudioDeviceManager.GetMicDevice());
+                Assert.False(engine.VideoDeviceManager.SetVideoDevice("camera-9"));
+                Assert.Equal("camera-1", engine.VideoDeviceManager.GetVideoDevice());
                 Assert.True(engine.AudioDeviceManager.SetMicDeviceVolume(-5));
                 Assert.True(engine.AudioDeviceManager.SetSpeakerDeviceVolume(150));
                 Assert.Equal(0, engine.AudioDeviceManager.GetMicDeviceVolume());
                 Assert.Equal(100, engine.AudioDeviceManager.GetSpeakerDeviceVolume());
+            }
+        }
+    
+        [Fact]
+        public void L6_CamerasAreListedChosenAndTestedOnAWindow()
+        {
+            using (RainAgoraRtcEngine engine = Initialized())
+            {
+                RainVideoDeviceManager cameras = engine.VideoDeviceManager;
+                Assert.Equal(new[] { "camera-1", "camera-2" }, cameras.GetVideoDevices().ConvertAll(d => d.Id));
+                Assert.True(cameras.SetVideoDevice("camera-2"));
+                Assert.Equal("camera-2", cameras.GetVideoDevice());
+
+                AgoraRtcEngine sdk = Sdk(engine);
+                Assert.True(engine.SetupLocalVideo(new IntPtr(0x6a0)));
+                Assert.True(cameras.StartVideoDeviceTest(new IntPtr(0x6a1)));
+                Assert.Equal(new object[] { true, true, new IntPtr(0x6a1) }, new object[] { sdk.LocalVideoEnabled, sdk.Previewing, sdk.LocalCanvas.View });
+                Assert.True(cameras.StopVideoDeviceTest());
+                Assert.Equal(new object[] { false, new IntPtr(0x6a0) }, new object[] { sdk.Previewing, sdk.LocalCanvas.View });
+
+                var agoraCameras = (RainAgoraVideoDeviceManager)cameras;
+                Assert.Equal(0, agoraCameras.StartDeviceTest(new IntPtr(0x6a2)));
+                Assert.Equal(new IntPtr(0x6a2), sdk.VideoDeviceManager.TestView);
+                Assert.Equal(0, agoraCameras.StopDeviceTest());
+                Assert.Null(sdk.VideoDeviceManager.TestView);
             }
         }
     }

@@ -36,4 +36,21 @@ namespace Rain.Agora
 
         public void Dispose() { }
     }
+
+    public class AgoraVideoDevices : IDisposable
+    {
+        private readonly VirtualDevice[] _devices;
+
+        internal AgoraVideoDevices(VirtualDevice[] devices)
+        {
+            _devices = devices;
+        }
+
+        public int Count { get { return _devices.Length; } }
+
+        [IndexerName("item")]
+        public AgoraDeviceInfo this[int index] { get { return new AgoraDeviceInfo(_devices[index]); } }
+
+        public void Dispose() { }
+    }
 }

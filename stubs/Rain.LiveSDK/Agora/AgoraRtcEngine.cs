@@ -27,6 +27,7 @@ namespace Rain.Agora
         private readonly HashSet<uint> _mutedAudio = new HashSet<uint>();
         private readonly HashSet<uint> _mutedVideo = new HashSet<uint>();
         private AgoraAudioDeviceManager _audioDevices;
+        private AgoraVideoDeviceManager _videoDevices;
 
         public static AgoraRtcEngine CreateAgoraRtcEngine()
         {
@@ -248,6 +249,11 @@ namespace Rain.Agora
         public AgoraAudioDeviceManager AudioDeviceManager
         {
             get { return _audioDevices ?? (_audioDevices = new AgoraAudioDeviceManager(this)); }
+        }
+
+        public AgoraVideoDeviceManager VideoDeviceManager
+        {
+            get { return _videoDevices ?? (_videoDevices = new AgoraVideoDeviceManager()); }
         }
 
         #region Channel
