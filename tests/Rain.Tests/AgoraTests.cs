@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Threading;
 using Rain.Live;
 using Rain.Agora;
@@ -28,6 +29,16 @@ namespace Rain.Tests
         private static string NewChannel()
         {
             return Guid.NewGuid().ToString("N");
+        }
+
+        /// <summary>
+        /// The bounds of the display's primary screen (WinForms, which the tests don't reference).
+        /// </summary>
+        private static RainRectangle PrimaryScreen()
+        {
+            Type screen = Type.GetType("System.Windows.Forms.Screen, System.Windows.Forms, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089");
+            var bounds = (Rectangle)screen.GetProperty("Bounds").GetValue(screen.GetProperty("PrimaryScreen").GetValue(null));
+            return new RainRectangle(bounds.X, bounds.Y, bounds.Width, bounds.Height);
         }
 
         [Fact]
@@ -238,6 +249,33 @@ namespace Rain.Tests
                 Assert.Equal(new IntPtr(0x6a2), sdk.VideoDeviceManager.TestView);
                 Assert.Equal(0, agoraCameras.StopDeviceTest());
                 Assert.Null(sdk.VideoDeviceManager.TestView);
+            }
+        }
+    
+        [Fact]
+        public void L7_AScreenRegionOrAWindowIsSharedUpdatedAndStopped()
+        {
+            using (RainAgoraRtcEngine engine = Initialized())
+            {
+                var states = new List<int>();
+                engine.EngineContext.OnLocalVideoStateChanged += (state, error) => states.Add((int)state);
+                AgoraRtcEngine sdk = Sdk(engine);
+                RainRectangle bounds = PrimaryScreen();
+                var screen = new RainRtcScreenCaptureSourceInfo { Type = RainRtcScreenCaptureSourceInfo._TypeSource.Screen, Bounds = bounds };
+                Assert.True(engine.StartScreenCapture(new IntPtr(0x7a0), screen, new RainRectangle(100, 50, 100000, 300), true));
+                Assert.Equal(new object[] { new Rectangle(bounds.X, bounds.Y, bounds.Width, bounds.Height), new Rectangle(100, 50, bounds.Width - 100, 300), 1920, 15, new IntPtr(0x7a0) },
+                    new object[] { sdk.CaptureScreen, sdk.CaptureRegion, sdk.CaptureParameters.Dimensions.Width, sdk.CaptureParameters.FrameRate, sdk.LocalCanvas.View });
+                Assert.Equal(0, engine.UpdateScreenCaptureRegion(new RainAgoraRectangle(0, 0, 200, 100)));
+                Assert.Equal(0, engine.UpdateScreenCaptureParameters(new RainAgoraScreenCaptureParameters(1280, 720, 5, 800, false, false, new[] { new IntPtr(0x7a1) })));
+                Assert.Equal(new object[] { new Rectangle(0, 0, 200, 100), 1280, 800, new IntPtr(0x7a1) },
+                    new object[] { sdk.CaptureRegion, sdk.CaptureParameters.Dimensions.Width, sdk.CaptureParameters.Bitrate, sdk.CaptureParameters.GetExcludeWindowList()[0] });
+
+                var window = new RainRtcScreenCaptureSourceInfo { Type = RainRtcScreenCaptureSourceInfo._TypeSource.Window, SourceId = new IntPtr(0x7b0) };
+                Assert.True(engine.StartScreenCapture(IntPtr.Zero, window, new RainRectangle(10, 20, 300, 200), false));
+                Assert.Equal(new object[] { null, new IntPtr(0x7b0), new Rectangle(10, 20, 300, 200) }, new object[] { sdk.CaptureScreen, sdk.CaptureWindow, sdk.CaptureRegion });
+                Assert.True(engine.StopScreenCapture());
+                Assert.False(sdk.ScreenCapturing);
+                Assert.Equal(new[] { 1, 0, 1, 0 }, states);
             }
         }
     }

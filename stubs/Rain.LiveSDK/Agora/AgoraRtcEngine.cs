@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
 using Rain.LiveSDK;
 
 namespace Rain.Agora
@@ -65,6 +66,12 @@ namespace Rain.Agora
         public bool Previewing { get; private set; }
         public bool AllRemoteAudioMuted { get; private set; }
         public bool AllRemoteVideoMuted { get; private set; }
+        public bool ScreenCapturing { get; private set; }
+        public Rectangle? CaptureScreen { get; private set; }
+        public IntPtr CaptureWindow { get; private set; }
+        public Rectangle? CaptureRegion { get; private set; }
+        public AgoraScreenCaptureParameters CaptureParameters { get; private set; }
+        public int ScreenCaptureContentHint { get; private set; }
 
         /// <summary>
         /// The canvas set up for that remote user, or null.
@@ -221,7 +228,7 @@ namespace Rain.Agora
         /// Whether the others in the channel get this engine's audio and video.
         /// </summary>
         private bool SendsAudio { get { return AudioEnabled && LocalAudioEnabled && !LocalAudioMuted; } }
-        private bool SendsVideo { get { return VideoEnabled && LocalVideoEnabled && !LocalVideoMuted; } }
+        private bool SendsVideo { get { return VideoEnabled && (LocalVideoEnabled || ScreenCapturing) && !LocalVideoMuted; } }
 
         /// <summary>
         /// Tells the channel when what this engine sends has changed.
@@ -371,6 +378,125 @@ namespace Rain.Agora
                 _remotes.Clear();
             }
             return stats;
+        }
+        #endregion
+
+        #region Screen sharing
+        /// <summary>
+        /// Shares the screen at screenRect (one of the display's) or the region of it (relative to it;
+        /// clipped to it; none or an empty one: the whole screen). The screen becomes the local video.
+        /// </summary>
+        public int StartScreenCaptureByScreenRect(AgoraRectangle screenRect, AgoraRectangle regionRect, AgoraScreenCaptureParameters captureParams)
+        {
+            return Try(() =>
+            {
+                if (screenRect == null || captureParams == null
+                    || !Array.Exists(DisplayScreens.Bounds(), b => b == new Rectangle(screenRect.X, screenRect.Y, screenRect.Width, screenRect.Height)))
+                {
+                    return -ERR_INVALID_ARGUMENT;
+                }
+                CaptureScreen = new Rectangle(screenRect.X, screenRect.Y, screenRect.Width, screenRect.Height);
+                CaptureWindow = IntPtr.Zero;
+                return StartScreenCapture(regionRect, captureParams);
+            });
+        }
+
+        /// <summary>
+        /// Shares the window, or the region of it (relative to it; none or an empty one: the whole window).
+        /// </summary>
+        public int StartScreenCaptureByWindowId(IntPtr windowId, AgoraRectangle regionRect, AgoraScreenCaptureParameters captureParams)
+        {
+            return Try(() =>
+            {
+                if (windowId == IntPtr.Zero || captureParams == null)
+                {
+                    return -ERR_INVALID_ARGUMENT;
+                }
+                CaptureScreen = null;
+                CaptureWindow = windowId;
+                return StartScreenCapture(regionRect, captureParams);
+            });
+        }
+
+        public int UpdateScreenCaptureRegion(AgoraRectangle regionRect)
+        {
+            return Try(() =>
+            {
+                if (!ScreenCapturing)
+                {
+                    return -ERR_NOT_READY;
+                }
+                CaptureRegion = Region(regionRect);
+                return 0;
+            });
+        }
+
+        public int UpdateScreenCaptureParameters(AgoraScreenCaptureParameters captureParams)
+        {
+            return Try(() =>
+            {
+                if (!ScreenCapturing)
+                {
+                    return -ERR_NOT_READY;
+                }
+                if (captureParams == null)
+                {
+                    return -ERR_INVALID_ARGUMENT;
+                }
+                CaptureParameters = captureParams.Copy();
+                return 0;
+            });
+        }
+
+        public int SetScreenCaptureContentHint(int contentHint)
+        {
+            return Call(() => ScreenCaptureContentHint = contentHint);
+        }
+
+        /// <summary>
+        /// Stops sharing; the camera, if on, is the local video again.
+        /// </summary>
+        public int StopScreenCapture()
+        {
+            return Call(() =>
+            {
+                if (ScreenCapturing)
+                {
+                    ScreenCapturing = false;
+                    CaptureScreen = null;
+                    CaptureWindow = IntPtr.Zero;
+                    CaptureRegion = null;
+                    Raise("OnLocalVideoStateChanged", LocalVideoEnabled ? LOCAL_STATE_CAPTURING : LOCAL_STATE_STOPPED, 0);
+                    MediaChanged();
+                }
+            });
+        }
+
+        private int StartScreenCapture(AgoraRectangle regionRect, AgoraScreenCaptureParameters captureParams)
+        {
+            CaptureRegion = Region(regionRect);
+            CaptureParameters = captureParams.Copy();
+            ScreenCapturing = true;
+            Raise("OnLocalVideoStateChanged", LOCAL_STATE_CAPTURING, 0);
+            MediaChanged();
+            return 0;
+        }
+
+        /// <summary>
+        /// The region shared of the screen or window, relative to it; null for the whole of it.
+        /// </summary>
+        private Rectangle? Region(AgoraRectangle regionRect)
+        {
+            if (regionRect == null || regionRect.Width <= 0 || regionRect.Height <= 0)
+            {
+                return null;
+            }
+            var region = new Rectangle(regionRect.X, regionRect.Y, regionRect.Width, regionRect.Height);
+            if (CaptureScreen.HasValue)
+            {
+                region.Intersect(new Rectangle(Point.Empty, CaptureScreen.Value.Size));
+            }
+            return region;
         }
         #endregion
 
