@@ -278,5 +278,59 @@ namespace Rain.Tests
                 Assert.Equal(new[] { 1, 0, 1, 0 }, states);
             }
         }
+    
+        [Fact]
+        public void L8_AMixedLayoutIsSetAndPublishedToAUrl()
+        {
+            string channel = NewChannel();
+            using (RainAgoraRtcEngine engine = Initialized())
+            using (var transcoding = new RainAgoraLiveTranscoding { VideoWidth = 1280, VideoHeight = 720, VideoBitrate = 1500, BackgroundColor = 0x102030 })
+            {
+                var teacher = new RainAgoraTranscodingUser { UserId = "1", Rectangle = new RainRectangle(0, 0, 960, 720), ZOrder = 1, Alpha = 0.5 };
+                var student = new RainAgoraTranscodingUser { UserId = "2", Rectangle = new RainRectangle(960, 0, 320, 180), ZOrder = 2 };
+                student.PureAudio = true;
+                transcoding.SetUsers(new List<RainRtcTranscodingUser> { teacher, student });
+                transcoding.SetBackgroundImage(new RainAgoraRtcImage("http://cdn/bg.png", 0, 0, 1280, 720));
+                transcoding.SetWatermark(new RainAgoraRtcImage("http://cdn/logo.png", 10, 10, 64, 64));
+                List<RainRtcTranscodingUser> users = transcoding.GetUsers();
+                Assert.Equal(new object[] { "1", 960, 0.5, "2", true, 2, "http://cdn/bg.png", 64 },
+                    new object[] { users[0].UserId, users[0].Rectangle.Width, ((RainAgoraTranscodingUser)users[0]).Alpha, users[1].UserId, users[1].PureAudio,
+                        users[1].ZOrder, ((RainAgoraRtcImage)transcoding.GetBackgroundImage()).Url, transcoding.GetWatermark().Width });
+                student.PureAudio = false;
+                Assert.Equal(new RainRectangle(960, 0, 320, 180), student.Rectangle);
+
+                var streaming = new List<string>();
+                int updated = 0;
+                engine.EngineContext.OnRtmpStreamingStateChanged += (url, state, error) => streaming.Add(url + " " + (int)state);
+                engine.EngineContext.OnTranscodingUpdated += () => updated++;
+                Assert.True(engine.JoinChannel(null, channel, "1", null));
+                Assert.True(engine.SetLiveTranscodingConfig(transcoding));
+                transcoding.VideoBitrate = 2000;
+                Assert.True(engine.SetLiveTranscodingConfig(transcoding));
+                Assert.Equal(2000, Sdk(engine).LiveTranscoding.VideoBitrate);
+                Assert.Equal(1, updated);
+                Assert.True(engine.StartPublishing("rtmp://cdn/live/a"));
+                Assert.True(engine.StartPublishing("rtmp://cdn/live/b"));
+                Assert.Equal(new[] { "rtmp://cdn/live/b" }, Sdk(engine).PublishUrls);
+                Assert.True(engine.StopPublishing());
+                Assert.Empty(Sdk(engine).PublishUrls);
+                Assert.Equal(new[] { "rtmp://cdn/live/a 1", "rtmp://cdn/live/a 2", "rtmp://cdn/live/a 0",
+                    "rtmp://cdn/live/b 1", "rtmp://cdn/live/b 2", "rtmp://cdn/live/b 0" }, streaming);
+            }
+        }
+
+        [Fact]
+        public void L8_PublishingNeedsAUrlAndAChannelAndStoppingWithoutOneDoesNothing()
+        {
+            using (RainAgoraRtcEngine engine = Initialized())
+            {
+                Assert.True(engine.StopPublishing());
+                Assert.False(engine.StartPublishing("rtmp://cdn/live/c"));
+                Assert.True(engine.JoinChannel(null, NewChannel(), "3", null));
+                Assert.False(engine.StartPublishing(""));
+                Assert.True(engine.StopPublishing());
+                Assert.Empty(Sdk(engine).PublishUrls);
+            }
+        }
     }
 }

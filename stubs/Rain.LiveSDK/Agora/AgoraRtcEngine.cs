@@ -29,6 +29,7 @@ namespace Rain.Agora
         private readonly HashSet<uint> _mutedVideo = new HashSet<uint>();
         private AgoraAudioDeviceManager _audioDevices;
         private AgoraVideoDeviceManager _videoDevices;
+        private readonly List<string> _publishUrls = new List<string>();
 
         public static AgoraRtcEngine CreateAgoraRtcEngine()
         {
@@ -72,6 +73,15 @@ namespace Rain.Agora
         public Rectangle? CaptureRegion { get; private set; }
         public AgoraScreenCaptureParameters CaptureParameters { get; private set; }
         public int ScreenCaptureContentHint { get; private set; }
+        public AgoraLiveTranscoding LiveTranscoding { get; private set; }
+
+        /// <summary>
+        /// The urls published to, oldest first.
+        /// </summary>
+        public string[] PublishUrls
+        {
+            get { lock (_lock) { return _publishUrls.ToArray(); } }
+        }
 
         /// <summary>
         /// The canvas set up for that remote user, or null.
@@ -497,6 +507,76 @@ namespace Rain.Agora
                 region.Intersect(new Rectangle(Point.Empty, CaptureScreen.Value.Size));
             }
             return region;
+        }
+        #endregion
+
+        #region CDN publishing
+        // RTMP_STREAM_PUBLISH_STATE; RTMP_STREAM_PUBLISH_ERROR_OK
+        internal const int RTMP_STATE_IDLE = 0;
+        internal const int RTMP_STATE_CONNECTING = 1;
+        internal const int RTMP_STATE_RUNNING = 2;
+        internal const int RTMP_ERROR_OK = 0;
+
+        /// <summary>
+        /// Sets the mixed layout; a change of one set before is reported.
+        /// </summary>
+        public int SetLiveTranscoding(AgoraLiveTranscoding transcoding)
+        {
+            return Try(() =>
+            {
+                if (transcoding == null)
+                {
+                    return -ERR_INVALID_ARGUMENT;
+                }
+                bool update = LiveTranscoding != null;
+                LiveTranscoding = transcoding;
+                if (update)
+                {
+                    Raise("OnTranscodingUpdated");
+                }
+                return 0;
+            });
+        }
+
+        /// <summary>
+        /// Publishes the channel to url; in a channel only. The stream connects, then runs.
+        /// </summary>
+        public int AddPublishStreamUrl(string url, bool transcodingEnabled)
+        {
+            return Try(() =>
+            {
+                if (string.IsNullOrEmpty(url))
+                {
+                    return -ERR_INVALID_ARGUMENT;
+                }
+                if (_me == null)
+                {
+                    return -ERR_NOT_READY;
+                }
+                lock (_lock)
+                {
+                    _publishUrls.Add(url);
+                }
+                Raise("OnRtmpStreamingStateChanged", url, RTMP_STATE_CONNECTING, RTMP_ERROR_OK);
+                Raise("OnRtmpStreamingStateChanged", url, RTMP_STATE_RUNNING, RTMP_ERROR_OK);
+                return 0;
+            });
+        }
+
+        public int RemovePublishStreamUrl(string url)
+        {
+            return Try(() =>
+            {
+                lock (_lock)
+                {
+                    if (!_publishUrls.Remove(url))
+                    {
+                        return -ERR_INVALID_ARGUMENT;
+                    }
+                }
+                Raise("OnRtmpStreamingStateChanged", url, RTMP_STATE_IDLE, RTMP_ERROR_OK);
+                return 0;
+            });
         }
         #endregion
 
