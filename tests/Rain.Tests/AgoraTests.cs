@@ -14,6 +14,32 @@ namespace Rain.Tests
     /// </summary>
     public class AgoraTests
     {
+        /// <summary>
+        /// The first value a callback gives that passes a test, waited for a few seconds.
+        /// </summary>
+        private sealed class First<T> where T : class
+        {
+            private readonly ManualResetEventSlim _got = new ManualResetEventSlim();
+            private readonly Func<T, bool> _test;
+            private T _value;
+
+            public First(Func<T, bool> test)
+            {
+                _test = test;
+            }
+
+            public void Offer(T value)
+            {
+                if (_test(value) && Interlocked.CompareExchange(ref _value, value, null) == null) _got.Set();
+            }
+
+            public T Wait()
+            {
+                Assert.True(_got.Wait(5000), "no " + typeof(T).Name);
+                return _value;
+            }
+        }
+
         private static AgoraRtcEngine Sdk(RainAgoraRtcEngine engine)
         {
             return (AgoraRtcEngine)engine.Instance;
@@ -330,6 +356,45 @@ namespace Rain.Tests
                 Assert.False(engine.StartPublishing(""));
                 Assert.True(engine.StopPublishing());
                 Assert.Empty(Sdk(engine).PublishUrls);
+            }
+        }
+    
+        [Fact]
+        public void L9_StatisticsQualityAndVolumesComeWhileInAChannel()
+        {
+            string channel = NewChannel();
+            using (RainAgoraRtcEngine teacher = Initialized(), student = Initialized())
+            {
+                Assert.Equal(0, teacher.EnableAudioVolumeIndication(100, 3, true));
+                Assert.True(student.AudioDeviceManager.SetMicDeviceVolume(60));
+                Assert.True(student.EnableLocalVideo(true));
+                Assert.True(student.MuteLocalVideo(false));
+                var stats = new First<RainAgoraRtcStats>(s => s.UserCount == 2);
+                var localVideo = new First<RainAgoraLocalVideoStats>(s => true);
+                var remoteVideo = new First<RainAgoraRemoteVideoStats>(s => s.UId == 2);
+                var quality = new First<string>(uid => uid == "2");
+                var agoraVolumes = new First<RainAgoraAudioVolumeInfos>(v => v.Count > 0 && v[0].UId == 2);
+                var remoteVolumes = new First<RainRtcVolumeInfo[]>(v => Array.Exists(v, i => i.UserId == "2"));
+                var localVolumes = new First<RainRtcVolumeInfo[]>(v => Array.Exists(v, i => i.UserId == null));
+                teacher.EngineContext.OnRtcStats += stats.Offer;
+                teacher.EngineContext.OnLocalVideoStats += localVideo.Offer;
+                teacher.EngineContext.OnRemoteVideoStats += remoteVideo.Offer;
+                teacher.EngineContext.OnNetworkQuality += (uid, tx, rx) => quality.Offer(uid.ToString());
+                teacher.EngineContext.OnAudioVolumeIndication += (speakers, count, total) => agoraVolumes.Offer(speakers);
+                teacher.OnAudioVolumeIndication += (speakers, count, total) => { remoteVolumes.Offer(speakers); localVolumes.Offer(speakers); };
+                Assert.True(teacher.JoinChannel(null, channel, "1", null));
+                Assert.True(student.JoinChannel(null, channel, "2", null));
+
+                Assert.Equal(153u, agoraVolumes.Wait()[0].Volume);
+                Assert.Equal(60u, Array.Find(remoteVolumes.Wait(), i => i.UserId == "2").Volume);
+                Assert.Equal(100u, Array.Find(localVolumes.Wait(), i => i.UserId == null).Volume);
+                RainAgoraRtcStats call = stats.Wait();
+                Assert.Equal(new object[] { (ushort)48, (ushort)0, (ushort)48, (ushort)400 },
+                    new object[] { call.TxAudioKBitRate, call.TxVideoKBitRate, call.RxAudioKBitRate, call.RxVideoKBitRate });
+                Assert.Equal(0, localVideo.Wait().SentBitrate);
+                RainAgoraRemoteVideoStats video = remoteVideo.Wait();
+                Assert.Equal(new[] { 640, 360, 400 }, new[] { video.Width, video.Height, video.ReceivedBitrate });
+                quality.Wait();
             }
         }
     }

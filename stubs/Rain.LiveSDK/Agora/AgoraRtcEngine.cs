@@ -30,6 +30,8 @@ namespace Rain.Agora
         private AgoraAudioDeviceManager _audioDevices;
         private AgoraVideoDeviceManager _videoDevices;
         private readonly List<string> _publishUrls = new List<string>();
+        private readonly Ticker _statsTicker = new Ticker();
+        private readonly Ticker _volumeTicker = new Ticker();
 
         public static AgoraRtcEngine CreateAgoraRtcEngine()
         {
@@ -109,6 +111,8 @@ namespace Rain.Agora
             {
                 _audioDevices.Dispose();
             }
+            _statsTicker.Dispose();
+            _volumeTicker.Dispose();
             Context = null;
             Disposed = true;
         }
@@ -140,6 +144,10 @@ namespace Rain.Agora
                 VolumeIndicationInterval = interval;
                 VolumeIndicationSmooth = smooth;
                 VolumeIndicationVad = report_vad;
+                if (_me != null)
+                {
+                    StartVolumeTicker();
+                }
             });
         }
 
@@ -265,7 +273,7 @@ namespace Rain.Agora
 
         public AgoraAudioDeviceManager AudioDeviceManager
         {
-            get { return _audioDevices ?? (_audioDevices = new AgoraAudioDeviceManager(this)); }
+            get { lock (_lock) { return _audioDevices ?? (_audioDevices = new AgoraAudioDeviceManager(this)); } }
         }
 
         public AgoraVideoDeviceManager VideoDeviceManager
@@ -354,7 +362,7 @@ namespace Rain.Agora
             if (uid == 0)
             {
                 // Agora picks a uid where the caller gives none
-                uid = (uint)new Random().Next(1, int.MaxValue);
+                uid = (uint)(Guid.NewGuid().GetHashCode() & int.MaxValue) + 1;
             }
             var me = new Member(this) { UserId = uid.ToString(), AudioMuted = !SendsAudio, VideoMuted = !SendsVideo };
             if (Array.Exists(ChannelTable.Agora.Others(channelId, me), m => m.UserId == me.UserId))
@@ -367,8 +375,14 @@ namespace Rain.Agora
             _callId = Guid.NewGuid().ToString();
             _me = me;
             _inChannel.Restart();
+            _accounted = TimeSpan.Zero;
+            _txAudio = _txVideo = _rxAudio = _rxVideo = _videoFrames = 0;
+            _activeSpeaker = 0;
+            _cpuAt = Process.GetCurrentProcess().TotalProcessorTime;
             Raise("OnJoinChannelSuccess", channelId, uid, (int)joining.ElapsedMilliseconds);
             ChannelTable.Agora.Join(channelId, me);
+            _statsTicker.Start(Ticker.DefaultInterval, Report);
+            StartVolumeTicker();
             return 0;
         }
 
@@ -377,6 +391,8 @@ namespace Rain.Agora
         /// </summary>
         private AgoraRtcStats Leave()
         {
+            _statsTicker.Stop();
+            _volumeTicker.Stop();
             AgoraRtcStats stats = RtcStats();
             ChannelTable.Agora.Leave(Channel, _me);
             _me = null;
@@ -766,16 +782,179 @@ namespace Rain.Agora
         }
         #endregion
 
-        #region Statistics
+        #region Statistics and volumes
+        // What an engine sends: Agora's default audio and camera video; a shared screen at its parameters.
+        internal const int AUDIO_KBPS = 48;
+        internal const int VIDEO_KBPS = 400;
+        internal const int VIDEO_FPS = 15;
+        internal static readonly Size VideoSize = new Size(640, 360);
+        internal const int VIDEO_CODEC_H264 = 2;
+        internal const int QUALITY_EXCELLENT = 1;
+
+        // bytes sent and received, frames sent, and the time and process CPU time they were counted to
+        private TimeSpan _accounted;
+        private double _txAudio, _txVideo, _rxAudio, _rxVideo, _videoFrames;
+        private TimeSpan _cpuAt;
+
+        private int TxAudioKbps { get { return SendsAudio ? AUDIO_KBPS : 0; } }
+        private int TxVideoKbps { get { return !SendsVideo ? 0 : ScreenCapturing && CaptureParameters.Bitrate > 0 ? CaptureParameters.Bitrate : VIDEO_KBPS; } }
+        private int TxVideoFps { get { return !SendsVideo ? 0 : ScreenCapturing ? CaptureParameters.FrameRate : VIDEO_FPS; } }
+        private Size TxVideoSize { get { return !SendsVideo ? Size.Empty : ScreenCapturing ? new Size(CaptureParameters.Dimensions.Width, CaptureParameters.Dimensions.Height) : VideoSize; } }
+
+        /// <summary>
+        /// What the microphone gives while captured, 0 to 255.
+        /// </summary>
+        private uint CapturedLevel { get { return AudioEnabled && LocalAudioEnabled ? AudioDeviceManager.RecordingLevel : 0; } }
+
+        private int RxAudioKbps { get { return Array.FindAll(Remotes(), Hears).Length * AUDIO_KBPS; } }
+        private int RxVideoKbps { get { int kbps = 0; Array.ForEach(Array.FindAll(Remotes(), Sees), peer => kbps += peer.Engine.TxVideoKbps); return kbps; } }
+
+        /// <summary>
+        /// Counts what was sent and received since last counted, at the present rates.
+        /// </summary>
+        private void Account()
+        {
+            double seconds = (_inChannel.Elapsed - _accounted).TotalSeconds;
+            _accounted = _inChannel.Elapsed;
+            _txAudio += TxAudioKbps * 125 * seconds;
+            _txVideo += TxVideoKbps * 125 * seconds;
+            _rxAudio += RxAudioKbps * 125 * seconds;
+            _rxVideo += RxVideoKbps * 125 * seconds;
+            _videoFrames += TxVideoFps * seconds;
+        }
+
         private AgoraRtcStats RtcStats()
         {
             lock (_lock)
             {
+                TimeSpan wall = _inChannel.Elapsed - _accounted;
+                Account();
+                Process self = Process.GetCurrentProcess();
+                TimeSpan cpu = self.TotalProcessorTime;
+                double cpuUsage = wall.TotalMilliseconds > 0 ? 100 * (cpu - _cpuAt).TotalMilliseconds / wall.TotalMilliseconds / Environment.ProcessorCount : 0;
+                _cpuAt = cpu;
                 return new AgoraRtcStats
                 {
                     Duration = (uint)_inChannel.Elapsed.TotalSeconds,
-                    UserCount = (uint)_remotes.Count + 1
+                    TxAudioBytes = (uint)_txAudio,
+                    TxVideoBytes = (uint)_txVideo,
+                    RxAudioBytes = (uint)_rxAudio,
+                    RxVideoBytes = (uint)_rxVideo,
+                    TxBytes = (uint)(_txAudio + _txVideo),
+                    RxBytes = (uint)(_rxAudio + _rxVideo),
+                    TxAudioKBitRate = (ushort)TxAudioKbps,
+                    TxVideoKBitRate = (ushort)TxVideoKbps,
+                    TxKBitRate = (ushort)(TxAudioKbps + TxVideoKbps),
+                    RxAudioKBitRate = (ushort)RxAudioKbps,
+                    RxVideoKBitRate = (ushort)RxVideoKbps,
+                    RxKBitRate = (ushort)(RxAudioKbps + RxVideoKbps),
+                    UserCount = (uint)_remotes.Count + 1,
+                    CPUAppUsage = Math.Min(100, cpuUsage),
+                    MemoryAppUsageInKbytes = (int)(self.WorkingSet64 / 1024)
                 };
+            }
+        }
+
+        private AgoraLocalVideoStats LocalVideoStats()
+        {
+            int kbps = TxVideoKbps, fps = TxVideoFps;
+            Size size = TxVideoSize;
+            return new AgoraLocalVideoStats
+            {
+                SentBitrate = kbps,
+                TargetBitrate = kbps,
+                EncodedBitrate = kbps,
+                SentFrameRate = fps,
+                TargetFrameRate = fps,
+                CaptureFrameRate = fps,
+                EncoderOutputFrameRate = fps,
+                RendererOutputFrameRate = LocalCanvas != null ? fps : 0,
+                EncodedFrameWidth = size.Width,
+                EncodedFrameHeight = size.Height,
+                EncodedFrameCount = (int)_videoFrames,
+                CodecType = VIDEO_CODEC_H264
+            };
+        }
+
+        private AgoraRemoteVideoStats RemoteVideoStats(Remote remote)
+        {
+            Member peer = remote.Member;
+            bool sees = Sees(peer);
+            int fps = sees ? peer.Engine.TxVideoFps : 0;
+            Size size = sees ? peer.Engine.TxVideoSize : Size.Empty;
+            return new AgoraRemoteVideoStats
+            {
+                UId = UidOf(peer),
+                Width = size.Width,
+                Height = size.Height,
+                ReceivedBitrate = sees ? peer.Engine.TxVideoKbps : 0,
+                DecoderOutputFrameRate = fps,
+                RendererOutputFrameRate = RemoteCanvas(UidOf(peer)) != null ? fps : 0,
+                TotalActiveTime = (int)(_inChannel.Elapsed - remote.Since).TotalMilliseconds,
+                PublishDuration = (int)(_inChannel.Elapsed - remote.Since).TotalMilliseconds
+            };
+        }
+
+        /// <summary>
+        /// Every 2 s in a channel: call statistics, network quality of each user, local and remote video statistics.
+        /// </summary>
+        private void Report()
+        {
+            Raise("OnRtcStats", RtcStats());
+            Raise("OnLocalVideoStats", LocalVideoStats());
+            Raise("OnNetworkQuality", 0u, QUALITY_EXCELLENT, QUALITY_EXCELLENT);
+            List<Remote> remotes;
+            lock (_lock)
+            {
+                remotes = new List<Remote>(_remotes.Values);
+            }
+            foreach (Remote remote in remotes)
+            {
+                Raise("OnNetworkQuality", UidOf(remote.Member), QUALITY_EXCELLENT, QUALITY_EXCELLENT);
+                Raise("OnRemoteVideoStats", RemoteVideoStats(remote));
+            }
+        }
+
+        private void StartVolumeTicker()
+        {
+            if (VolumeIndicationInterval > 0)
+            {
+                _volumeTicker.Start(VolumeIndicationInterval, IndicateVolumes);
+            }
+            else
+            {
+                _volumeTicker.Stop();
+            }
+        }
+
+        private uint _activeSpeaker;
+
+        /// <summary>
+        /// At the indication interval in a channel: the local user's volume (uid 0), then the loudest
+        /// remote speakers (up to 3), each in a callback of its own; a new loudest one is the active speaker.
+        /// </summary>
+        private void IndicateVolumes()
+        {
+            uint level = CapturedLevel;
+            string channel = Channel;
+            IndicateVolumes(new List<AgoraAudioVolumeInfo> { new AgoraAudioVolumeInfo(0, level, VolumeIndicationVad && level > 0 ? 1u : 0u, channel) });
+            var speakers = new List<AgoraAudioVolumeInfo>();
+            foreach (Member peer in Array.FindAll(Remotes(), Hears))
+            {
+                if (peer.Engine.CapturedLevel > 0)
+                {
+                    speakers.Add(new AgoraAudioVolumeInfo(UidOf(peer), peer.Engine.CapturedLevel, 0, channel));
+                }
+            }
+            if (speakers.Count > 0)
+            {
+                speakers.Sort((a, b) => b.Volume.CompareTo(a.Volume));
+                IndicateVolumes(speakers.GetRange(0, Math.Min(3, speakers.Count)));
+                if (_activeSpeaker != speakers[0].UId)
+                {
+                    _activeSpeaker = speakers[0].UId;
+                    Raise("OnActiveSpeaker", _activeSpeaker);
+                }
             }
         }
         #endregion
