@@ -1,14 +1,44 @@
 // Stand-in for the vendor SDK wrapper: Tencent TRTC's cloud (ITRTCCloud), as Rain.Tencent.TencentRtcCloud wraps it.
 using System;
+using System.Diagnostics;
+using Rain.LiveSDK;
 
 namespace Rain.Tencent
 {
     public sealed class TencentRtcCloud
     {
+        // TXLiteAVCode values
+        private const int ERR_ROOM_ENTER_FAIL = -3301;
+        private const int ERR_ENTER_ROOM_PARAM_NULL = -3316;
+        private const int ERR_SDK_APPID_INVALID = -3317;
+        private const int ERR_ROOM_ID_INVALID = -3318;
+        private const int ERR_USER_ID_INVALID = -3319;
+
+        /// <summary>
+        /// This cloud's user in the room table.
+        /// </summary>
+        private sealed class Member : ChannelMember
+        {
+            internal readonly TencentRtcCloud Cloud;
+
+            internal Member(TencentRtcCloud cloud)
+            {
+                Cloud = cloud;
+            }
+
+            internal override void PeerJoined(ChannelMember peer) { Cloud.PeerJoined((Member)peer); }
+            internal override void PeerLeft(ChannelMember peer) { Cloud.Raise("OnRemoteUserLeaveRoom", peer.UserId, 0); }
+            internal override void PeerAudioChanged(ChannelMember peer) { Cloud.Raise("OnUserAudioAvailable", peer.UserId, !peer.AudioMuted); }
+            internal override void PeerVideoChanged(ChannelMember peer) { Cloud.Raise("OnUserVideoAvailable", peer.UserId, !peer.VideoMuted); }
+        }
+
+        private readonly object _sync = new object();
+        private readonly Member _member;
         private TencentRtcCloudCallback _callback;
 
         private TencentRtcCloud()
         {
+            _member = new Member(this);
         }
 
         /// <summary>
@@ -32,7 +62,50 @@ namespace Rain.Tencent
         public IntPtr? LocalPreview { get; private set; }
         public TencentRTCVideoEncParam VideoEncParam { get; private set; } = new TencentRTCVideoEncParam();
         public TencentRTCVideoEncParam SubStreamEncParam { get; private set; } = new TencentRTCVideoEncParam();
+        /// <summary>What the room was entered with; null out of a room.</summary>
+        public TencentRTCParams RoomParams { get; private set; }
+        /// <summary>TRTCAppScene of the room.</summary>
+        public int Scene { get; private set; }
+
+        private string Room
+        {
+            get { return RoomParams == null ? null : RoomParams.RoomId.ToString(); }
+        }
         #endregion
+
+        /// <summary>Whether the room gets no audio from this user.</summary>
+        private bool AudioOff
+        {
+            get { return !LocalAudioStarted || LocalAudioMuted; }
+        }
+
+        /// <summary>Whether the room gets no camera video from this user.</summary>
+        private bool VideoOff
+        {
+            get { return LocalPreview == null || LocalVideoMuted; }
+        }
+
+        private void Raise(string name, params object[] args)
+        {
+            TencentRtcCloudCallback callback = _callback;
+            if (callback != null)
+            {
+                callback.Raise(name, args);
+            }
+        }
+
+        private void PeerJoined(Member peer)
+        {
+            Raise("OnRemoteUserEnterRoom", peer.UserId);
+            if (!peer.AudioMuted)
+            {
+                Raise("OnUserAudioAvailable", peer.UserId, true);
+            }
+            if (!peer.VideoMuted)
+            {
+                Raise("OnUserVideoAvailable", peer.UserId, true);
+            }
+        }
 
         public void Initialize(TencentRtcCloudCallback callback)
         {
@@ -42,12 +115,76 @@ namespace Rain.Tencent
         public void Dispose()
         {
             _callback = null;
+            LeaveRoom();
             Disposed = true;
         }
 
+        /// <summary>
+        /// Enters the room of param.RoomId as param.UserId: OnEnterRoom with the milliseconds it took, or with
+        /// the error code (and OnError) when a parameter is missing or the user id is in the room already.
+        /// A cloud in a room leaves it first.
+        /// </summary>
+        public void EnterRoom(TencentRTCParams param, int scene)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            LeaveRoom();
+            int error = param == null ? ERR_ENTER_ROOM_PARAM_NULL
+                : param.SDKAppId == 0 ? ERR_SDK_APPID_INVALID
+                : param.RoomId == 0 ? ERR_ROOM_ID_INVALID
+                : string.IsNullOrEmpty(param.UserId) ? ERR_USER_ID_INVALID
+                : Array.Exists(ChannelTable.Tencent.Others(param.RoomId.ToString(), _member), m => m.UserId == param.UserId) ? ERR_ROOM_ENTER_FAIL
+                : 0;
+            if (error != 0)
+            {
+                Raise("OnError", error, "enter room failed", IntPtr.Zero);
+                Raise("OnEnterRoom", error);
+                return;
+            }
+            lock (_sync)
+            {
+                RoomParams = param.Copy();
+                Scene = scene;
+                Role = param.Role;
+                _member.UserId = param.UserId;
+                _member.AudioMuted = AudioOff;
+                _member.VideoMuted = VideoOff;
+            }
+            Raise("OnEnterRoom", Math.Max(1, (int)watch.ElapsedMilliseconds));
+            ChannelTable.Tencent.Join(Room, _member);
+        }
+
+        /// <summary>
+        /// Leaves the room: OnExitRoom, and the others see the user leave. Nothing out of a room.
+        /// </summary>
+        public void ExitRoom()
+        {
+            if (LeaveRoom())
+            {
+                Raise("OnExitRoom", 0);
+            }
+        }
+
+        private bool LeaveRoom()
+        {
+            string room;
+            lock (_sync)
+            {
+                room = Room;
+                RoomParams = null;
+            }
+            return room != null && ChannelTable.Tencent.Leave(room, _member);
+        }
+
+        /// <summary>
+        /// Takes role; in a room, OnSwitchRole.
+        /// </summary>
         public void SwitchRole(int role)
         {
             Role = role;
+            if (Room != null)
+            {
+                Raise("OnSwitchRole", 0, "");
+            }
         }
 
         public void EnableAudioVolumeEvaluation(uint interval)

@@ -71,5 +71,17 @@ namespace Rain.Tencent
                 }
             }
         }
+
+        /// <summary>
+        /// Raises event name with args, as the SDK calls back.
+        /// </summary>
+        internal void Raise(string name, params object[] args)
+        {
+            var handler = (Delegate)GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(this);
+            if (handler != null)
+            {
+                handler.DynamicInvoke(args);
+            }
+        }
     }
 }
