@@ -144,5 +144,85 @@ namespace Rain.Tests
                 Assert.Null(CloudOf(engine).RoomParams);
             }
         }
+    
+        [Fact]
+        public void L3_LocalAudioVideoPreviewAndEncoders()
+        {
+            using (RainTencentRtcCloud engine = NewEngine())
+            {
+                TencentRtcCloud cloud = CloudOf(engine);
+                bool? audioMuted = null, videoMuted = null;
+                engine.OnMuteLocalAudio += muted => audioMuted = muted;
+                engine.OnMuteLocalVideo += muted => videoMuted = muted;
+
+                Assert.True(engine.EnableLocalAudio(false));
+                Assert.False(cloud.LocalAudioStarted);
+                Assert.True(engine.EnableLocalAudio(true));
+                Assert.True(cloud.LocalAudioStarted);
+                Assert.True(engine.MuteLocalAudio(true));
+                Assert.True(cloud.LocalAudioMuted);
+                Assert.True(audioMuted);
+                Assert.True(engine.MuteLocalVideo(false));
+                Assert.False(cloud.LocalVideoMuted);
+                Assert.False(videoMuted);
+
+                Assert.True(engine.SetupLocalVideo(new IntPtr(101)));
+                Assert.Equal(new IntPtr(101), cloud.LocalPreview);
+                Assert.True(engine.SetupLocalVideo(new IntPtr(102)));
+                Assert.Equal(new IntPtr(102), cloud.LocalPreview);
+                Assert.True(engine.StopPreview());
+                Assert.Null(cloud.LocalPreview);
+                Assert.True(engine.StartPreview());
+                Assert.Equal(new IntPtr(102), cloud.LocalPreview);
+                Assert.True(engine.EnableLocalVideo(false));
+                Assert.Null(cloud.LocalPreview);
+                Assert.True(engine.SetupLocalVideo(IntPtr.Zero));
+                Assert.Null(cloud.LocalPreview);
+
+                var main = new RainTencentRTCVideoEncParam { VideoResolution = TRTCVideoResolution.TRTCVideoResolution_1280_720, VideoFps = 20, VideoBitrate = 1200, EnableAdjustRes = true };
+                engine.SetVideoEncoderParam(ref main);
+                var sub = new RainTencentRTCVideoEncParam { VideoResolution = TRTCVideoResolution.TRTCVideoResolution_640_360, VideoFps = 10, VideoBitrate = 400 };
+                engine.SetSubStreamEncoderParam(ref sub);
+                Assert.Equal(112, cloud.VideoEncParam.VideoResolution);
+                Assert.Equal(20u, cloud.VideoEncParam.VideoFps);
+                Assert.Equal(1200u, cloud.VideoEncParam.VideoBitrate);
+                Assert.True(cloud.VideoEncParam.EnableAdjustRes);
+                Assert.Equal(108, cloud.SubStreamEncParam.VideoResolution);
+                Assert.Equal(400u, cloud.SubStreamEncParam.VideoBitrate);
+            }
+        }
+
+        [Fact]
+        public void L3_PreviewInARoomKeepsTheCameraAndComesBackOnRejoin()
+        {
+            using (RainTencentRtcCloud engine = NewEngine())
+            {
+                TencentRtcCloud cloud = CloudOf(engine);
+                string room = NewRoom();
+                Assert.True(engine.JoinChannel("sig", room, "teacher", null));
+                Assert.True(engine.SetupLocalVideo(new IntPtr(101)));
+                Assert.True(engine.StopPreview());
+                Assert.Equal(IntPtr.Zero, cloud.LocalPreview);
+                Assert.True(engine.LeaveChannel());
+                Assert.True(engine.JoinChannel("sig", room, "teacher", null));
+                Assert.Equal(new IntPtr(101), cloud.LocalPreview);
+            }
+        }
+
+        [Fact]
+        public void L3_CustomVideoCaptureTakesI420FramesWhileOn()
+        {
+            using (RainTencentRtcCloud engine = NewEngine())
+            {
+                TencentRtcCloud cloud = CloudOf(engine);
+                engine.SendCustomVideoData(new byte[320 * 240 * 3 / 2], 320, 240);
+                engine.EnableCustomVideoCapture(true);
+                engine.SendCustomVideoData(new byte[320 * 240 * 3 / 2], 320, 240);
+                engine.SendCustomVideoData(new byte[320 * 240 * 4], 320, 240);
+                Assert.Equal(1, cloud.CustomFramesSent);
+                Assert.Equal(320u, cloud.CustomFrameWidth);
+                Assert.Equal(240u, cloud.CustomFrameHeight);
+            }
+        }
     }
 }

@@ -60,6 +60,11 @@ namespace Rain.Tencent
         public bool LocalVideoMuted { get; private set; }
         /// <summary>The window the camera is shown in while it runs (Zero: running, not shown); null when stopped.</summary>
         public IntPtr? LocalPreview { get; private set; }
+        public bool CustomVideoCapture { get; private set; }
+        /// <summary>I420 frames sent while custom capture is on, and the size of the last.</summary>
+        public int CustomFramesSent { get; private set; }
+        public uint CustomFrameWidth { get; private set; }
+        public uint CustomFrameHeight { get; private set; }
         public TencentRTCVideoEncParam VideoEncParam { get; private set; } = new TencentRTCVideoEncParam();
         public TencentRTCVideoEncParam SubStreamEncParam { get; private set; } = new TencentRTCVideoEncParam();
         /// <summary>What the room was entered with; null out of a room.</summary>
@@ -82,7 +87,32 @@ namespace Rain.Tencent
         /// <summary>Whether the room gets no camera video from this user.</summary>
         private bool VideoOff
         {
-            get { return LocalPreview == null || LocalVideoMuted; }
+            get { return (LocalPreview == null && !CustomVideoCapture) || LocalVideoMuted; }
+        }
+
+        /// <summary>
+        /// Tells the room where this user's audio or video came or went.
+        /// </summary>
+        private void Publish()
+        {
+            string room;
+            bool audio, video;
+            lock (_sync)
+            {
+                room = Room;
+                audio = _member.AudioMuted != AudioOff;
+                video = _member.VideoMuted != VideoOff;
+                _member.AudioMuted = AudioOff;
+                _member.VideoMuted = VideoOff;
+            }
+            if (room != null && audio)
+            {
+                ChannelTable.Tencent.AudioChanged(room, _member);
+            }
+            if (room != null && video)
+            {
+                ChannelTable.Tencent.VideoChanged(room, _member);
+            }
         }
 
         private void Raise(string name, params object[] args)
@@ -195,21 +225,60 @@ namespace Rain.Tencent
         public void StartLocalAudio()
         {
             LocalAudioStarted = true;
+            Publish();
+        }
+
+        public void StopLocalAudio()
+        {
+            LocalAudioStarted = false;
+            Publish();
         }
 
         public void MuteLocalAudio(bool mute)
         {
             LocalAudioMuted = mute;
+            Publish();
         }
 
         public void MuteLocalVideo(bool mute)
         {
             LocalVideoMuted = mute;
+            Publish();
+        }
+
+        /// <summary>
+        /// Starts the camera, shown in rendHwnd (Zero: not shown).
+        /// </summary>
+        public void StartLocalPreview(IntPtr rendHwnd)
+        {
+            LocalPreview = rendHwnd;
+            Publish();
         }
 
         public void StopLocalPreview()
         {
             LocalPreview = null;
+            Publish();
+        }
+
+        public void EnableCustomVideoCapture(bool enable)
+        {
+            CustomVideoCapture = enable;
+            Publish();
+        }
+
+        /// <summary>
+        /// Sends one I420 frame of width x height; dropped unless custom capture is on and data is of that size.
+        /// </summary>
+        public void SendCustomVideoData(byte[] data, uint width, uint height)
+        {
+            long size = (long)width * height + 2L * ((width + 1) / 2) * ((height + 1) / 2);
+            if (CustomVideoCapture && width > 0 && height > 0 && data != null && data.Length == size)
+            {
+                CustomFramesSent++;
+                CustomFrameWidth = width;
+                CustomFrameHeight = height;
+            }
         }
 
         public void SetVideoEncoderParam(TencentRTCVideoEncParam param)
