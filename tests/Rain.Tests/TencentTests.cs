@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Rain.Live;
 using Rain.Live.Tencent;
 using Rain.Tencent;
@@ -222,6 +223,87 @@ namespace Rain.Tests
                 Assert.Equal(1, cloud.CustomFramesSent);
                 Assert.Equal(320u, cloud.CustomFrameWidth);
                 Assert.Equal(240u, cloud.CustomFrameHeight);
+            }
+        }
+    
+        [Fact]
+        public void L4_ASecondCloudInTheRoomIsSeenArrivingChangingAndLeaving()
+        {
+            using (RainTencentRtcCloud teacher = NewEngine())
+            using (RainTencentRtcCloud student = NewEngine())
+            {
+                var seen = new List<string>();
+                RainTencentRtcCloudCallback callback = teacher.Callback;
+                callback.OnRemoteUserEnterRoom += id => seen.Add("enter " + id);
+                callback.OnRemoteUserLeaveRoom += (id, reason) => seen.Add("leave " + id);
+                callback.OnUserAudioAvailable += (id, available) => seen.Add("audio " + id + " " + available);
+                callback.OnUserVideoAvailable += (id, available) => seen.Add("video " + id + " " + available);
+                teacher.OnUserJoined += id => seen.Add("joined " + id);
+                teacher.OnUserOffline += (id, reason) => seen.Add("offline " + id);
+                teacher.OnRemoteAudioStateChanged += (id, available) => seen.Add("remote audio " + id + " " + available);
+                teacher.OnRemoteVideoStateChanged += (id, available) => seen.Add("remote video " + id + " " + available);
+                teacher.OnUserMuteVideo += (id, muted) => seen.Add("mute video " + id + " " + muted);
+                var studentSaw = new List<string>();
+                student.OnUserJoined += id => studentSaw.Add(id);
+                string room = NewRoom();
+
+                Assert.True(teacher.JoinChannel("sig", room, "teacher", null));
+                Assert.True(student.JoinChannel("sig", room, "student", null));
+                Assert.True(student.SetupLocalVideo(new IntPtr(201)));
+                Assert.True(student.MuteLocalVideo(false));
+                Assert.True(student.MuteLocalAudio(true));
+                Assert.True(student.LeaveChannel());
+
+                Assert.Equal(new[] { "teacher" }, studentSaw);
+                Assert.Equal(new[]
+                {
+                    "enter student", "joined student", "audio student True", "remote audio student True",
+                    "video student True", "remote video student True", "mute video student False",
+                    "audio student False", "remote audio student False", "leave student", "offline student"
+                }, seen);
+            }
+        }
+
+        [Fact]
+        public void L4_RemoteViewsAndMutes()
+        {
+            using (RainTencentRtcCloud engine = NewEngine())
+            {
+                TencentRtcCloud cloud = CloudOf(engine);
+                var key = Tuple.Create("student", (int)TRTCVideoStreamType.TRTCVideoStreamTypeBig);
+                Assert.True(engine.SetupRemoteVideo("student", new IntPtr(301)));
+                Assert.Equal(new IntPtr(301), cloud.RemoteViews[key]);
+                Assert.True(engine.SetupRemoteVideo("student", IntPtr.Zero));
+                Assert.False(cloud.RemoteViews.ContainsKey(key));
+
+                Assert.True(engine.MuteRemoteAudio("student", true));
+                Assert.True(engine.MuteRemoteVideo("student", true));
+                Assert.Contains("student", cloud.MutedRemoteAudio);
+                Assert.Contains("student", cloud.MutedRemoteVideo);
+                Assert.True(engine.MuteRemoteAudio("student", false));
+                Assert.DoesNotContain("student", cloud.MutedRemoteAudio);
+                Assert.True(engine.MuteAllRemoteAudio(true));
+                Assert.True(engine.MuteAllRemoteVideo(true));
+                Assert.True(cloud.AllRemoteAudioMuted);
+                Assert.True(cloud.AllRemoteVideoMuted);
+            }
+        }
+
+        [Fact]
+        public void L4_AUserIdAlreadyInTheRoomIsRefused()
+        {
+            using (RainTencentRtcCloud first = NewEngine())
+            using (RainTencentRtcCloud second = NewEngine())
+            {
+                int entered = 0, error = 0;
+                second.Callback.OnEnterRoom += result => entered = result;
+                second.Callback.OnError += (code, msg, arg) => error = (int)code;
+                string room = NewRoom();
+                Assert.True(first.JoinChannel("sig", room, "teacher", null));
+                second.JoinChannel("sig", room, "teacher", null);
+                Assert.Equal(-3301, entered);
+                Assert.Equal(-3301, error);
+                Assert.Null(CloudOf(second).RoomParams);
             }
         }
     }

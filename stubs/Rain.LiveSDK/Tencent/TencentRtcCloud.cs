@@ -1,5 +1,6 @@
 // Stand-in for the vendor SDK wrapper: Tencent TRTC's cloud (ITRTCCloud), as Rain.Tencent.TencentRtcCloud wraps it.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using Rain.LiveSDK;
 
@@ -67,6 +68,12 @@ namespace Rain.Tencent
         public uint CustomFrameHeight { get; private set; }
         public TencentRTCVideoEncParam VideoEncParam { get; private set; } = new TencentRTCVideoEncParam();
         public TencentRTCVideoEncParam SubStreamEncParam { get; private set; } = new TencentRTCVideoEncParam();
+        /// <summary>The windows remote users' streams (TRTCVideoStreamType) are shown in.</summary>
+        public Dictionary<Tuple<string, int>, IntPtr> RemoteViews { get; } = new Dictionary<Tuple<string, int>, IntPtr>();
+        public HashSet<string> MutedRemoteAudio { get; } = new HashSet<string>();
+        public HashSet<string> MutedRemoteVideo { get; } = new HashSet<string>();
+        public bool AllRemoteAudioMuted { get; private set; }
+        public bool AllRemoteVideoMuted { get; private set; }
         /// <summary>What the room was entered with; null out of a room.</summary>
         public TencentRTCParams RoomParams { get; private set; }
         /// <summary>TRTCAppScene of the room.</summary>
@@ -295,6 +302,63 @@ namespace Rain.Tencent
             {
                 SubStreamEncParam = param.Copy();
             }
+        }
+    
+        /// <summary>
+        /// Shows userId's stream of streamType in rendHwnd.
+        /// </summary>
+        public void StartRemoteView(string userId, int streamType, IntPtr rendHwnd)
+        {
+            lock (_sync)
+            {
+                RemoteViews[Tuple.Create(userId, streamType)] = rendHwnd;
+            }
+        }
+
+        public void StopRemoteView(string userId, int streamType)
+        {
+            lock (_sync)
+            {
+                RemoteViews.Remove(Tuple.Create(userId, streamType));
+            }
+        }
+
+        public void MuteRemoteAudio(string userId, bool mute)
+        {
+            lock (_sync)
+            {
+                Mute(MutedRemoteAudio, userId, mute);
+            }
+        }
+
+        public void MuteRemoteVideoStream(string userId, bool mute)
+        {
+            lock (_sync)
+            {
+                Mute(MutedRemoteVideo, userId, mute);
+            }
+        }
+
+        private static void Mute(HashSet<string> muted, string userId, bool mute)
+        {
+            if (mute)
+            {
+                muted.Add(userId);
+            }
+            else
+            {
+                muted.Remove(userId);
+            }
+        }
+
+        public void MuteAllRemoteAudio(bool mute)
+        {
+            AllRemoteAudioMuted = mute;
+        }
+
+        public void MuteAllRemoteVideoStreams(bool mute)
+        {
+            AllRemoteVideoMuted = mute;
         }
     }
 }
