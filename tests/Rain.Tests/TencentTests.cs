@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
 using Rain.Live;
 using Rain.Live.Tencent;
 using Rain.Tencent;
@@ -304,6 +307,76 @@ namespace Rain.Tests
                 Assert.Equal(-3301, entered);
                 Assert.Equal(-3301, error);
                 Assert.Null(CloudOf(second).RoomParams);
+            }
+        }
+    
+        [Fact]
+        public void L5_MicrophonesAndSpeakersListChooseVolumeAndTest()
+        {
+            using (RainTencentRtcCloud engine = NewEngine())
+            {
+                RainAudioDeviceManager audio = engine.AudioDeviceManager;
+                Assert.Same(audio, engine.GetAudioDeviceManager());
+                Assert.Equal(new[] { "microphone-1", "microphone-2" }, audio.GetMicDevices().Select(d => d.Id));
+                Assert.Equal(new[] { "Virtual Speaker 1", "Virtual Speaker 2" }, audio.GetSpeakerDevices().Select(d => d.Name));
+                var changes = new List<string>();
+                engine.Callback.OnDeviceChange += (id, type, state) => changes.Add(id + " " + (int)type + " " + (int)state);
+                Assert.True(audio.SetMicDevice("microphone-2"));
+                Assert.True(audio.SetSpeakerDevice("speaker-2"));
+                Assert.Equal("microphone-2", audio.GetMicDevice());
+                Assert.Equal("speaker-2", audio.GetSpeakerDevice());
+                Assert.Equal(new[] { "microphone-2 0 2", "speaker-2 1 2" }, changes);
+
+                uint capture = 0, playout = 0;
+                engine.OnAudioDeviceCaptureVolumeChanged += (volume, muted) => capture = volume;
+                engine.Callback.OnAudioDevicePlayoutVolumeChanged += (volume, muted) => playout = volume;
+                Assert.True(audio.SetMicDeviceVolume(40));
+                Assert.True(audio.SetSpeakerDeviceVolume(60));
+                Assert.Equal(40, audio.GetMicDeviceVolume());
+                Assert.Equal(60, audio.GetSpeakerDeviceVolume());
+                Assert.Equal(40u, capture);
+                Assert.Equal(60u, playout);
+
+                int mic = 0, speaker = 0;
+                uint vendorMic = 0, vendorSpeaker = 0;
+                var micTicks = new SemaphoreSlim(0);
+                engine.OnTestMicVolume += volume => { mic = volume; micTicks.Release(); };
+                engine.Callback.OnTestMicVolume += volume => vendorMic = volume;
+                engine.OnTestSpeakerVolume += volume => speaker = volume;
+                engine.Callback.OnTestSpeakerVolume += volume => vendorSpeaker = volume;
+                Assert.True(audio.StartMicDeviceTest(50));
+                Assert.True(micTicks.Wait(3000) && micTicks.Wait(3000));
+                Assert.True(audio.StopMicDeviceTest());
+                Assert.Equal(40, mic);
+                Assert.Equal(40u, vendorMic);
+                string file = Path.GetTempFileName();
+                try
+                {
+                    Assert.True(audio.StartSpeakerDeviceTest(file));
+                    Assert.True(audio.StopSpeakerDeviceTest());
+                }
+                finally
+                {
+                    File.Delete(file);
+                }
+                Assert.Equal(60, speaker);
+                Assert.Equal(60u, vendorSpeaker);
+            }
+        }
+
+        [Fact]
+        public void L5_UnknownDevicesVolumesPastAHundredAndMissingTestFilesAreRefused()
+        {
+            using (RainTencentRtcCloud engine = NewEngine())
+            {
+                RainAudioDeviceManager audio = engine.AudioDeviceManager;
+                Assert.False(audio.SetMicDevice("microphone-9"));
+                Assert.False(audio.SetSpeakerDevice(null));
+                Assert.Equal("microphone-1", audio.GetMicDevice());
+                Assert.False(audio.SetMicDeviceVolume(101));
+                Assert.False(audio.SetSpeakerDeviceVolume(-1));
+                Assert.Equal(100, audio.GetSpeakerDeviceVolume());
+                Assert.False(audio.StartSpeakerDeviceTest(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())));
             }
         }
     }

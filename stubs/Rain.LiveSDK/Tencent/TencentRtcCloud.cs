@@ -48,8 +48,15 @@ namespace Rain.Tencent
         /// </summary>
         public static TencentRtcCloud GetTRTCShareInstance()
         {
-            return new TencentRtcCloud();
+            var cloud = new TencentRtcCloud();
+            Latest = cloud;
+            return cloud;
         }
+
+        /// <summary>
+        /// The cloud handed out last: a device manager made now belongs to it, as TRTC's belongs to the share instance.
+        /// </summary>
+        internal static TencentRtcCloud Latest { get; private set; }
 
         #region State
         public bool Disposed { get; private set; }
@@ -122,7 +129,7 @@ namespace Rain.Tencent
             }
         }
 
-        private void Raise(string name, params object[] args)
+        internal void Raise(string name, params object[] args)
         {
             TencentRtcCloudCallback callback = _callback;
             if (callback != null)
