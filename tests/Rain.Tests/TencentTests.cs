@@ -379,5 +379,44 @@ namespace Rain.Tests
                 Assert.False(audio.StartSpeakerDeviceTest(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())));
             }
         }
+    
+        [Fact]
+        public void L6_CamerasListChooseAndTestOnAWindowStoppingThePreview()
+        {
+            using (RainTencentRtcCloud engine = NewEngine())
+            {
+                TencentRtcCloud cloud = CloudOf(engine);
+                RainVideoDeviceManager video = engine.VideoDeviceManager;
+                Assert.Same(video, engine.GetCameraDeviceManager());
+                Assert.Equal(new[] { "camera-1", "camera-2" }, video.GetVideoDevices().Select(d => d.Id));
+                Assert.True(video.SetVideoDevice("camera-2"));
+                Assert.Equal("camera-2", video.GetVideoDevice());
+                Assert.False(video.SetVideoDevice("camera-9"));
+                Assert.Equal("camera-2", video.GetVideoDevice());
+
+                Assert.True(engine.SetupLocalVideo(new IntPtr(101)));
+                Assert.True(video.StartVideoDeviceTest(new IntPtr(102)));
+                Assert.Null(cloud.LocalPreview);
+                Assert.Equal(new IntPtr(102), cloud.DeviceManager.CameraTestView);
+                Assert.True(video.StopVideoDeviceTest());
+                Assert.Null(cloud.DeviceManager.CameraTestView);
+            }
+        }
+
+        [Fact]
+        public void L6_CameraTestOnThePreviewWindowKeepsThePreviewAndNeedsAWindow()
+        {
+            using (RainTencentRtcCloud engine = NewEngine())
+            {
+                TencentRtcCloud cloud = CloudOf(engine);
+                RainVideoDeviceManager video = engine.VideoDeviceManager;
+                Assert.False(video.StartVideoDeviceTest(IntPtr.Zero));
+                Assert.True(video.StopVideoDeviceTest());
+                Assert.True(engine.SetupLocalVideo(new IntPtr(101)));
+                Assert.True(video.StartVideoDeviceTest(new IntPtr(101)));
+                Assert.Equal(new IntPtr(101), cloud.LocalPreview);
+                Assert.Equal(new IntPtr(101), cloud.DeviceManager.CameraTestView);
+            }
+        }
     }
 }

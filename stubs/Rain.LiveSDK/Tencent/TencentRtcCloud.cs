@@ -59,6 +59,8 @@ namespace Rain.Tencent
         internal static TencentRtcCloud Latest { get; private set; }
 
         #region State
+        /// <summary>The device manager made for this cloud, if any.</summary>
+        public TencentXDeviceManager DeviceManager { get; internal set; }
         public bool Disposed { get; private set; }
         /// <summary>TRTCRoleType: 20 anchor, 21 audience.</summary>
         public int Role { get; private set; } = 20;

@@ -25,9 +25,9 @@ namespace Rain.Tencent
 
     public sealed class TencentXDeviceManager
     {
-        // TXLiteAVCode ERR_FAILED; TRTCDeviceType microphone, speaker; TRTCDeviceState active
+        // TXLiteAVCode ERR_FAILED; TRTCDeviceType microphone, speaker, camera; TRTCDeviceState active
         private const int ERR_FAILED = -1;
-        private const int Mic = 0, Speaker = 1;
+        private const int Mic = 0, Speaker = 1, Camera = 2;
         private const int DeviceActive = 2;
 
         private readonly TencentRtcCloud _cloud;
@@ -40,14 +40,21 @@ namespace Rain.Tencent
         public TencentXDeviceManager()
         {
             _cloud = TencentRtcCloud.Latest;
+            if (_cloud != null)
+            {
+                _cloud.DeviceManager = this;
+            }
         }
 
         #region State
+        public string CurrentCamera { get; private set; } = VirtualDevices.Cameras[0].Id;
         public string CurrentMic { get; private set; } = VirtualDevices.Microphones[0].Id;
         public string CurrentSpeaker { get; private set; } = VirtualDevices.Speakers[0].Id;
         /// <summary>Volumes, 0 to 100; the virtual microphone hears at its volume.</summary>
         public uint MicVolume { get; private set; } = 100;
         public uint SpeakerVolume { get; private set; } = 100;
+        /// <summary>The window of the camera test; null when none runs.</summary>
+        public IntPtr? CameraTestView { get; private set; }
         #endregion
 
         public void Dispose()
@@ -83,12 +90,19 @@ namespace Rain.Tencent
             return 0;
         }
 
+        public List<TencentDeviceInfo> GetCameraDevicesList() { return List(VirtualDevices.Cameras); }
         public List<TencentDeviceInfo> GetMicDevicesList() { return List(VirtualDevices.Microphones); }
         public List<TencentDeviceInfo> GetSpeakerDevicesList() { return List(VirtualDevices.Speakers); }
+        public string GetCurrentCameraDevice() { return CurrentCamera; }
         public string GetCurrentMicDevice() { return CurrentMic; }
         public string GetCurrentSpeakerDevice() { return CurrentSpeaker; }
         public uint GetCurrentMicDeviceVolume() { return MicVolume; }
         public uint GetCurrentSpeakerVolume() { return SpeakerVolume; }
+
+        public int SetCurrentCameraDevice(string deviceId)
+        {
+            return Choose(VirtualDevices.Cameras, deviceId, Camera, id => CurrentCamera = id);
+        }
 
         public int SetCurrentMicDevice(string micId)
         {
@@ -164,6 +178,25 @@ namespace Rain.Tencent
         public int StopSpeakerDeviceTest()
         {
             _speakerTest.Stop();
+            return 0;
+        }
+
+        /// <summary>
+        /// Shows the current camera in rendHwnd; ERR_FAILED without a window.
+        /// </summary>
+        public int StartCameraDeviceTest(IntPtr rendHwnd)
+        {
+            if (rendHwnd == IntPtr.Zero)
+            {
+                return ERR_FAILED;
+            }
+            CameraTestView = rendHwnd;
+            return 0;
+        }
+
+        public int StopCameraDeviceTest()
+        {
+            CameraTestView = null;
             return 0;
         }
     }
