@@ -418,5 +418,119 @@ namespace Rain.Tests
                 Assert.Equal(new IntPtr(101), cloud.DeviceManager.CameraTestView);
             }
         }
+    
+        [Fact]
+        public void L7_ScreensAreListedWithPicturesOfTheAskedSizes()
+        {
+            using (RainTencentRtcCloud engine = NewEngine())
+            {
+                var thumb = new RainSize(160, 90);
+                var icon = new RainSize(32, 32);
+                List<RainRtcScreenCaptureSourceInfo> sources = engine.GetScreenCaptureSources(null, ref thumb, ref icon);
+                Assert.NotEmpty(sources);
+                Assert.Equal(Enumerable.Range(1, sources.Count).Select(i => "显示器-" + i), sources.Select(source => source.Title));
+                RainRtcScreenCaptureSourceInfo first = sources[0];
+                Assert.Equal(RainRtcScreenCaptureSourceInfo._TypeSource.Screen, first.Type);
+                Assert.Equal(new System.Drawing.Size(160, 90), first.ThumbPic.Size);
+                Assert.Equal(new System.Drawing.Size(32, 32), first.IconPic.Size);
+
+                var tthumb = new RainTencentSIZE(80, 45);
+                var ticon = new RainTencentSIZE(16, 16);
+                RainTencentRTCScreenCaptureSourceList list = engine.GetScreenCaptureSources(ref tthumb, ref ticon);
+                Assert.Equal(sources.Count, list.Count);
+                RainTencentRTCScreenCaptureSourceInfo info = list.GetSourceInfo(0);
+                Assert.Equal("Screen1", info.SourceName);
+                Assert.Equal(first.SourceId, info.SourceId);
+                Assert.Equal(80u * 45u * 4u, info.ThumbBGRA.Length);
+                Assert.Equal(16u, info.IconBGRA.Width);
+                list.Dispose();
+            }
+        }
+
+        [Fact]
+        public void L7_ScreensAreNotExcludedAndUnsetSizesTakeTheDefaults()
+        {
+            using (RainTencentRtcCloud engine = NewEngine())
+            {
+                var thumb = new RainSize();
+                var icon = new RainSize();
+                IntPtr screen = engine.GetScreenCaptureSources(null, ref thumb, ref icon)[0].SourceId;
+                List<RainRtcScreenCaptureSourceInfo> sources = engine.GetScreenCaptureSources(new List<IntPtr> { screen }, ref thumb, ref icon);
+                Assert.Equal(screen, sources[0].SourceId);
+                Assert.Equal(new RainSize(120, 70), thumb);
+                Assert.Equal(new RainSize(20, 20), icon);
+                Assert.Equal(new System.Drawing.Size(120, 70), sources[0].ThumbPic.Size);
+            }
+        }
+
+        [Fact]
+        public void L7_ShareARegionOfAScreenWithAndWithoutSystemSound()
+        {
+            using (RainTencentRtcCloud engine = NewEngine())
+            {
+                TencentRtcCloud cloud = CloudOf(engine);
+                var thumb = new RainSize(160, 90);
+                var icon = new RainSize(32, 32);
+                RainRtcScreenCaptureSourceInfo screen = engine.GetScreenCaptureSources(null, ref thumb, ref icon)[0];
+                bool started = false, vendorStarted = false;
+                int stopped = -1, vendorStopped = -1;
+                engine.OnScreenCaptureStarted += () => started = true;
+                engine.Callback.OnScreenCaptureStarted += () => vendorStarted = true;
+                engine.OnScreenCaptureStoped += reason => stopped = reason;
+                engine.Callback.OnScreenCaptureStoped += reason => vendorStopped = reason;
+                Assert.True(engine.SetupLocalVideo(new IntPtr(101)));
+
+                Assert.True(engine.StartScreenCapture(new IntPtr(101), screen, new RainRectangle(10, 20, 300, 200), true));
+                Assert.True(started && vendorStarted);
+                Assert.True(cloud.ScreenCapturing);
+                Assert.Null(cloud.LocalPreview);
+                Assert.Equal(new IntPtr(101), cloud.ScreenCaptureView);
+                Assert.Equal((int)TRTCVideoStreamType.TRTCVideoStreamTypeSub, cloud.ScreenCaptureStreamType);
+                Assert.Equal(screen.SourceId, cloud.ScreenCaptureSource.SourceId);
+                Assert.Equal(1, cloud.ScreenCaptureSource.Type);
+                Assert.Equal(new[] { 10, 20, 310, 220 }, new[] { cloud.ScreenCaptureRect.Left, cloud.ScreenCaptureRect.Top, cloud.ScreenCaptureRect.Right, cloud.ScreenCaptureRect.Bottom });
+                Assert.Equal(0xF34848, cloud.ScreenCaptureProperty.HighLightColor);
+                Assert.True(cloud.SystemAudioLoopback);
+                engine.SetSystemAudioLoopbackVolume(70);
+                engine.SetSubStreamMixVolume(150);
+                Assert.Equal(70u, cloud.SystemAudioLoopbackVolume);
+                Assert.Equal(100u, cloud.SubStreamMixVolume);
+
+                Assert.True(engine.StopScreenCapture());
+                Assert.Equal(0, stopped);
+                Assert.Equal(0, vendorStopped);
+                Assert.False(cloud.ScreenCapturing);
+                Assert.False(cloud.SystemAudioLoopback);
+                Assert.True(engine.StartScreenCapture(IntPtr.Zero, screen, new RainRectangle(), false));
+                Assert.True(cloud.ScreenCapturing);
+                Assert.False(cloud.SystemAudioLoopback);
+            }
+        }
+
+        [Fact]
+        public void L7_TheRoomSeesTheSubStreamAndAnUnknownScreenIsAnError()
+        {
+            using (RainTencentRtcCloud teacher = NewEngine())
+            using (RainTencentRtcCloud student = NewEngine())
+            {
+                var seen = new List<string>();
+                student.Callback.OnUserSubStreamAvailable += (id, available) => seen.Add(id + " " + available);
+                int error = 0;
+                teacher.Callback.OnError += (code, msg, arg) => error = (int)code;
+                string room = NewRoom();
+                Assert.True(teacher.JoinChannel("sig", room, "teacher", null));
+                Assert.True(student.JoinChannel("sig", room, "student", null));
+                var unknown = new RainRtcScreenCaptureSourceInfo { Type = RainRtcScreenCaptureSourceInfo._TypeSource.Screen, SourceId = new IntPtr(99) };
+                teacher.StartScreenCapture(IntPtr.Zero, unknown, new RainRectangle(), false);
+                Assert.Equal(-1308, error);
+                Assert.False(CloudOf(teacher).ScreenCapturing);
+
+                var thumb = new RainSize(16, 9);
+                var icon = new RainSize(16, 16);
+                teacher.StartScreenCapture(IntPtr.Zero, teacher.GetScreenCaptureSources(null, ref thumb, ref icon)[0], new RainRectangle(), false);
+                teacher.StopScreenCapture();
+                Assert.Equal(new[] { "teacher True", "teacher False" }, seen);
+            }
+        }
     }
 }

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Drawing;
 using Rain.LiveSDK;
 
 namespace Rain.Tencent
@@ -14,6 +15,10 @@ namespace Rain.Tencent
         private const int ERR_SDK_APPID_INVALID = -3317;
         private const int ERR_ROOM_ID_INVALID = -3318;
         private const int ERR_USER_ID_INVALID = -3319;
+        private const int ERR_SCREEN_CAPTURE_START_FAIL = -1308;
+        // TRTCScreenCaptureSourceType, TRTCVideoStreamType
+        private const int SourceWindow = 0, SourceScreen = 1;
+        private const int StreamSub = 2;
 
         /// <summary>
         /// This cloud's user in the room table.
@@ -83,6 +88,17 @@ namespace Rain.Tencent
         public HashSet<string> MutedRemoteVideo { get; } = new HashSet<string>();
         public bool AllRemoteAudioMuted { get; private set; }
         public bool AllRemoteVideoMuted { get; private set; }
+        /// <summary>What SelectScreenCaptureTarget chose.</summary>
+        public TencentRTCScreenCaptureSourceInfo ScreenCaptureSource { get; private set; }
+        public TencentRECT ScreenCaptureRect { get; private set; }
+        public TencentRTCScreenCaptureProperty ScreenCaptureProperty { get; private set; }
+        public bool ScreenCapturing { get; private set; }
+        public IntPtr ScreenCaptureView { get; private set; }
+        /// <summary>TRTCVideoStreamType the screen is sent on.</summary>
+        public int ScreenCaptureStreamType { get; private set; }
+        public bool SystemAudioLoopback { get; private set; }
+        public uint SystemAudioLoopbackVolume { get; private set; } = 100;
+        public uint SubStreamMixVolume { get; private set; } = 100;
         /// <summary>What the room was entered with; null out of a room.</summary>
         public TencentRTCParams RoomParams { get; private set; }
         /// <summary>TRTCAppScene of the room.</summary>
@@ -150,6 +166,31 @@ namespace Rain.Tencent
             if (!peer.VideoMuted)
             {
                 Raise("OnUserVideoAvailable", peer.UserId, true);
+            }
+            if (peer.Cloud.SubStreamOn)
+            {
+                Raise("OnUserSubStreamAvailable", peer.UserId, true);
+            }
+        }
+
+        /// <summary>Whether the room gets this user's screen on the sub stream.</summary>
+        private bool SubStreamOn
+        {
+            get { return ScreenCapturing && ScreenCaptureStreamType == StreamSub; }
+        }
+
+        /// <summary>
+        /// Tells the others in the room that this user's sub stream came or went.
+        /// </summary>
+        private void PublishSubStream()
+        {
+            string room = Room;
+            if (room != null)
+            {
+                foreach (ChannelMember other in ChannelTable.Tencent.Others(room, _member))
+                {
+                    ((Member)other).Cloud.Raise("OnUserSubStreamAvailable", _member.UserId, SubStreamOn);
+                }
             }
         }
 
@@ -368,6 +409,119 @@ namespace Rain.Tencent
         public void MuteAllRemoteVideoStreams(bool mute)
         {
             AllRemoteVideoMuted = mute;
+        }
+    
+        /// <summary>
+        /// The display's screens (Screen1, Screen2, ...; source ids 1, 2, ...) with their thumbnails and icons
+        /// of the sizes asked.
+        /// </summary>
+        public TencentRTCScreenCaptureSourceList GetScreenCaptureSources(TencentSIZE thumbSize, TencentSIZE iconSize)
+        {
+            Rectangle[] screens = DisplayScreens.Bounds();
+            var sources = new List<TencentRTCScreenCaptureSourceInfo>();
+            for (int i = 0; i < screens.Length; i++)
+            {
+                sources.Add(new TencentRTCScreenCaptureSourceInfo
+                {
+                    Type = SourceScreen,
+                    SourceId = new IntPtr(i + 1),
+                    SourceName = "Screen" + (i + 1),
+                    ThumbBGRA = Picture(screens[i], thumbSize),
+                    IconBGRA = Picture(screens[i], iconSize)
+                });
+            }
+            return new TencentRTCScreenCaptureSourceList(sources);
+        }
+
+        private static TencentRTCImageBuffer Picture(Rectangle screen, TencentSIZE size)
+        {
+            var picture = new TencentRTCImageBuffer();
+            if (size != null && size.CX > 0 && size.CY > 0)
+            {
+                picture.Buffer = DisplayScreens.Thumbnail(screen, size.CX, size.CY);
+                picture.Length = (uint)picture.Buffer.Length;
+                picture.Width = (uint)size.CX;
+                picture.Height = (uint)size.CY;
+            }
+            return picture;
+        }
+
+        /// <summary>
+        /// Chooses what StartScreenCapture shares: the source, its region (all of it when empty) and the options.
+        /// </summary>
+        public void SelectScreenCaptureTarget(TencentRTCScreenCaptureSourceInfo source, TencentRECT captureRect, TencentRTCScreenCaptureProperty property)
+        {
+            ScreenCaptureSource = new TencentRTCScreenCaptureSourceInfo { Type = source.Type, SourceId = source.SourceId, SourceName = source.SourceName };
+            ScreenCaptureRect = captureRect == null ? new TencentRECT() : new TencentRECT(captureRect.Left, captureRect.Top, captureRect.Right, captureRect.Bottom);
+            ScreenCaptureProperty = property == null ? new TencentRTCScreenCaptureProperty()
+                : new TencentRTCScreenCaptureProperty(property.EnableCaptureMouse, property.EnableHighLight, property.EnableHighPerformance, property.HighLightColor, property.HighLightWidth);
+        }
+
+        /// <summary>
+        /// Shares the chosen source on stream type (TRTCVideoStreamType), shown in rendHwnd, encoded with param
+        /// (null: as set before): OnScreenCaptureStarted, and the others in the room see a sub stream come.
+        /// OnError when no screen of the display or no window is chosen.
+        /// </summary>
+        public void StartScreenCapture(IntPtr rendHwnd, int type, TencentRTCVideoEncParam param)
+        {
+            TencentRTCScreenCaptureSourceInfo source = ScreenCaptureSource;
+            bool known = source != null && (source.Type == SourceWindow ? source.SourceId != IntPtr.Zero
+                : source.Type == SourceScreen && (long)source.SourceId >= 1 && (long)source.SourceId <= DisplayScreens.Bounds().Length);
+            if (!known)
+            {
+                Raise("OnError", ERR_SCREEN_CAPTURE_START_FAIL, "no screen or window to share", IntPtr.Zero);
+                return;
+            }
+            if (param != null && type == StreamSub)
+            {
+                SubStreamEncParam = param.Copy();
+            }
+            else if (param != null)
+            {
+                VideoEncParam = param.Copy();
+            }
+            ScreenCaptureView = rendHwnd;
+            ScreenCaptureStreamType = type;
+            ScreenCapturing = true;
+            Raise("OnScreenCaptureStarted");
+            PublishSubStream();
+        }
+
+        /// <summary>
+        /// Stops sharing: OnScreenCaptureStoped (reason 0, stopped by the user); the others see the sub stream go.
+        /// </summary>
+        public void StopScreenCapture()
+        {
+            if (ScreenCapturing)
+            {
+                bool sub = SubStreamOn;
+                ScreenCapturing = false;
+                Raise("OnScreenCaptureStoped", 0);
+                if (sub)
+                {
+                    PublishSubStream();
+                }
+            }
+        }
+
+        public void StartSystemAudioLoopback(string path)
+        {
+            SystemAudioLoopback = true;
+        }
+
+        public void StopSystemAudioLoopback()
+        {
+            SystemAudioLoopback = false;
+        }
+
+        public void SetSystemAudioLoopbackVolume(uint volume)
+        {
+            SystemAudioLoopbackVolume = volume;
+        }
+
+        public void SetSubStreamMixVolume(uint volume)
+        {
+            SubStreamMixVolume = volume;
         }
     }
 }
