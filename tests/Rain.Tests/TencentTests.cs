@@ -532,5 +532,88 @@ namespace Rain.Tests
                 Assert.Equal(new[] { "teacher True", "teacher False" }, seen);
             }
         }
+    
+        private static RainTencentRTCTranscodingConfig NewLayout()
+        {
+            var config = new RainTencentRTCTranscodingConfig { AppId = 1300000001, BizId = 12345, VideoWidth = 1280, VideoHeight = 720, VideoBitrate = 1500, VideoFrameRate = 15, VideoGop = 2, BackgroundColor = 0x0000FF };
+            config.SetBackgroundImage("background.png");
+            config.SetUsers(new List<RainRtcTranscodingUser>
+            {
+                new RainTencentRTCMixUser { UserId = "teacher", Rectangle = new RainRectangle(0, 0, 1280, 720), ZOrder = 1 },
+                new RainTencentRTCMixUser { UserId = "teacher", Rectangle = new RainRectangle(960, 540, 320, 180), ZOrder = 2, IsMainStream = false },
+                new RainTencentRTCMixUser { UserId = "student", PureAudio = true, ZOrder = 3 }
+            });
+            return config;
+        }
+
+        [Fact]
+        public void L8_MixLayoutAndPublishing()
+        {
+            using (RainTencentRtcCloud engine = NewEngine())
+            {
+                TencentRtcCloud cloud = CloudOf(engine);
+                RainTencentRTCTranscodingConfig config = NewLayout();
+                Assert.Equal(new[] { 1280, 720, 1500, 15, 2 }, new[] { config.VideoWidth, config.VideoHeight, config.VideoBitrate, config.VideoFrameRate, config.VideoGop });
+                Assert.Equal(0x0000FFu, config.BackgroundColor);
+                Assert.Equal("background.png", config.GetBackgroundImage());
+                List<RainRtcTranscodingUser> users = config.GetUsers();
+                Assert.Equal(new[] { "teacher", "teacher", "student" }, users.Select(user => user.UserId));
+                Assert.Equal(new RainRectangle(960, 540, 320, 180), users[1].Rectangle);
+                Assert.Equal(new[] { true, false, true }, users.Select(user => user.IsMainStream));
+                Assert.Equal(new[] { false, false, true }, users.Select(user => user.PureAudio));
+                Assert.Equal(new[] { 1, 2, 3 }, users.Select(user => user.ZOrder));
+
+                var results = new List<string>();
+                RainTencentRtcCloudCallback callback = engine.Callback;
+                callback.OnSetMixTranscodingConfig += (code, msg) => results.Add("mix " + code);
+                callback.OnStartPublishCDNStream += (code, msg) => results.Add("start " + code);
+                callback.OnStopPublishCDNStream += (code, msg) => results.Add("stop " + code);
+                callback.OnStartPublishing += (code, msg) => results.Add("publish " + code);
+                callback.OnStopPublishing += (code, msg) => results.Add("unpublish " + code);
+                Assert.True(engine.JoinChannel("sig", NewRoom(), "teacher", null));
+                Assert.True(engine.SetLiveTranscodingConfig(config));
+                Assert.Equal(1280u, cloud.MixConfig.VideoWidth);
+                Assert.Equal(3, cloud.MixConfig.GetMixUsersArray().Count);
+                Assert.True(engine.StartPublishing("rtmp://live.example.com/live/a"));
+                Assert.Equal("rtmp://live.example.com/live/a", cloud.PublishCDNUrl);
+                Assert.Equal(1300000001u, cloud.PublishCDNAppId);
+                Assert.Equal(12345u, cloud.PublishCDNBizId);
+                Assert.True(engine.StartPublishing("rtmp://live.example.com/live/b"));
+                Assert.Equal("rtmp://live.example.com/live/b", cloud.PublishCDNUrl);
+                Assert.True(engine.StopPublishing());
+                Assert.Null(cloud.PublishCDNUrl);
+                engine.StartPublishing("stream-1", TRTCVideoStreamType.TRTCVideoStreamTypeSub);
+                Assert.Equal("stream-1", cloud.PublishingStreamId);
+                Assert.Equal(2, cloud.PublishingStreamType);
+                engine.vStopPublishing();
+                Assert.Null(cloud.PublishingStreamId);
+                Assert.Equal(new[] { "mix 0", "start 0", "stop 0", "start 0", "stop 0", "publish 0", "unpublish 0" }, results);
+            }
+        }
+
+        [Fact]
+        public void L8_PublishingNeedsALayoutARoomAndAUrl()
+        {
+            using (RainTencentRtcCloud engine = NewEngine())
+            {
+                TencentRtcCloud cloud = CloudOf(engine);
+                var results = new List<string>();
+                engine.Callback.OnSetMixTranscodingConfig += (code, msg) => results.Add("mix " + code);
+                engine.Callback.OnStartPublishCDNStream += (code, msg) => results.Add("start " + code);
+                engine.Callback.OnStartPublishing += (code, msg) => results.Add("publish " + code);
+                Assert.False(engine.SetLiveTranscodingConfig(null));
+                Assert.False(engine.StartPublishing("rtmp://live.example.com/live/a"));
+                Assert.True(engine.SetLiveTranscodingConfig(NewLayout()));
+                Assert.True(engine.StartPublishing("rtmp://live.example.com/live/a"));
+                engine.StartPublishing("stream-1", TRTCVideoStreamType.TRTCVideoStreamTypeBig);
+                Assert.True(engine.JoinChannel("sig", NewRoom(), "teacher", null));
+                engine.StartPublishCDNStream(1300000001, 12345, "");
+                engine.StartPublishing("", TRTCVideoStreamType.TRTCVideoStreamTypeBig);
+                Assert.Equal(new[] { "mix -1", "start -1", "publish -1", "start -1", "publish -1" }, results);
+                Assert.Null(cloud.MixConfig);
+                Assert.Null(cloud.PublishCDNUrl);
+                Assert.Null(cloud.PublishingStreamId);
+            }
+        }
     }
 }

@@ -1,5 +1,7 @@
-// Stand-in for the vendor SDK wrapper: Tencent TRTC's parameter records (TRTCParams, TRTCVideoEncParam, ...)
-// as Rain.Tencent wraps them: they hold what is set on them.
+// Stand-in for the vendor SDK wrapper: Tencent TRTC's parameter records (TRTCParams, TRTCVideoEncParam,
+// TRTCTranscodingConfig, TRTCMixUser) as Rain.Tencent wraps them: they hold what is set on them.
+using System.Collections.Generic;
+
 namespace Rain.Tencent
 {
     public sealed class TencentRTCParams
@@ -40,5 +42,57 @@ namespace Rain.Tencent
         {
             return (TencentRTCVideoEncParam)MemberwiseClone();
         }
+    }
+
+    public sealed class TencentRTCTranscodingConfig
+    {
+        private List<TencentRTCMixUser> _mixUsers;
+
+        /// <summary>TRTCTranscodingConfigMode.</summary>
+        public int Mode { get; set; }
+        public uint AppId { get; set; }
+        public uint BizId { get; set; }
+        public uint VideoWidth { get; set; }
+        public uint VideoHeight { get; set; }
+        public uint VideoBitrate { get; set; }
+        public uint VideoFramerate { get; set; }
+        public uint VideoGOP { get; set; }
+        public uint BackgroundColor { get; set; }
+        public string BackgroundImage { get; set; }
+        public uint AudioSampleRate { get; set; } = 48000;
+        public uint AudioBitrate { get; set; } = 64;
+        public uint AudioChannels { get; set; } = 1;
+
+        public List<TencentRTCMixUser> GetMixUsersArray()
+        {
+            return _mixUsers;
+        }
+
+        public void SetMixUsersArray(List<TencentRTCMixUser> mixUsers)
+        {
+            _mixUsers = mixUsers;
+        }
+
+        public void Dispose() { }
+
+        internal TencentRTCTranscodingConfig Copy()
+        {
+            var copy = (TencentRTCTranscodingConfig)MemberwiseClone();
+            copy._mixUsers = _mixUsers == null ? null : new List<TencentRTCMixUser>(_mixUsers);
+            return copy;
+        }
+    }
+
+    public sealed class TencentRTCMixUser
+    {
+        public string UserId { get; set; }
+        public string RoomId { get; set; }
+        public TencentRECT Rect { get; set; } = new TencentRECT();
+        public int ZOrder { get; set; }
+        public bool PureAudio { get; set; }
+        /// <summary>TRTCVideoStreamType.</summary>
+        public int StreamType { get; set; }
+
+        public void Dispose() { }
     }
 }

@@ -10,6 +10,7 @@ namespace Rain.Tencent
     public sealed class TencentRtcCloud
     {
         // TXLiteAVCode values
+        private const int ERR_FAILED = -1;
         private const int ERR_ROOM_ENTER_FAIL = -3301;
         private const int ERR_ENTER_ROOM_PARAM_NULL = -3316;
         private const int ERR_SDK_APPID_INVALID = -3317;
@@ -99,6 +100,15 @@ namespace Rain.Tencent
         public bool SystemAudioLoopback { get; private set; }
         public uint SystemAudioLoopbackVolume { get; private set; } = 100;
         public uint SubStreamMixVolume { get; private set; } = 100;
+        /// <summary>The mixed stream's layout as last set in a room.</summary>
+        public TencentRTCTranscodingConfig MixConfig { get; private set; }
+        /// <summary>Where the mixed stream is relayed to; null when it is not.</summary>
+        public string PublishCDNUrl { get; private set; }
+        public uint PublishCDNAppId { get; private set; }
+        public uint PublishCDNBizId { get; private set; }
+        /// <summary>The stream id published to Tencent's CDN, and its TRTCVideoStreamType; null when none.</summary>
+        public string PublishingStreamId { get; private set; }
+        public int PublishingStreamType { get; private set; }
         /// <summary>What the room was entered with; null out of a room.</summary>
         public TencentRTCParams RoomParams { get; private set; }
         /// <summary>TRTCAppScene of the room.</summary>
@@ -258,6 +268,9 @@ namespace Rain.Tencent
             {
                 room = Room;
                 RoomParams = null;
+                MixConfig = null;
+                PublishCDNUrl = null;
+                PublishingStreamId = null;
             }
             return room != null && ChannelTable.Tencent.Leave(room, _member);
         }
@@ -522,6 +535,64 @@ namespace Rain.Tencent
         public void SetSubStreamMixVolume(uint volume)
         {
             SubStreamMixVolume = volume;
+        }
+    
+        /// <summary>
+        /// Sets the layout of the mixed stream (null: none): OnSetMixTranscodingConfig, ERR_FAILED out of a room.
+        /// </summary>
+        public void SetMixTranscodingConfig(TencentRTCTranscodingConfig config)
+        {
+            if (Room == null)
+            {
+                Raise("OnSetMixTranscodingConfig", ERR_FAILED, "not in a room");
+                return;
+            }
+            MixConfig = config == null ? null : config.Copy();
+            Raise("OnSetMixTranscodingConfig", 0, "");
+        }
+
+        /// <summary>
+        /// Relays the room's stream to url: OnStartPublishCDNStream, ERR_FAILED out of a room or without a url.
+        /// </summary>
+        public void StartPublishCDNStream(uint appId, uint bizId, string url)
+        {
+            if (Room == null || string.IsNullOrEmpty(url))
+            {
+                Raise("OnStartPublishCDNStream", ERR_FAILED, Room == null ? "not in a room" : "no url");
+                return;
+            }
+            PublishCDNAppId = appId;
+            PublishCDNBizId = bizId;
+            PublishCDNUrl = url;
+            Raise("OnStartPublishCDNStream", 0, "");
+        }
+
+        public void StopPublishCDNStream()
+        {
+            PublishCDNUrl = null;
+            Raise("OnStopPublishCDNStream", 0, "");
+        }
+
+        /// <summary>
+        /// Publishes this user's stream of type to Tencent's CDN as streamId: OnStartPublishing, ERR_FAILED out of
+        /// a room or without a stream id.
+        /// </summary>
+        public void StartPublishing(string streamId, int type)
+        {
+            if (Room == null || string.IsNullOrEmpty(streamId))
+            {
+                Raise("OnStartPublishing", ERR_FAILED, Room == null ? "not in a room" : "no stream id");
+                return;
+            }
+            PublishingStreamId = streamId;
+            PublishingStreamType = type;
+            Raise("OnStartPublishing", 0, "");
+        }
+
+        public void StopPublishing()
+        {
+            PublishingStreamId = null;
+            Raise("OnStopPublishing", 0, "");
         }
     }
 }
