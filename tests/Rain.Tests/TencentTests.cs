@@ -615,5 +615,91 @@ namespace Rain.Tests
                 Assert.Null(cloud.PublishingStreamId);
             }
         }
+    
+        /// <summary>
+        /// Keeps the first value that passes a check, from whatever thread, and says when it came.
+        /// </summary>
+        private sealed class First<T> where T : class
+        {
+            private readonly ManualResetEventSlim _came = new ManualResetEventSlim();
+            private T _value;
+
+            public void Offer(T value, bool ok = true)
+            {
+                if (ok && Interlocked.CompareExchange(ref _value, value, null) == null)
+                {
+                    _came.Set();
+                }
+            }
+
+            public T Wait()
+            {
+                Assert.True(_came.Wait(5000));
+                return _value;
+            }
+        }
+
+        [Fact]
+        public void L9_StatisticsNetworkQualityAndVolumesWhileInARoom()
+        {
+            using (RainTencentRtcCloud teacher = NewEngine())
+            using (RainTencentRtcCloud student = NewEngine())
+            {
+                var statistics = new First<RainTencentRTCStatistics>();
+                var quality = new First<Tuple<RainTencentRTCQualityInfo, RainTencentRTCQualityInfo[]>>();
+                var volumes = new First<RainTencentRTCVolumeInfo[]>();
+                var speakers = new First<RainRtcVolumeInfo[]>();
+                teacher.Callback.OnStatistics += report => statistics.Offer(report, report.GetRemoteStatisticsArray() != null);
+                teacher.Callback.OnNetworkQuality += (local, remote, count) => quality.Offer(Tuple.Create(local, remote), count == 1);
+                teacher.Callback.OnUserVoiceVolume += (users, count, total) => volumes.Offer(users, count == 2 && total == 100);
+                teacher.OnAudioVolumeIndication += (users, count, total) => speakers.Offer(users, count == 2);
+                teacher.EnableAudioVolumeEvaluation(100);
+                Assert.True(teacher.SetupLocalVideo(new IntPtr(101)));
+                Assert.True(teacher.MuteLocalVideo(false));
+                string room = NewRoom();
+                Assert.True(teacher.JoinChannel("sig", room, "teacher", null));
+                Assert.True(student.JoinChannel("sig", room, "student", null));
+
+                Assert.Equal(new[] { null, "student" }, volumes.Wait().Select(volume => volume.UserId));
+                Assert.Equal(new uint[] { 100, 100 }, volumes.Wait().Select(volume => volume.Volume));
+                Assert.Equal(new[] { null, "student" }, speakers.Wait().Select(speaker => speaker.UserId));
+                RainTencentRTCStatistics report = statistics.Wait();
+                RainTencentRTCLocalStatistics sent = Assert.Single(report.GetLocalStatisticsArray());
+                Assert.Equal(new uint[] { 640, 360, 15, 550, 50 }, new[] { sent.Width, sent.Height, sent.FrameRate, sent.VideoBitrate, sent.AudioBitrate });
+                RainTencentRTCRemoteStatistics received = Assert.Single(report.GetRemoteStatisticsArray());
+                Assert.Equal("student", received.UserId);
+                Assert.Equal(new uint[] { 0, 50 }, new[] { received.VideoBitrate, received.AudioBitrate });
+                Assert.True(report.SentBytes > report.ReceivedBytes && report.ReceivedBytes > 0);
+                Assert.Equal(1, (int)quality.Wait().Item1.Quality);
+                Assert.Equal("student", Assert.Single(quality.Wait().Item2).UserId);
+            }
+        }
+
+        [Fact]
+        public void L9_AMutedUserIsHeardSilentAndReportsStopOutOfTheRoom()
+        {
+            using (RainTencentRtcCloud teacher = NewEngine())
+            using (RainTencentRtcCloud student = NewEngine())
+            {
+                var volumes = new First<RainTencentRTCVolumeInfo[]>();
+                var speakers = new First<RainRtcVolumeInfo[]>();
+                int reports = 0;
+                teacher.Callback.OnUserVoiceVolume += (users, count, total) => { volumes.Offer(users, count == 2); Interlocked.Increment(ref reports); };
+                teacher.OnAudioVolumeIndication += (users, count, total) => speakers.Offer(users);
+                string room = NewRoom();
+                Assert.True(teacher.JoinChannel("sig", room, "teacher", null));
+                Assert.True(student.JoinChannel("sig", room, "student", null));
+                Assert.True(teacher.MuteRemoteAudio("student", true));
+                teacher.EnableAudioVolumeEvaluation(50);
+
+                Assert.Equal(0u, volumes.Wait()[1].Volume);
+                Assert.Equal(new string[] { null }, speakers.Wait().Select(speaker => speaker.UserId));
+                Assert.True(teacher.LeaveChannel());
+                Thread.Sleep(100);
+                Interlocked.Exchange(ref reports, 0);
+                Thread.Sleep(300);
+                Assert.Equal(0, reports);
+            }
+        }
     }
 }

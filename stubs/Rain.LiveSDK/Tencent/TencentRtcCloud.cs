@@ -19,7 +19,21 @@ namespace Rain.Tencent
         private const int ERR_SCREEN_CAPTURE_START_FAIL = -1308;
         // TRTCScreenCaptureSourceType, TRTCVideoStreamType
         private const int SourceWindow = 0, SourceScreen = 1;
-        private const int StreamSub = 2;
+        private const int StreamBig = 0, StreamSub = 2;
+        // TRTCQuality excellent: in one process nothing is lost or late
+        private const int QualityExcellent = 1;
+        // TRTC's default audio: 48 kHz, 50 kbps
+        private const uint AudioSampleRate = 48000, AudioBitrate = 50;
+
+        /// <summary>TRTCVideoResolution values and their landscape sizes.</summary>
+        private static readonly Dictionary<int, Size> Resolutions = new Dictionary<int, Size>
+        {
+            { 1, new Size(120, 120) }, { 3, new Size(160, 160) }, { 5, new Size(270, 270) }, { 7, new Size(480, 480) },
+            { 50, new Size(160, 120) }, { 52, new Size(240, 180) }, { 54, new Size(280, 210) }, { 56, new Size(320, 240) },
+            { 58, new Size(400, 300) }, { 60, new Size(480, 360) }, { 62, new Size(640, 480) }, { 64, new Size(960, 720) },
+            { 100, new Size(160, 90) }, { 102, new Size(256, 144) }, { 104, new Size(320, 180) }, { 106, new Size(480, 270) },
+            { 108, new Size(640, 360) }, { 110, new Size(960, 540) }, { 112, new Size(1280, 720) }, { 114, new Size(1920, 1080) }
+        };
 
         /// <summary>
         /// This cloud's user in the room table.
@@ -41,6 +55,11 @@ namespace Rain.Tencent
 
         private readonly object _sync = new object();
         private readonly Member _member;
+        private readonly Ticker _statistics = new Ticker();
+        private readonly Ticker _volumes = new Ticker();
+        private readonly Stopwatch _inRoom = new Stopwatch();
+        private TimeSpan _cpuTime;
+        private long _cpuAt;
         private TencentRtcCloudCallback _callback;
 
         private TencentRtcCloud()
@@ -248,6 +267,9 @@ namespace Rain.Tencent
             }
             Raise("OnEnterRoom", Math.Max(1, (int)watch.ElapsedMilliseconds));
             ChannelTable.Tencent.Join(Room, _member);
+            _inRoom.Restart();
+            _statistics.Start(Ticker.DefaultInterval, ReportStatistics);
+            StartVolumes();
         }
 
         /// <summary>
@@ -264,6 +286,8 @@ namespace Rain.Tencent
         private bool LeaveRoom()
         {
             string room;
+            _statistics.Stop();
+            _volumes.Stop();
             lock (_sync)
             {
                 room = Room;
@@ -287,9 +311,25 @@ namespace Rain.Tencent
             }
         }
 
+        /// <summary>
+        /// OnUserVoiceVolume every interval ms while in a room; never with 0.
+        /// </summary>
         public void EnableAudioVolumeEvaluation(uint interval)
         {
             VolumeEvaluationInterval = interval;
+            if (Room != null)
+            {
+                StartVolumes();
+            }
+        }
+
+        private void StartVolumes()
+        {
+            _volumes.Stop();
+            if (VolumeEvaluationInterval > 0)
+            {
+                _volumes.Start((int)VolumeEvaluationInterval, ReportVolumes);
+            }
         }
 
         public void StartLocalAudio()
@@ -593,6 +633,155 @@ namespace Rain.Tencent
         {
             PublishingStreamId = null;
             Raise("OnStopPublishing", 0, "");
+        }
+    
+        /// <summary>
+        /// What this user speaks at: the microphone's volume while audio goes to the room, else 0.
+        /// </summary>
+        private uint SpeakingVolume
+        {
+            get { return AudioOff ? 0 : DeviceManager == null ? 100 : DeviceManager.MicVolume; }
+        }
+
+        private bool HearsAudioOf(string userId)
+        {
+            lock (_sync)
+            {
+                return !AllRemoteAudioMuted && !MutedRemoteAudio.Contains(userId);
+            }
+        }
+
+        private bool SeesVideoOf(string userId)
+        {
+            lock (_sync)
+            {
+                return !AllRemoteVideoMuted && !MutedRemoteVideo.Contains(userId);
+            }
+        }
+
+        private Member[] Others()
+        {
+            string room = Room;
+            return room == null ? new Member[0] : Array.ConvertAll(ChannelTable.Tencent.Others(room, _member), m => (Member)m);
+        }
+
+        /// <summary>
+        /// The streams this user sends: the camera's (or custom) video with the audio on the big stream, the screen on the sub stream.
+        /// </summary>
+        private List<T> Streams<T>(bool audio, bool video) where T : TencentRTCLocalStatistics, new()
+        {
+            var streams = new List<T>();
+            if (audio || (video && !VideoOff))
+            {
+                T big = Stream<T>(StreamBig, video && !VideoOff ? VideoEncParam : null);
+                if (audio && !AudioOff)
+                {
+                    big.AudioSampleRate = AudioSampleRate;
+                    big.AudioBitrate = AudioBitrate;
+                }
+                if (big.AudioBitrate > 0 || big.VideoBitrate > 0)
+                {
+                    streams.Add(big);
+                }
+            }
+            if (video && SubStreamOn)
+            {
+                streams.Add(Stream<T>(StreamSub, SubStreamEncParam));
+            }
+            return streams;
+        }
+
+        private T Stream<T>(int type, TencentRTCVideoEncParam param) where T : TencentRTCLocalStatistics, new()
+        {
+            var stream = new T { StreamType = type };
+            if (param != null)
+            {
+                Size size;
+                Resolutions.TryGetValue(param.VideoResolution, out size);
+                if (type == StreamBig && CustomVideoCapture && CustomFramesSent > 0)
+                {
+                    size = new Size((int)CustomFrameWidth, (int)CustomFrameHeight);
+                }
+                else if (param.ResMode == 1)
+                {
+                    size = new Size(size.Height, size.Width);
+                }
+                stream.Width = (uint)size.Width;
+                stream.Height = (uint)size.Height;
+                stream.FrameRate = param.VideoFps;
+                stream.VideoBitrate = param.VideoBitrate;
+            }
+            return stream;
+        }
+
+        private static uint Bytes(IEnumerable<TencentRTCLocalStatistics> streams, double seconds)
+        {
+            double kbps = 0;
+            foreach (TencentRTCLocalStatistics stream in streams)
+            {
+                kbps += stream.VideoBitrate + stream.AudioBitrate;
+            }
+            return (uint)(kbps * 1000 / 8 * seconds);
+        }
+
+        /// <summary>
+        /// OnStatistics and OnNetworkQuality: what this user sends and receives since it entered the room,
+        /// at the bitrates set; the process's share of the CPU since the last report.
+        /// </summary>
+        private void ReportStatistics()
+        {
+            Member[] others = Others();
+            double seconds = _inRoom.Elapsed.TotalSeconds;
+            var local = Streams<TencentRTCLocalStatistics>(true, true);
+            var remote = new List<TencentRTCRemoteStatistics>();
+            var qualities = new List<TencentRTCQualityInfo>();
+            foreach (Member other in others)
+            {
+                foreach (TencentRTCRemoteStatistics stream in other.Cloud.Streams<TencentRTCRemoteStatistics>(HearsAudioOf(other.UserId), SeesVideoOf(other.UserId)))
+                {
+                    stream.UserId = other.UserId;
+                    remote.Add(stream);
+                }
+                qualities.Add(new TencentRTCQualityInfo { UserId = other.UserId, Quality = QualityExcellent });
+            }
+            TimeSpan cpu = Process.GetCurrentProcess().TotalProcessorTime;
+            long now = Stopwatch.GetTimestamp();
+            double wall = (double)(now - _cpuAt) / Stopwatch.Frequency * Environment.ProcessorCount;
+            uint usage = _cpuAt == 0 ? 0 : (uint)Math.Min(100, (cpu - _cpuTime).TotalSeconds / wall * 100);
+            _cpuTime = cpu;
+            _cpuAt = now;
+            if (Room == null)
+            {
+                return;
+            }
+            Raise("OnStatistics", new TencentRTCStatistics
+            {
+                AppCpu = usage,
+                SystemCpu = usage,
+                SentBytes = Bytes(local, seconds),
+                ReceivedBytes = Bytes(remote, seconds),
+                Local = new TencentRTCArray<TencentRTCLocalStatistics>(local),
+                Remote = new TencentRTCArray<TencentRTCRemoteStatistics>(remote)
+            });
+            Raise("OnNetworkQuality", new TencentRTCQualityInfo { Quality = QualityExcellent }, qualities.ToArray(), (uint)qualities.Count);
+        }
+
+        /// <summary>
+        /// OnUserVoiceVolume: this user (id null) and the others in the room as heard here, the loudest as the total.
+        /// </summary>
+        private void ReportVolumes()
+        {
+            var volumes = new List<TencentRTCVolumeInfo> { new TencentRTCVolumeInfo { Volume = SpeakingVolume } };
+            foreach (Member other in Others())
+            {
+                volumes.Add(new TencentRTCVolumeInfo { UserId = other.UserId, Volume = HearsAudioOf(other.UserId) ? other.Cloud.SpeakingVolume : 0 });
+            }
+            uint total = 0;
+            volumes.ForEach(v => total = Math.Max(total, v.Volume));
+            if (Room != null)
+            {
+                Raise("OnUserVoiceVolume", volumes.ToArray(), (uint)volumes.Count, total);
+            }
         }
     }
 }
