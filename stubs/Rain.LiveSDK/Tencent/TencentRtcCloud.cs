@@ -152,7 +152,7 @@ namespace Rain.Tencent
         }
 
         /// <summary>
-        /// Tells the room where this user's audio or video came or went.
+        /// Tells the room when this user's audio or video came or went.
         /// </summary>
         private void Publish()
         {
