@@ -46,5 +46,50 @@ namespace Rain.Tests
 
             Assert.False(new RainKwaiRtcEngine().SetParamsBeforeInit("RainClassroom", "5.0", "teacher"));
         }
+
+        [Fact]
+        public void L2_JoinAndLeaveAChannelWithTheirEvents()
+        {
+            string channel = NewChannel();
+            using (RainKwaiRtcEngine engine = Initialized("2001"))
+            {
+                var events = new List<string>();
+                engine.OnJoinChannelSuccess += () => events.Add("joined");
+                engine.OnRejoinChannelSuccess += () => events.Add("rejoined");
+                engine.OnLeaveChannel += () => events.Add("left");
+                engine.EngineContext.OnJoinChannel += (ch, ok, err) => events.Add("join " + ch + " " + ok);
+                engine.EngineContext.OnLeaveChannel += (ch, ok, err) => events.Add("leave " + ch + " " + ok);
+                Assert.True(engine.JoinChannel(null, channel, "2001", null));
+                Assert.True(engine.IsJoined());
+                Assert.Equal(new object[] { channel, 2001UL, "kwai-app" }, new object[] { Sdk(engine).ChannelId, Sdk(engine).UserId, Sdk(engine).AppId });
+                Assert.True(engine.LeaveChannel());
+                Assert.False(engine.IsJoined());
+                Assert.Null(Sdk(engine).ChannelId);
+                Assert.Equal(new[] { "join " + channel + " True", "joined", "leave " + channel + " True", "left" }, events);
+            }
+        }
+
+        [Fact]
+        public void L2_JoinAndLeaveAreRefusedWhereWrong()
+        {
+            string channel = NewChannel();
+            using (RainKwaiRtcEngine first = Initialized("2101"), second = Initialized("2101"))
+            {
+                Assert.False(first.JoinChannel(null, channel, "teacher", null));
+                Assert.True(first.LeaveChannel());
+                Assert.True(first.kLeaveChannel() < 0);
+                Assert.True(first.JoinChannel(null, channel, "2101", null));
+                Assert.True(first.kJoinChannel(null, "kwai-app", 2101, channel) < 0);
+                var errors = new List<int>();
+                second.OnError += (code, msg) => errors.Add(code);
+                Assert.False(second.JoinChannel(null, channel, "2101", null));
+                Assert.False(second.IsJoined());
+                Assert.Single(errors);
+            }
+            using (var engine = new RainKwaiRtcEngine())
+            {
+                Assert.True(engine.kJoinChannel(null, "kwai-app", 2201, NewChannel()) < 0);
+            }
+        }
     }
 }

@@ -412,7 +412,7 @@ namespace Rain.Live.Kwai
       }
       if (Engine != null)
       {
-        Engine.DoRejoinChannelSuccess();
+        Engine.DoLeaveChannel();
       }
     }
 

@@ -1,6 +1,9 @@
 // Stand-in for the vendor SDK wrapper: Kwai's engine class (Rain.Kwai.KwaiRtcEngine). It keeps the state the
-// calls set and fires the callbacks through the context it was initialised with.
+// calls set, meets the other engines of the process in the Kwai channel table, and fires the callbacks
+// through the context it was initialised with.
 using System;
+using System.Collections.Generic;
+using Rain.LiveSDK;
 
 namespace Rain.Kwai
 {
@@ -10,6 +13,12 @@ namespace Rain.Kwai
         internal const int ERR_INVALID_ARGUMENT = 2;
         internal const int ERR_NOT_READY = 3;
         internal const int ERR_NOT_INITIALIZED = 7;
+        internal const int ERR_JOIN_CHANNEL_REJECTED = 17;
+        internal const int ERR_LEAVE_CHANNEL_REJECTED = 18;
+
+        private readonly object _lock = new object();
+        private Member _me;
+        private readonly Dictionary<ulong, Member> _peers = new Dictionary<ulong, Member>();
 
         public static KwaiRtcEngine CreateKwaiRtcEngine()
         {
@@ -34,13 +43,25 @@ namespace Rain.Kwai
         public bool VideoEnabled { get; private set; }
         public bool LocalVideoEnabled { get; private set; }
         public bool LocalAudioMuted { get; private set; }
+        public string AppId { get; private set; }
+        public string Token { get; private set; }
+        public ulong UserId { get; private set; }
+
+        /// <summary>
+        /// The channel the engine is in, or null.
+        /// </summary>
+        public string ChannelId { get; private set; }
         #endregion
 
         /// <summary>
-        /// Releases the engine and its device managers.
+        /// Releases the engine and its device managers; in a channel, it leaves it without a callback.
         /// </summary>
         public void Dispose()
         {
+            if (_me != null)
+            {
+                Leave();
+            }
             AudioDeviceManager.Dispose();
             VideoDeviceManager.Dispose();
             Context = null;
@@ -54,6 +75,48 @@ namespace Rain.Kwai
                 return -ERR_INVALID_ARGUMENT;
             }
             Context = context;
+            return 0;
+        }
+
+        public int JoinChannel(string token, string appId, ulong uid, string channelId)
+        {
+            if (Context == null)
+            {
+                return -ERR_NOT_INITIALIZED;
+            }
+            if (string.IsNullOrEmpty(appId) || string.IsNullOrEmpty(channelId))
+            {
+                return -ERR_INVALID_ARGUMENT;
+            }
+            if (_me != null)
+            {
+                return -ERR_JOIN_CHANNEL_REJECTED;
+            }
+            var me = new Member(this, uid);
+            if (Array.Exists(ChannelTable.Kwai.Others(channelId, null), m => m.UserId == me.UserId))
+            {
+                Context.Raise("OnError", channelId, ERR_JOIN_CHANNEL_REJECTED, "User " + uid + " is in the channel already.");
+                return -ERR_JOIN_CHANNEL_REJECTED;
+            }
+            Token = token;
+            AppId = appId;
+            UserId = uid;
+            ChannelId = channelId;
+            _me = me;
+            Context.Raise("OnJoinChannel", channelId, true, 0);
+            ChannelTable.Kwai.Join(channelId, me);
+            return 0;
+        }
+
+        public int LeaveChannel()
+        {
+            string channelId = ChannelId;
+            if (_me == null)
+            {
+                return -ERR_LEAVE_CHANNEL_REJECTED;
+            }
+            Leave();
+            Context.Raise("OnLeaveChannel", channelId, true, 0);
             return 0;
         }
 
@@ -78,6 +141,50 @@ namespace Rain.Kwai
         }
 
         /// <summary>
+        /// Leaves the channel table: the others see the user go offline.
+        /// </summary>
+        private void Leave()
+        {
+            ChannelTable.Kwai.Leave(ChannelId, _me);
+            lock (_lock)
+            {
+                _peers.Clear();
+            }
+            _me = null;
+            ChannelId = null;
+        }
+
+        private void PeerJoined(Member peer)
+        {
+            lock (_lock)
+            {
+                _peers[peer.Uid] = peer;
+            }
+            Raise("OnUserJoined", ChannelId, peer.Uid);
+        }
+
+        private void PeerLeft(Member peer)
+        {
+            lock (_lock)
+            {
+                _peers.Remove(peer.Uid);
+            }
+            Raise("OnUserOffline", ChannelId, peer.Uid);
+        }
+
+        /// <summary>
+        /// Fires a callback through the context, while there is one.
+        /// </summary>
+        private void Raise(string name, params object[] args)
+        {
+            KwaiRtcEngineContext context = Context;
+            if (context != null)
+            {
+                context.Raise(name, args);
+            }
+        }
+
+        /// <summary>
         /// Sets what set sets, once initialised.
         /// </summary>
         private int Call(Action set)
@@ -88,6 +195,27 @@ namespace Rain.Kwai
             }
             set();
             return 0;
+        }
+
+        /// <summary>
+        /// The engine's user in the channel table.
+        /// </summary>
+        private sealed class Member : ChannelMember
+        {
+            internal Member(KwaiRtcEngine engine, ulong uid)
+            {
+                Engine = engine;
+                Uid = uid;
+                UserId = uid.ToString();
+            }
+
+            internal KwaiRtcEngine Engine { get; private set; }
+            internal ulong Uid { get; private set; }
+
+            internal override void PeerJoined(ChannelMember peer) { Engine.PeerJoined((Member)peer); }
+            internal override void PeerLeft(ChannelMember peer) { Engine.PeerLeft((Member)peer); }
+            internal override void PeerAudioChanged(ChannelMember peer) { }
+            internal override void PeerVideoChanged(ChannelMember peer) { }
         }
     }
 }
