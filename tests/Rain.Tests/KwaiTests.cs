@@ -91,5 +91,32 @@ namespace Rain.Tests
                 Assert.True(engine.kJoinChannel(null, "kwai-app", 2201, NewChannel()) < 0);
             }
         }
+
+        [Fact]
+        public void L3_LocalAudioAndVideoOnALocalCanvas()
+        {
+            using (RainKwaiRtcEngine engine = Initialized("3001"))
+            {
+                Sdk.KwaiRtcEngine sdk = Sdk(engine);
+                Assert.True(engine.EnableLocalAudio(false));
+                Assert.True(engine.EnableLocalVideo(true));
+                Assert.True(engine.MuteLocalVideo(true));
+                Assert.True(engine.MuteLocalAudio(true));
+                Assert.Equal(new[] { true, true, true }, new[] { sdk.LocalVideoEnabled, sdk.LocalVideoMuted, sdk.LocalAudioMuted });
+                Assert.True(engine.MuteLocalVideo(false));
+                Assert.False(sdk.LocalVideoMuted);
+
+                Assert.True(engine.SetupLocalVideo(new IntPtr(0x3001)));
+                Assert.True(engine.StartPreview());
+                Assert.Equal(new object[] { new IntPtr(0x3001), 3001UL }, new object[] { sdk.LocalCanvas.View, sdk.LocalCanvas.UserId });
+                using (var canvas = new RainKwaiVideoCanvas(new IntPtr(0x3002), RenderScaleMode.FitWithLetterBoxing, true, null, 3001))
+                {
+                    Assert.Equal(0, engine.kSetupLocalVideo(canvas));
+                    Assert.Same(canvas.Instance, sdk.LocalCanvas);
+                    Assert.Equal(new object[] { new IntPtr(0x3002), true }, new object[] { canvas.View, canvas.Mirror });
+                }
+                Assert.True(engine.StopPreview());
+            }
+        }
     }
 }

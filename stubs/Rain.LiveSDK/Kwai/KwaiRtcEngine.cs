@@ -43,6 +43,8 @@ namespace Rain.Kwai
         public bool VideoEnabled { get; private set; }
         public bool LocalVideoEnabled { get; private set; }
         public bool LocalAudioMuted { get; private set; }
+        public bool LocalVideoMuted { get; private set; }
+        public KwaiVideoCanvas LocalCanvas { get; private set; }
         public string AppId { get; private set; }
         public string Token { get; private set; }
         public ulong UserId { get; private set; }
@@ -138,6 +140,24 @@ namespace Rain.Kwai
         public int MuteLocalAudioStream(bool mute)
         {
             return Call(() => LocalAudioMuted = mute);
+        }
+
+        public int MuteLocalVideoStream(string channelId, bool mute)
+        {
+            if (channelId != null && channelId != ChannelId)
+            {
+                return -ERR_INVALID_ARGUMENT;
+            }
+            return Call(() => LocalVideoMuted = mute);
+        }
+
+        public int SetupLocalVideo(KwaiVideoCanvas canvas)
+        {
+            if (canvas == null)
+            {
+                return -ERR_INVALID_ARGUMENT;
+            }
+            return Call(() => LocalCanvas = canvas);
         }
 
         /// <summary>
