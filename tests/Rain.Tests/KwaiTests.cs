@@ -118,5 +118,59 @@ namespace Rain.Tests
                 Assert.True(engine.StopPreview());
             }
         }
+
+        [Fact]
+        public void L4_RemoteUsersArriveChangeTheirMediaAndLeaveAndAreMuted()
+        {
+            string channel = NewChannel();
+            using (RainKwaiRtcEngine teacher = Initialized("4001"))
+            {
+                var seen = new List<string>();
+                teacher.OnUserJoined += id => seen.Add("joined " + id);
+                teacher.OnUserOffline += (id, reason) => seen.Add("offline " + id);
+                teacher.OnRemoteAudioStateChanged += (id, on) => seen.Add("audio " + id + " " + on);
+                teacher.OnRemoteVideoStateChanged += (id, on) => seen.Add("video " + id + " " + on);
+                teacher.EngineContext.OnRemoteMicMute += (ch, id) => seen.Add("mic muted " + id);
+                teacher.EngineContext.OnRemoteVideoUnmute += (ch, id) => seen.Add("camera on " + id);
+                Assert.True(teacher.JoinChannel(null, channel, "4001", null));
+                RainKwaiRtcEngine student = Initialized("4002");
+                var studentSaw = new List<string>();
+                student.OnUserJoined += id => studentSaw.Add(id);
+                Assert.True(student.JoinChannel(null, channel, "4002", null));
+                Assert.True(student.MuteLocalAudio(true));
+                Assert.True(student.EnableLocalVideo(true));
+                Assert.True(student.MuteLocalAudio(false));
+                student.Dispose();
+                Assert.Equal(new[] { "4001" }, studentSaw);
+                Assert.Equal(new[] { "joined 4002", "video 4002 False", "mic muted 4002", "audio 4002 False",
+                    "camera on 4002", "video 4002 True", "audio 4002 True", "offline 4002" }, seen);
+
+                Sdk.KwaiRtcEngine sdk = Sdk(teacher);
+                Assert.True(teacher.SetupRemoteVideo("4003", new IntPtr(0x4003)));
+                Assert.Equal(new IntPtr(0x4003), sdk.RemoteCanvas(4003).View);
+                Assert.True(teacher.MuteRemoteAudio("4003", true));
+                Assert.True(teacher.MuteRemoteVideo("4003", true));
+                Assert.Equal(0, teacher.kMuteRemoteVideoStreams(channel, new ulong[] { 4004, 4005 }, true));
+                Assert.True(teacher.MuteAllRemoteAudio(true));
+                Assert.True(teacher.MuteAllRemoteVideo(true));
+                Assert.True(teacher.MuteRemoteVideo("4004", false));
+                Assert.Equal(new[] { true, true, false, true, true, true },
+                    new[] { sdk.RemoteAudioMuted(4003), sdk.RemoteVideoMuted(4003), sdk.RemoteVideoMuted(4004), sdk.RemoteVideoMuted(4005),
+                        sdk.AllRemoteAudioMuted, sdk.AllRemoteVideoMuted });
+            }
+        }
+
+        [Fact]
+        public void L4_RemoteCallsRefuseWhatIsNoUserIdOrOutsideAChannel()
+        {
+            using (RainKwaiRtcEngine engine = Initialized("4101"))
+            {
+                Assert.False(engine.MuteRemoteAudio("4102", true));
+                Assert.False(engine.MuteAllRemoteVideo(true));
+                Assert.True(engine.JoinChannel(null, NewChannel(), "4101", null));
+                Assert.False(engine.MuteRemoteVideo("student", true));
+                Assert.False(engine.SetupRemoteVideo("student", new IntPtr(0x4102)));
+            }
+        }
     }
 }

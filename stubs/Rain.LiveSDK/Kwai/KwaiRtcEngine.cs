@@ -19,6 +19,10 @@ namespace Rain.Kwai
         private readonly object _lock = new object();
         private Member _me;
         private readonly Dictionary<ulong, Member> _peers = new Dictionary<ulong, Member>();
+        private readonly Dictionary<ulong, KwaiVideoCanvas> _remoteCanvases = new Dictionary<ulong, KwaiVideoCanvas>();
+        private readonly Dictionary<ulong, KwaiVideoCanvas> _screenCanvases = new Dictionary<ulong, KwaiVideoCanvas>();
+        private readonly HashSet<ulong> _mutedAudio = new HashSet<ulong>();
+        private readonly HashSet<ulong> _mutedVideo = new HashSet<ulong>();
 
         public static KwaiRtcEngine CreateKwaiRtcEngine()
         {
@@ -30,6 +34,7 @@ namespace Rain.Kwai
             // Until the caller sets them: the audio module and local capture on, the video module off.
             AudioEnabled = true;
             LocalVideoEnabled = true;
+            SubscribesVideoByDefault = true;
             AudioDeviceManager = new KwaiAudioDeviceManager(this);
             VideoDeviceManager = new KwaiVideoDeviceManager(this);
         }
@@ -45,6 +50,9 @@ namespace Rain.Kwai
         public bool LocalAudioMuted { get; private set; }
         public bool LocalVideoMuted { get; private set; }
         public KwaiVideoCanvas LocalCanvas { get; private set; }
+        public bool AllRemoteAudioMuted { get; private set; }
+        public bool AllRemoteVideoMuted { get; private set; }
+        public bool SubscribesVideoByDefault { get; private set; }
         public string AppId { get; private set; }
         public string Token { get; private set; }
         public ulong UserId { get; private set; }
@@ -53,6 +61,43 @@ namespace Rain.Kwai
         /// The channel the engine is in, or null.
         /// </summary>
         public string ChannelId { get; private set; }
+
+        /// <summary>
+        /// Whether the local user sends audio (video): what the others see as the user's microphone (camera) on.
+        /// </summary>
+        public bool SendsAudio { get { return AudioEnabled && !LocalAudioMuted; } }
+        public bool SendsVideo { get { return VideoEnabled && LocalVideoEnabled && !LocalVideoMuted; } }
+
+        /// <summary>
+        /// The canvas set up for that remote user's video (screen share), or null.
+        /// </summary>
+        public KwaiVideoCanvas RemoteCanvas(ulong uid, bool screen = false)
+        {
+            lock (_lock)
+            {
+                KwaiVideoCanvas canvas;
+                return (screen ? _screenCanvases : _remoteCanvases).TryGetValue(uid, out canvas) ? canvas : null;
+            }
+        }
+
+        /// <summary>
+        /// Whether the remote user's audio (video) is muted on this side, one by one.
+        /// </summary>
+        public bool RemoteAudioMuted(ulong uid)
+        {
+            lock (_lock)
+            {
+                return _mutedAudio.Contains(uid);
+            }
+        }
+
+        public bool RemoteVideoMuted(ulong uid)
+        {
+            lock (_lock)
+            {
+                return _mutedVideo.Contains(uid);
+            }
+        }
         #endregion
 
         /// <summary>
@@ -94,7 +139,7 @@ namespace Rain.Kwai
             {
                 return -ERR_JOIN_CHANNEL_REJECTED;
             }
-            var me = new Member(this, uid);
+            var me = new Member(this, uid, channelId) { AudioMuted = !SendsAudio, VideoMuted = !SendsVideo };
             if (Array.Exists(ChannelTable.Kwai.Others(channelId, null), m => m.UserId == me.UserId))
             {
                 Context.Raise("OnError", channelId, ERR_JOIN_CHANNEL_REJECTED, "User " + uid + " is in the channel already.");
@@ -151,6 +196,50 @@ namespace Rain.Kwai
             return Call(() => LocalVideoMuted = mute);
         }
 
+        public int MuteRemoteAudioStream(string channelId, ulong uid, bool mute)
+        {
+            return InChannel(channelId, () => Mark(_mutedAudio, uid, mute));
+        }
+
+        public int MuteRemoteVideoStream(string channelId, ulong uid, bool mute)
+        {
+            return InChannel(channelId, () => Mark(_mutedVideo, uid, mute));
+        }
+
+        public int MuteRemoteVideoStreams(string channelId, ulong[] uids, bool mute)
+        {
+            if (uids == null || uids.Length == 0)
+            {
+                return -ERR_INVALID_ARGUMENT;
+            }
+            return InChannel(channelId, () => Array.ForEach(uids, uid => Mark(_mutedVideo, uid, mute)));
+        }
+
+        public int MuteAllRemoteAudioStreams(string channelId, bool mute)
+        {
+            return InChannel(channelId, () => AllRemoteAudioMuted = mute);
+        }
+
+        public int MuteAllRemoteVideoStreams(string channelId, bool mute)
+        {
+            return InChannel(channelId, () => AllRemoteVideoMuted = mute);
+        }
+
+        public int SubscribeRemoteVideoStreamByDefault(bool enable)
+        {
+            return Call(() => SubscribesVideoByDefault = enable);
+        }
+
+        public int SetupRemoteVideo(KwaiVideoCanvas canvas)
+        {
+            return SetupRemote(_remoteCanvases, canvas);
+        }
+
+        public int SetupRemoteScreenCapture(KwaiVideoCanvas canvas)
+        {
+            return SetupRemote(_screenCanvases, canvas);
+        }
+
         public int SetupLocalVideo(KwaiVideoCanvas canvas)
         {
             if (canvas == null)
@@ -168,8 +257,13 @@ namespace Rain.Kwai
             ChannelTable.Kwai.Leave(ChannelId, _me);
             lock (_lock)
             {
+                // What was set for the channel's users goes with it.
                 _peers.Clear();
+                _mutedAudio.Clear();
+                _mutedVideo.Clear();
             }
+            AllRemoteAudioMuted = false;
+            AllRemoteVideoMuted = false;
             _me = null;
             ChannelId = null;
         }
@@ -181,6 +275,14 @@ namespace Rain.Kwai
                 _peers[peer.Uid] = peer;
             }
             Raise("OnUserJoined", ChannelId, peer.Uid);
+            if (peer.AudioMuted)
+            {
+                PeerAudioChanged(peer);
+            }
+            if (peer.VideoMuted)
+            {
+                PeerVideoChanged(peer);
+            }
         }
 
         private void PeerLeft(Member peer)
@@ -190,6 +292,81 @@ namespace Rain.Kwai
                 _peers.Remove(peer.Uid);
             }
             Raise("OnUserOffline", ChannelId, peer.Uid);
+        }
+
+        private void PeerAudioChanged(Member peer)
+        {
+            Raise(peer.AudioMuted ? "OnRemoteMicMute" : "OnRemoteMicUnmute", ChannelId, peer.Uid);
+        }
+
+        private void PeerVideoChanged(Member peer)
+        {
+            Raise(peer.VideoMuted ? "OnRemoteVideoMute" : "OnRemoteVideoUnmute", ChannelId, peer.Uid);
+        }
+
+        /// <summary>
+        /// Tells the others in the channel when what the local user sends has changed.
+        /// </summary>
+        private void MediaChanged()
+        {
+            Member me = _me;
+            if (me == null)
+            {
+                return;
+            }
+            if (me.AudioMuted == SendsAudio)
+            {
+                me.AudioMuted = !SendsAudio;
+                ChannelTable.Kwai.AudioChanged(me.Channel, me);
+            }
+            if (me.VideoMuted == SendsVideo)
+            {
+                me.VideoMuted = !SendsVideo;
+                ChannelTable.Kwai.VideoChanged(me.Channel, me);
+            }
+        }
+
+        private void Mark(HashSet<ulong> set, ulong uid, bool on)
+        {
+            lock (_lock)
+            {
+                if (on)
+                {
+                    set.Add(uid);
+                }
+                else
+                {
+                    set.Remove(uid);
+                }
+            }
+        }
+
+        private int SetupRemote(Dictionary<ulong, KwaiVideoCanvas> canvases, KwaiVideoCanvas canvas)
+        {
+            if (canvas == null)
+            {
+                return -ERR_INVALID_ARGUMENT;
+            }
+            return Call(() =>
+            {
+                lock (_lock)
+                {
+                    canvases[canvas.UserId] = canvas;
+                }
+            });
+        }
+
+        /// <summary>
+        /// Sets what set sets when the engine is in that channel.
+        /// </summary>
+        private int InChannel(string channelId, Action set)
+        {
+            if (_me == null || channelId != ChannelId)
+            {
+                return -ERR_NOT_READY;
+            }
+            set();
+            return 0;
         }
 
         /// <summary>
@@ -214,6 +391,7 @@ namespace Rain.Kwai
                 return -ERR_NOT_INITIALIZED;
             }
             set();
+            MediaChanged();
             return 0;
         }
 
@@ -222,20 +400,22 @@ namespace Rain.Kwai
         /// </summary>
         private sealed class Member : ChannelMember
         {
-            internal Member(KwaiRtcEngine engine, ulong uid)
+            internal Member(KwaiRtcEngine engine, ulong uid, string channel)
             {
                 Engine = engine;
+                Channel = channel;
                 Uid = uid;
                 UserId = uid.ToString();
             }
 
             internal KwaiRtcEngine Engine { get; private set; }
             internal ulong Uid { get; private set; }
+            internal string Channel { get; private set; }
 
             internal override void PeerJoined(ChannelMember peer) { Engine.PeerJoined((Member)peer); }
             internal override void PeerLeft(ChannelMember peer) { Engine.PeerLeft((Member)peer); }
-            internal override void PeerAudioChanged(ChannelMember peer) { }
-            internal override void PeerVideoChanged(ChannelMember peer) { }
+            internal override void PeerAudioChanged(ChannelMember peer) { Engine.PeerAudioChanged((Member)peer); }
+            internal override void PeerVideoChanged(ChannelMember peer) { Engine.PeerVideoChanged((Member)peer); }
         }
     }
 }
