@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using Rain.Live;
 using Rain.Live.Kwai;
 using Xunit;
 using Sdk = Rain.Kwai;
@@ -170,6 +172,60 @@ namespace Rain.Tests
                 Assert.True(engine.JoinChannel(null, NewChannel(), "4101", null));
                 Assert.False(engine.MuteRemoteVideo("student", true));
                 Assert.False(engine.SetupRemoteVideo("student", new IntPtr(0x4102)));
+            }
+        }
+
+        [Fact]
+        public void L5_MicrophonesAndSpeakersAreListedChosenSetAndTested()
+        {
+            using (RainKwaiRtcEngine engine = Initialized("5001"))
+            {
+                var devices = (RainKwaiAudioDeviceManager)engine.AudioDeviceManager;
+                Sdk.KwaiAudioDeviceManager sdk = Sdk(engine).AudioDeviceManager;
+                List<DeviceInfo> mics = devices.GetMicDevices(), speakers = devices.GetSpeakerDevices();
+                Assert.Equal(new[] { "Virtual Microphone 1", "Virtual Microphone 2" }, mics.ConvertAll(d => d.Name));
+                Assert.Equal(new[] { "Virtual Speaker 1", "Virtual Speaker 2" }, speakers.ConvertAll(d => d.Name));
+                Assert.True(devices.SetMicDevice(mics[1].Id));
+                Assert.True(devices.SetSpeakerDevice(speakers[1].Id));
+                Assert.Equal(new[] { mics[1].Id, speakers[1].Id }, new[] { devices.GetMicDevice(), devices.GetSpeakerDevice() });
+                Assert.Equal(0, devices.kSetPlaybackDevice(speakers[0].Id));
+                Assert.Equal(speakers[0].Id, sdk.PlaybackDevice);
+                Assert.True(devices.SetMicDeviceVolume(150));
+                Assert.True(devices.SetSpeakerDeviceVolume(30));
+                Assert.Equal(new[] { 100, 30 }, new[] { devices.GetMicDeviceVolume(), devices.GetSpeakerDeviceVolume() });
+
+                var volumes = new BlockingCollection<int>();
+                engine.EngineContext.OnMicrophoneInfo += (ch, info) => volumes.Add(info.CurrentVolume);
+                Assert.True(devices.SetMicDeviceVolume(60));
+                Assert.True(devices.StartMicDeviceTest(100));
+                Assert.True(sdk.LoopbackTesting);
+                Assert.True(volumes.TryTake(out int volume, 3000));
+                Assert.Equal(60, volume);
+                Assert.True(devices.StopMicDeviceTest());
+                Assert.Equal(0, devices.StartRecordingDeviceTest(100));
+                Assert.Equal(0, devices.StopRecordingDeviceTest());
+                Assert.True(devices.StartSpeakerDeviceTest("ding.wav"));
+                Assert.Equal("ding.wav", sdk.PlaybackTestFile);
+                Assert.True(devices.StopSpeakerDeviceTest());
+                Assert.Null(sdk.PlaybackTestFile);
+            }
+        }
+
+        [Fact]
+        public void DevicesRefuseUnknownIdsAndChooseWithoutTheResultEventBeforeInitialize()
+        {
+            using (var engine = new RainKwaiRtcEngine())
+            {
+                RainAudioDeviceManager devices = engine.AudioDeviceManager;
+                Assert.Null(devices.GetMicDevices());
+                Assert.True(devices.SetSpeakerDevice("speaker-2"));
+                Assert.Equal("speaker-2", Sdk(engine).AudioDeviceManager.PlaybackDevice);
+                Assert.False(devices.SetSpeakerDevice("speaker-9"));
+                Assert.False(devices.StartSpeakerDeviceTest(""));
+            }
+            using (RainKwaiRtcEngine engine = Initialized("5101"))
+            {
+                Assert.False(engine.AudioDeviceManager.SetMicDevice("microphone-9"));
             }
         }
     }

@@ -370,6 +370,22 @@ namespace Rain.Kwai
         }
 
         /// <summary>
+        /// Fires OnMicrophoneInfo: the microphone's volume and what it hears (the virtual one hears its volume),
+        /// none where the stream is muted; null with the audio module off.
+        /// </summary>
+        internal void RaiseMicrophoneInfo(bool streamMuted)
+        {
+            KwaiMicrophoneInfo info = null;
+            if (AudioEnabled)
+            {
+                int volume = AudioDeviceManager.MicrophoneVolume;
+                int energy = streamMuted ? 0 : volume;
+                info = new KwaiMicrophoneInfo { Mute = streamMuted, CurrentVolume = volume, SuggestedVolume = volume, Energy = energy, Vad = energy > 0 ? 1 : 0 };
+            }
+            Raise("OnMicrophoneInfo", ChannelId, info);
+        }
+
+        /// <summary>
         /// Fires a callback through the context, while there is one.
         /// </summary>
         private void Raise(string name, params object[] args)
