@@ -212,7 +212,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void DevicesRefuseUnknownIdsAndChooseWithoutTheResultEventBeforeInitialize()
+        public void L5_L6_DevicesRefuseUnknownIdsAndChooseWithoutTheResultEventBeforeInitialize()
         {
             using (var engine = new RainKwaiRtcEngine())
             {
@@ -226,6 +226,32 @@ namespace Rain.Tests
             using (RainKwaiRtcEngine engine = Initialized("5101"))
             {
                 Assert.False(engine.AudioDeviceManager.SetMicDevice("microphone-9"));
+                Assert.False(engine.VideoDeviceManager.SetVideoDevice("camera-9"));
+            }
+        }
+
+        [Fact]
+        public void L6_CamerasAreListedChosenAndTestedOnAWindow()
+        {
+            using (RainKwaiRtcEngine engine = Initialized("6001"))
+            {
+                var cameras = (RainKwaiVideoDeviceManager)engine.VideoDeviceManager;
+                Sdk.KwaiRtcEngine sdk = Sdk(engine);
+                List<DeviceInfo> list = cameras.GetVideoDevices();
+                Assert.Equal(new[] { "Virtual Camera 1", "Virtual Camera 2" }, list.ConvertAll(d => d.Name));
+                Assert.True(cameras.SetVideoDevice(list[1].Id));
+                Assert.Equal(list[1].Id, cameras.GetVideoDevice());
+                Assert.Equal(0, cameras.kSetDevice(list[0].Id));
+                Assert.Equal(list[0].Id, sdk.VideoDeviceManager.Device);
+
+                Assert.True(engine.SetupLocalVideo(new IntPtr(0x6001)));
+                Assert.True(cameras.StartVideoDeviceTest(new IntPtr(0x6002)));
+                Assert.Equal(new object[] { true, new IntPtr(0x6002) }, new object[] { sdk.LocalVideoEnabled, sdk.LocalCanvas.View });
+                Assert.True(cameras.StopVideoDeviceTest());
+                Assert.Equal(new IntPtr(0x6001), sdk.LocalCanvas.View);
+                Assert.Equal(0, cameras.StartDeviceTest(new IntPtr(0x6003)));
+                Assert.Equal(new IntPtr(0x6003), sdk.VideoDeviceManager.TestView);
+                Assert.Equal(0, cameras.StopDeviceTest());
             }
         }
     }

@@ -191,13 +191,62 @@ namespace Rain.Kwai
         internal KwaiVideoDeviceManager(KwaiRtcEngine engine)
         {
             _engine = engine;
+            Device = VirtualDevices.Cameras[0].Id;
         }
 
+        #region State
         public bool Disposed { get; private set; }
+        public string Device { get; private set; }
+
+        /// <summary>
+        /// The window the device test shows the camera on, or null.
+        /// </summary>
+        public IntPtr? TestView { get; private set; }
+        #endregion
 
         public void Dispose()
         {
             Disposed = true;
+        }
+
+        public int GetVideoDevices()
+        {
+            return KwaiDevices.List(_engine, VirtualDevices.Cameras, DeviceInfo.VIDEO_CAPTURE_DEVICE);
+        }
+
+        public int GetDevice()
+        {
+            return KwaiDevices.List(_engine, KwaiDevices.Only(VirtualDevices.Cameras, Device), DeviceInfo.VIDEO_CAPTURE_DEVICE);
+        }
+
+        public int SetDevice(string deviceId)
+        {
+            return KwaiDevices.Choose(_engine, VirtualDevices.Cameras, deviceId, false, id => Device = id);
+        }
+
+        public int SetDeviceWithResult(string deviceId)
+        {
+            return KwaiDevices.Choose(_engine, VirtualDevices.Cameras, deviceId, true, id => Device = id);
+        }
+
+        public int StartDeviceTest(IntPtr hwnd)
+        {
+            if (hwnd == IntPtr.Zero)
+            {
+                return -KwaiRtcEngine.ERR_INVALID_ARGUMENT;
+            }
+            TestView = hwnd;
+            return 0;
+        }
+
+        public int StopDeviceTest()
+        {
+            if (TestView == null)
+            {
+                return -KwaiRtcEngine.ERR_NOT_READY;
+            }
+            TestView = null;
+            return 0;
         }
     }
 
