@@ -26,6 +26,18 @@ namespace Rain.Tests
             return engine;
         }
 
+        /// <summary>
+        /// Shows a window of that title (a WinForms form, which this project does not reference).
+        /// </summary>
+        private static IDisposable ShowWindow(string title)
+        {
+            Type form = Type.GetType("System.Windows.Forms.Form, System.Windows.Forms, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089");
+            var window = (IDisposable)Activator.CreateInstance(form);
+            form.GetProperty("Text").SetValue(window, title);
+            form.GetMethod("Show", Type.EmptyTypes).Invoke(window, null);
+            return window;
+        }
+
         private static string NewChannel()
         {
             return Guid.NewGuid().ToString("N");
@@ -252,6 +264,62 @@ namespace Rain.Tests
                 Assert.Equal(0, cameras.StartDeviceTest(new IntPtr(0x6003)));
                 Assert.Equal(new IntPtr(0x6003), sdk.VideoDeviceManager.TestView);
                 Assert.Equal(0, cameras.StopDeviceTest());
+            }
+        }
+
+        [Fact]
+        public void L7_ScreensAndWindowsAreListedSharedAndStopped()
+        {
+            string channel = NewChannel();
+            using (RainKwaiRtcEngine teacher = Initialized("7001"), student = Initialized("7002"))
+            using (ShowWindow("Kwai " + channel))
+            {
+                var lists = new BlockingCollection<RainKwaiScreenCaptureInfo[]>();
+                teacher.EngineContext.OnGetScreenCaptureInfo += (ok, infos) => lists.Add(infos);
+                Assert.Equal(0, teacher.kGetScreenDisplaysInfo());
+                Assert.True(lists.TryTake(out RainKwaiScreenCaptureInfo[] screens, 5000));
+                Assert.Equal(1, screens[0].CaptureId);
+                Assert.NotEmpty(screens[0].ThumbnailData);
+                Assert.Equal(0, teacher.kGetScreenWindowsInfo());
+                Assert.True(lists.TryTake(out RainKwaiScreenCaptureInfo[] windows, 5000));
+                RainKwaiScreenCaptureInfo window = Array.Find(windows, w => w.WindowName == "Kwai " + channel);
+
+                var seen = new List<string>();
+                teacher.EngineContext.OnLocalScreenCaptureStopped += ch => seen.Add("stopped");
+                student.EngineContext.OnRemoteScreenCaptureStarted += (ch, uid) => seen.Add("started " + uid);
+                student.EngineContext.OnRemoteScreenCaptureStopped += (ch, uid) => seen.Add("stopped " + uid);
+                Assert.True(teacher.JoinChannel(null, channel, "7001", null));
+                Assert.True(student.JoinChannel(null, channel, "7002", null));
+                var source = new RainRtcScreenCaptureSourceInfo { Type = RainRtcScreenCaptureSourceInfo._TypeSource.Screen, SourceId = new IntPtr(screens[0].CaptureId) };
+                Assert.True(teacher.StartScreenCapture(IntPtr.Zero, source, default(RainRectangle), false));
+                Assert.Equal(1L, Sdk(teacher).SharedDisplay);
+                source = new RainRtcScreenCaptureSourceInfo { Type = RainRtcScreenCaptureSourceInfo._TypeSource.Window, SourceId = new IntPtr(window.CaptureId) };
+                Assert.True(teacher.StartScreenCapture(new IntPtr(0x7003), source, default(RainRectangle), false));
+                Assert.Equal(new object[] { (uint)window.CaptureId, new IntPtr(0x7003) }, new object[] { Sdk(teacher).SharedWindow, Sdk(teacher).LocalCanvas.View });
+                using (var canvas = new RainKwaiVideoCanvas(new IntPtr(0x7004), channel, 7001))
+                {
+                    Assert.Equal(0, student.kSetupRemoteScreenCapture(canvas));
+                    Assert.Same(canvas.Instance, Sdk(student).RemoteCanvas(7001, true));
+                }
+                Assert.True(teacher.StopScreenCapture());
+                Assert.False(Sdk(teacher).Sharing);
+                Assert.Equal(new[] { "started 7001", "stopped", "stopped 7001", "started 7001", "stopped", "stopped 7001" }, seen);
+            }
+        }
+
+        [Fact]
+        public void L7_ScreenCaptureRefusesUnknownSourcesAndStoppingWhatIsNotShared()
+        {
+            using (RainKwaiRtcEngine engine = Initialized("7101"))
+            {
+                var display = new RainRtcScreenCaptureSourceInfo { Type = RainRtcScreenCaptureSourceInfo._TypeSource.Screen, SourceId = new IntPtr(1) };
+                Assert.False(engine.StartScreenCapture(IntPtr.Zero, display, default(RainRectangle), false));
+                Assert.True(engine.JoinChannel(null, NewChannel(), "7101", null));
+                Assert.False(engine.StopScreenCapture());
+                display.SourceId = new IntPtr(99);
+                Assert.False(engine.StartScreenCapture(IntPtr.Zero, display, default(RainRectangle), false));
+                var window = new RainRtcScreenCaptureSourceInfo { Type = RainRtcScreenCaptureSourceInfo._TypeSource.Window, SourceId = new IntPtr(0x7102) };
+                Assert.False(engine.StartScreenCapture(IntPtr.Zero, window, default(RainRectangle), false));
             }
         }
     }

@@ -1,6 +1,7 @@
 // Stand-in for the vendor SDK wrapper: Kwai's device and screen capture descriptions (Rain.Kwai.DeviceInfo,
 // Rain.Kwai.KwaiScreenCaptureInfo), which the context's OnGetDevices and OnGetScreenCaptureInfo carry.
 using System;
+using System.Drawing;
 
 namespace Rain.Kwai
 {
@@ -33,5 +34,10 @@ namespace Rain.Kwai
         /// </summary>
         public byte[] ThumbnailData { get; internal set; }
         public void Dispose() { }
+
+        /// <summary>
+        /// Where the display or window is on the screen.
+        /// </summary>
+        internal Rectangle Area { get; set; }
     }
 }

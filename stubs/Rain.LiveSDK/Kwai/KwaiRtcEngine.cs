@@ -3,6 +3,9 @@
 // through the context it was initialised with.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.Windows.Forms;
 using Rain.LiveSDK;
 
 namespace Rain.Kwai
@@ -15,6 +18,7 @@ namespace Rain.Kwai
         internal const int ERR_NOT_INITIALIZED = 7;
         internal const int ERR_JOIN_CHANNEL_REJECTED = 17;
         internal const int ERR_LEAVE_CHANNEL_REJECTED = 18;
+        private const int ThumbnailWidth = 160;
 
         private readonly object _lock = new object();
         private Member _me;
@@ -61,6 +65,14 @@ namespace Rain.Kwai
         /// The channel the engine is in, or null.
         /// </summary>
         public string ChannelId { get; private set; }
+
+        /// <summary>
+        /// The display (window) being shared, or null; the windows left out of a shared display.
+        /// </summary>
+        public long? SharedDisplay { get; private set; }
+        public uint? SharedWindow { get; private set; }
+        public uint[] ExcludedWindows { get; private set; }
+        public bool Sharing { get { return SharedDisplay != null || SharedWindow != null; } }
 
         /// <summary>
         /// Whether the local user sends audio (video): what the others see as the user's microphone (camera) on.
@@ -240,6 +252,61 @@ namespace Rain.Kwai
             return SetupRemote(_screenCanvases, canvas);
         }
 
+        /// <summary>
+        /// Lists the displays through OnGetScreenCaptureInfo, later: numbered from 1, with thumbnails.
+        /// </summary>
+        public int GetScreenDisplaysInfo()
+        {
+            Rectangle[] screens = DisplayScreens.Bounds();
+            var infos = new KwaiScreenCaptureInfo[screens.Length];
+            for (int i = 0; i < screens.Length; i++)
+            {
+                infos[i] = new KwaiScreenCaptureInfo { CaptureId = i + 1, WindowName = "Display " + (i + 1), AppName = "", Area = screens[i] };
+            }
+            return ListSources(infos);
+        }
+
+        /// <summary>
+        /// Lists the windows through OnGetScreenCaptureInfo, later: those the stand-in can see, the process's own.
+        /// </summary>
+        public int GetScreenWindowsInfo()
+        {
+            string app = Process.GetCurrentProcess().ProcessName;
+            return ListSources(OpenWindows().ConvertAll(form =>
+                new KwaiScreenCaptureInfo { CaptureId = WindowId(form), WindowName = form.Text, AppName = app, Area = form.Bounds }).ToArray());
+        }
+
+        public int StartScreenCaptureByDisplay(string channelId, long displayId, uint[] excludeWindowIds)
+        {
+            if (displayId < 1 || displayId > DisplayScreens.Bounds().Length)
+            {
+                return -ERR_INVALID_ARGUMENT;
+            }
+            return InChannel(channelId, () => Share(displayId, null, excludeWindowIds));
+        }
+
+        public int StartScreenCaptureByWindow(string channelId, uint windowId)
+        {
+            if (!OpenWindows().Exists(form => WindowId(form) == windowId))
+            {
+                return -ERR_INVALID_ARGUMENT;
+            }
+            return InChannel(channelId, () => Share(null, windowId, null));
+        }
+
+        public int StopScreenCapture(string channelId)
+        {
+            if (!Sharing)
+            {
+                return -ERR_NOT_READY;
+            }
+            return InChannel(channelId, () =>
+            {
+                Raise("OnLocalScreenCaptureStopped", channelId);
+                Share(null, null, null);
+            });
+        }
+
         public int SetupLocalVideo(KwaiVideoCanvas canvas)
         {
             if (canvas == null)
@@ -255,6 +322,8 @@ namespace Rain.Kwai
         private void Leave()
         {
             ChannelTable.Kwai.Leave(ChannelId, _me);
+            SharedDisplay = null;
+            SharedWindow = null;
             lock (_lock)
             {
                 // What was set for the channel's users goes with it.
@@ -282,6 +351,10 @@ namespace Rain.Kwai
             if (peer.VideoMuted)
             {
                 PeerVideoChanged(peer);
+            }
+            if (peer.Engine.Sharing)
+            {
+                Raise("OnRemoteScreenCaptureStarted", ChannelId, peer.Uid);
             }
         }
 
@@ -324,6 +397,69 @@ namespace Rain.Kwai
                 me.VideoMuted = !SendsVideo;
                 ChannelTable.Kwai.VideoChanged(me.Channel, me);
             }
+        }
+
+        /// <summary>
+        /// Shares that display or window (neither: stops); the others in the channel see it start or stop.
+        /// </summary>
+        private void Share(long? display, uint? window, uint[] exclude)
+        {
+            bool was = Sharing;
+            SharedDisplay = display;
+            SharedWindow = window;
+            ExcludedWindows = exclude;
+            if (was != Sharing)
+            {
+                foreach (Member peer in ChannelTable.Kwai.Others(ChannelId, _me))
+                {
+                    peer.Engine.Raise(Sharing ? "OnRemoteScreenCaptureStarted" : "OnRemoteScreenCaptureStopped", ChannelId, _me.Uid);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Answers sources through OnGetScreenCaptureInfo later, with thumbnails of what they show.
+        /// </summary>
+        private int ListSources(KwaiScreenCaptureInfo[] sources)
+        {
+            KwaiRtcEngineContext context = Context;
+            if (context == null)
+            {
+                return -ERR_NOT_INITIALIZED;
+            }
+            context.Post("OnGetScreenCaptureInfo", () =>
+            {
+                foreach (KwaiScreenCaptureInfo source in sources)
+                {
+                    Rectangle area = source.Area;
+                    try { source.ThumbnailData = DisplayScreens.Thumbnail(area, ThumbnailWidth, Math.Max(1, ThumbnailWidth * area.Height / area.Width)); }
+                    catch { }
+                }
+                return new object[] { true, sources };
+            });
+            return 0;
+        }
+
+        /// <summary>
+        /// The windows that can be shared: the process's open forms (the stand-in cannot see other programs' windows).
+        /// </summary>
+        private static List<Form> OpenWindows()
+        {
+            var forms = new List<Form>();
+            try
+            {
+                foreach (Form form in Application.OpenForms)
+                {
+                    forms.Add(form);
+                }
+            }
+            catch (InvalidOperationException) { }
+            return forms;
+        }
+
+        private static uint WindowId(Form form)
+        {
+            return (uint)form.Handle.ToInt64();
         }
 
         private void Mark(HashSet<ulong> set, ulong uid, bool on)
