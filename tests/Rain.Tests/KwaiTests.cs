@@ -322,5 +322,68 @@ namespace Rain.Tests
                 Assert.False(engine.StartScreenCapture(IntPtr.Zero, window, default(RainRectangle), false));
             }
         }
+
+        [Fact]
+        public void L8_TranscodingWithLayoutsAndPublishingWithItsStreamingStates()
+        {
+            string channel = NewChannel();
+            using (RainKwaiRtcEngine engine = Initialized("8001"))
+            using (var transcoding = new RainKwaiLiveTranscoding())
+            {
+                transcoding.VideoWidth = 1280;
+                transcoding.VideoHeight = 720;
+                transcoding.VideoBitrate = 1500;
+                transcoding.VideoFrameRate = 20;
+                transcoding.VideoGop = 40;
+                transcoding.VideoCodecProfile = (VideoCodecProfile)100;
+                transcoding.AudioSampleRate = (AudioSampleRateType)44100;
+                transcoding.AudioBitrate = 64;
+                transcoding.AudioChannels = (AudioChannels)2;
+                transcoding.AudioCodecProfile = (AudioCodecProfile)1;
+                Assert.Equal(new[] { 1280, 720, 1500, 20, 40, 100, 44100, 64, 2, 1 },
+                    new[] { transcoding.VideoWidth, transcoding.VideoHeight, transcoding.VideoBitrate, transcoding.VideoFrameRate, transcoding.VideoGop,
+                        (int)transcoding.VideoCodecProfile, (int)transcoding.AudioSampleRate, transcoding.AudioBitrate, (int)transcoding.AudioChannels,
+                        (int)transcoding.AudioCodecProfile });
+                transcoding.SetUsers(new List<RainRtcTranscodingUser>
+                {
+                    new RainKwaiVideoLayout { UserId = "8001", Rectangle = new RainRectangle(0, 0, 960, 720) },
+                    new RainKwaiVideoLayout { UserId = "8001", Rectangle = new RainRectangle(960, 0, 320, 180), IsScreenSharing = true },
+                    new RainKwaiVideoLayout { UserId = "8002", Rectangle = new RainRectangle(960, 180, 320, 180), PureAudio = true }
+                });
+                Assert.Equal(new[] { "8001 0 0 960 720 False False", "8001 960 0 320 180 True False", "8002 960 180 320 180 False True" },
+                    transcoding.GetUsers().ConvertAll(u => string.Join(" ", u.UserId, u.Rectangle.X, u.Rectangle.Y, u.Rectangle.Width, u.Rectangle.Height,
+                        ((RainKwaiVideoLayout)u).IsScreenSharing, u.PureAudio)));
+
+                var states = new List<string>();
+                engine.EngineContext.OnRtmpStreamingStateChanged += (ch, url, state, error) => states.Add(url + " " + (int)state);
+                Assert.True(engine.JoinChannel(null, channel, "8001", null));
+                Assert.True(engine.SetLiveTranscodingConfig(transcoding));
+                Assert.Equal(1280, Sdk(engine).Transcoding.Width);
+                Assert.True(engine.StartPublishing("rtmp://cdn/a"));
+                Assert.True(engine.StartPublishing("rtmp://cdn/b"));
+                Assert.Equal(new[] { "rtmp://cdn/b" }, Sdk(engine).PublishUrls);
+                Assert.True(engine.StopPublishing());
+                Assert.Empty(Sdk(engine).PublishUrls);
+                Assert.Equal(new[] { "rtmp://cdn/a 1", "rtmp://cdn/a 2", "rtmp://cdn/a 0", "rtmp://cdn/b 1", "rtmp://cdn/b 2", "rtmp://cdn/b 0" }, states);
+                Assert.Equal(0, engine.kStopLiveTranscoding(channel));
+                Assert.Null(Sdk(engine).Transcoding);
+            }
+        }
+
+        [Fact]
+        public void L8_PublishingRefusesNoUrlNoTranscodingAndOutsideAChannel()
+        {
+            using (RainKwaiRtcEngine engine = Initialized("8101"))
+            using (var transcoding = new RainKwaiLiveTranscoding())
+            {
+                Assert.False(engine.StartPublishing("rtmp://cdn/c"));
+                Assert.False(engine.SetLiveTranscodingConfig(transcoding));
+                string channel = NewChannel();
+                Assert.True(engine.JoinChannel(null, channel, "8101", null));
+                Assert.False(engine.StartPublishing(""));
+                Assert.False(engine.SetLiveTranscodingConfig(null));
+                Assert.True(engine.kStopLiveTranscoding(channel) < 0);
+            }
+        }
     }
 }

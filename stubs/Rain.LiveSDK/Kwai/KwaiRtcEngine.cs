@@ -20,6 +20,11 @@ namespace Rain.Kwai
         internal const int ERR_LEAVE_CHANNEL_REJECTED = 18;
         private const int ThumbnailWidth = 160;
 
+        // RTMP streaming states, numbered as Agora documents them.
+        internal const int RTMP_STREAM_PUBLISH_STATE_IDLE = 0;
+        internal const int RTMP_STREAM_PUBLISH_STATE_CONNECTING = 1;
+        internal const int RTMP_STREAM_PUBLISH_STATE_RUNNING = 2;
+
         private readonly object _lock = new object();
         private Member _me;
         private readonly Dictionary<ulong, Member> _peers = new Dictionary<ulong, Member>();
@@ -27,6 +32,7 @@ namespace Rain.Kwai
         private readonly Dictionary<ulong, KwaiVideoCanvas> _screenCanvases = new Dictionary<ulong, KwaiVideoCanvas>();
         private readonly HashSet<ulong> _mutedAudio = new HashSet<ulong>();
         private readonly HashSet<ulong> _mutedVideo = new HashSet<ulong>();
+        private readonly List<string> _publishUrls = new List<string>();
 
         public static KwaiRtcEngine CreateKwaiRtcEngine()
         {
@@ -73,6 +79,21 @@ namespace Rain.Kwai
         public uint? SharedWindow { get; private set; }
         public uint[] ExcludedWindows { get; private set; }
         public bool Sharing { get { return SharedDisplay != null || SharedWindow != null; } }
+        public KwaiLiveTranscoding Transcoding { get; private set; }
+
+        /// <summary>
+        /// The urls the channel's stream is published to.
+        /// </summary>
+        public string[] PublishUrls
+        {
+            get
+            {
+                lock (_lock)
+                {
+                    return _publishUrls.ToArray();
+                }
+            }
+        }
 
         /// <summary>
         /// Whether the local user sends audio (video): what the others see as the user's microphone (camera) on.
@@ -307,6 +328,63 @@ namespace Rain.Kwai
             });
         }
 
+        public int SetLiveTranscoding(string channelId, KwaiLiveTranscoding transcoding)
+        {
+            if (transcoding == null || transcoding.Width <= 0 || transcoding.Height <= 0)
+            {
+                return -ERR_INVALID_ARGUMENT;
+            }
+            return InChannel(channelId, () => Transcoding = transcoding);
+        }
+
+        public int StopLiveTranscoding(string channelId)
+        {
+            if (Transcoding == null)
+            {
+                return -ERR_NOT_READY;
+            }
+            return InChannel(channelId, () => Transcoding = null);
+        }
+
+        /// <summary>
+        /// Publishes the channel's stream to url: OnRtmpStreamingStateChanged tells it connecting, then running.
+        /// </summary>
+        public int AddPublishStreamUrl(string channelId, string url)
+        {
+            if (string.IsNullOrEmpty(url) || Array.IndexOf(PublishUrls, url) >= 0)
+            {
+                return -ERR_INVALID_ARGUMENT;
+            }
+            return InChannel(channelId, () =>
+            {
+                lock (_lock)
+                {
+                    _publishUrls.Add(url);
+                }
+                Raise("OnRtmpStreamingStateChanged", channelId, url, RTMP_STREAM_PUBLISH_STATE_CONNECTING, 0);
+                Raise("OnRtmpStreamingStateChanged", channelId, url, RTMP_STREAM_PUBLISH_STATE_RUNNING, 0);
+            });
+        }
+
+        /// <summary>
+        /// Stops publishing to url: OnRtmpStreamingStateChanged tells it idle.
+        /// </summary>
+        public int RemovePublishStreamUrl(string channelId, string url)
+        {
+            if (Array.IndexOf(PublishUrls, url) < 0)
+            {
+                return -ERR_INVALID_ARGUMENT;
+            }
+            return InChannel(channelId, () =>
+            {
+                lock (_lock)
+                {
+                    _publishUrls.Remove(url);
+                }
+                Raise("OnRtmpStreamingStateChanged", channelId, url, RTMP_STREAM_PUBLISH_STATE_IDLE, 0);
+            });
+        }
+
         public int SetupLocalVideo(KwaiVideoCanvas canvas)
         {
             if (canvas == null)
@@ -324,9 +402,11 @@ namespace Rain.Kwai
             ChannelTable.Kwai.Leave(ChannelId, _me);
             SharedDisplay = null;
             SharedWindow = null;
+            Transcoding = null;
             lock (_lock)
             {
-                // What was set for the channel's users goes with it.
+                // What was set for the channel and its users goes with it.
+                _publishUrls.Clear();
                 _peers.Clear();
                 _mutedAudio.Clear();
                 _mutedVideo.Clear();
