@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Threading;
 using Rain.Live;
 using Rain.Live.Kwai;
 using Xunit;
@@ -383,6 +384,38 @@ namespace Rain.Tests
                 Assert.False(engine.StartPublishing(""));
                 Assert.False(engine.SetLiveTranscodingConfig(null));
                 Assert.True(engine.kStopLiveTranscoding(channel) < 0);
+            }
+        }
+
+        [Fact]
+        public void L9_StatisticsQualityMicrophoneAndSpeakersWhileInAChannel()
+        {
+            string channel = NewChannel();
+            using (RainKwaiRtcEngine teacher = Initialized("9001"), student = Initialized("9002"))
+            using (var all = new CountdownEvent(8))
+            {
+                var got = new ConcurrentDictionary<string, string>();
+                Action<string, string> add = (key, value) => { if (got.TryAdd(key, value)) all.Signal(); };
+                RainKwaiRtcEngineContext context = teacher.EngineContext;
+                context.OnRtcStats += (ch, s) => add("rtc", s.TxKBitrate + " " + s.RxKBitrate + " " + (s.MemoryAppUsageKBytes > 0));
+                context.OnNetworkQuality += (ch, s) => add("network", s.HasConnected + " " + s.UplinkBandWidth + " " + s.DownlinkBandWidth);
+                context.OnLocalAudioStats += (ch, s) => add("local audio", s.SentBitrate + " " + s.SentSampleRate);
+                context.OnLocalVideoStats += (ch, s) => add("local video", s.SentBitrate + " " + s.EncodedFrameWidth);
+                context.OnRemoteAudioStats += (ch, s) => add("remote audio", s.UserId + " " + s.ReceivedBitrate);
+                context.OnRemoteVideoStats += (ch, s) => add("remote video", s.UserId + " " + s.Width + "x" + s.Height + " " + s.RendererOutputFrameRate);
+                context.OnMicrophoneInfo += (ch, info) => add("microphone", info.Mute + " " + info.CurrentVolume);
+                context.OnActiveSpeakersChanged += (ch, ids) => add("speakers", string.Join(",", ids));
+                Assert.True(student.EnableLocalVideo(true));
+                Assert.True(student.MuteLocalAudio(true));
+                Assert.True(teacher.SetupRemoteVideo("9002", new IntPtr(0x9002)));
+                Assert.True(student.JoinChannel(null, channel, "9002", null));
+                Assert.True(teacher.JoinChannel(null, channel, "9001", null));
+                Assert.True(all.Wait(6000));
+                Assert.Equal(new Dictionary<string, string>
+                {
+                    { "rtc", "48 600 True" }, { "network", "True 48 600" }, { "local audio", "48 48000" }, { "local video", "0 0" },
+                    { "remote audio", "9002 0" }, { "remote video", "9002 640x360 15" }, { "microphone", "False 100" }, { "speakers", "0" }
+                }, got);
             }
         }
     }

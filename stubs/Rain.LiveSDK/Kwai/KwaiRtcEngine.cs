@@ -1,6 +1,7 @@
 // Stand-in for the vendor SDK wrapper: Kwai's engine class (Rain.Kwai.KwaiRtcEngine). It keeps the state the
 // calls set, meets the other engines of the process in the Kwai channel table, and fires the callbacks
-// through the context it was initialised with.
+// through the context it was initialised with: in answer to calls and, while in a channel, every 2 s
+// (statistics, network quality, microphone, active speakers; the Kwai wrapper sets no interval).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -20,6 +21,14 @@ namespace Rain.Kwai
         internal const int ERR_LEAVE_CHANNEL_REJECTED = 18;
         private const int ThumbnailWidth = 160;
 
+        // What a virtual device sends: mono 48 kHz audio at 48 kbps, 640x360 video at 15 fps and 600 kbps.
+        private const uint AudioSampleRate = 48000;
+        private const uint AudioKBitrate = 48;
+        private const uint VideoWidth = 640;
+        private const uint VideoHeight = 360;
+        private const uint VideoFrameRate = 15;
+        private const uint VideoKBitrate = 600;
+
         // RTMP streaming states, numbered as Agora documents them.
         internal const int RTMP_STREAM_PUBLISH_STATE_IDLE = 0;
         internal const int RTMP_STREAM_PUBLISH_STATE_CONNECTING = 1;
@@ -33,6 +42,9 @@ namespace Rain.Kwai
         private readonly HashSet<ulong> _mutedAudio = new HashSet<ulong>();
         private readonly HashSet<ulong> _mutedVideo = new HashSet<ulong>();
         private readonly List<string> _publishUrls = new List<string>();
+        private readonly Ticker _ticker = new Ticker();
+        private readonly Stopwatch _sinceTick = new Stopwatch();
+        private TimeSpan _cpuAtTick;
 
         public static KwaiRtcEngine CreateKwaiRtcEngine()
         {
@@ -185,6 +197,9 @@ namespace Rain.Kwai
             _me = me;
             Context.Raise("OnJoinChannel", channelId, true, 0);
             ChannelTable.Kwai.Join(channelId, me);
+            _cpuAtTick = Process.GetCurrentProcess().TotalProcessorTime;
+            _sinceTick.Restart();
+            _ticker.Start(0, Tick);
             return 0;
         }
 
@@ -399,6 +414,7 @@ namespace Rain.Kwai
         /// </summary>
         private void Leave()
         {
+            _ticker.Stop();
             ChannelTable.Kwai.Leave(ChannelId, _me);
             SharedDisplay = null;
             SharedWindow = null;
@@ -583,6 +599,74 @@ namespace Rain.Kwai
             }
             set();
             return 0;
+        }
+
+        /// <summary>
+        /// The periodic callbacks, from the state: what each user sends and receives, the process's CPU and memory.
+        /// </summary>
+        private void Tick()
+        {
+            string channel = ChannelId;
+            if (channel == null)
+            {
+                return;
+            }
+            Member[] peers;
+            lock (_lock)
+            {
+                peers = new List<Member>(_peers.Values).ToArray();
+            }
+            uint txAudio = SendsAudio ? AudioKBitrate : 0, txVideo = SendsVideo ? VideoKBitrate : 0, rxAudio = 0, rxVideo = 0;
+            var speakers = new List<ulong>();
+            if (SendsAudio)
+            {
+                speakers.Add(0);
+            }
+            foreach (Member peer in peers)
+            {
+                bool audio = !peer.AudioMuted && !AllRemoteAudioMuted && !RemoteAudioMuted(peer.Uid);
+                bool video = !peer.VideoMuted && !AllRemoteVideoMuted && !RemoteVideoMuted(peer.Uid);
+                KwaiVideoCanvas canvas = RemoteCanvas(peer.Uid);
+                rxAudio += audio ? AudioKBitrate : 0;
+                rxVideo += video ? VideoKBitrate : 0;
+                if (audio)
+                {
+                    speakers.Add(peer.Uid);
+                }
+                Raise("OnRemoteAudioStats", channel, new KwaiRemoteAudioStats
+                {
+                    UserId = peer.Uid, NumChannels = 1, ReceivedSampleRate = audio ? AudioSampleRate : 0, ReceivedBitrate = audio ? AudioKBitrate : 0
+                });
+                Raise("OnRemoteVideoStats", channel, new KwaiRemoteVideoStats
+                {
+                    UserId = peer.Uid, Width = video ? VideoWidth : 0, Height = video ? VideoHeight : 0, ReceivedBitrate = video ? VideoKBitrate : 0,
+                    DecodedFrameRate = video ? VideoFrameRate : 0,
+                    RendererOutputFrameRate = video && canvas != null && canvas.View.GetValueOrDefault() != IntPtr.Zero ? VideoFrameRate : 0
+                });
+            }
+            Raise("OnLocalAudioStats", channel, new KwaiLocalAudioStats { NumChannels = 1, SentSampleRate = SendsAudio ? AudioSampleRate : 0, SentBitrate = txAudio });
+            Raise("OnLocalVideoStats", channel, new KwaiLocalVideoStats
+            {
+                EncodedBitrate = txVideo, SentBitrate = txVideo, CaptureFrameRate = LocalVideoEnabled ? VideoFrameRate : 0, EncodedFrameRate = SendsVideo ? VideoFrameRate : 0,
+                EncodedFrameWidth = SendsVideo ? VideoWidth : 0, EncodedFrameHeight = SendsVideo ? VideoHeight : 0
+            });
+            Process process = Process.GetCurrentProcess();
+            TimeSpan cpu = process.TotalProcessorTime;
+            // The stand-in sees only its own process: the total is what the process uses.
+            uint cpuUsage = (uint)Math.Min(100, 100 * (cpu - _cpuAtTick).TotalMilliseconds / Math.Max(1, _sinceTick.ElapsedMilliseconds) / Environment.ProcessorCount);
+            _cpuAtTick = cpu;
+            _sinceTick.Restart();
+            Raise("OnRtcStats", channel, new KwaiRtcStats
+            {
+                TxAudioKBitrate = txAudio, TxVideoKBitrate = txVideo, RxAudioKBitrate = rxAudio, RxVideoKBitrate = rxVideo,
+                CPUAppUsage = cpuUsage, CPUTotalUsage = cpuUsage, MemoryAppUsageKBytes = (uint)(process.WorkingSet64 / 1024)
+            });
+            Raise("OnNetworkQuality", channel, new KwaiNetworkStats
+            {
+                UplinkBandWidth = (int)(txAudio + txVideo), DownlinkBandWidth = (int)(rxAudio + rxVideo), UplinkIsGood = true, DownlinkIsGood = true, HasConnected = true
+            });
+            RaiseMicrophoneInfo(LocalAudioMuted);
+            Raise("OnActiveSpeakersChanged", channel, speakers.Count > 0 ? speakers.ToArray() : null);
         }
 
         /// <summary>
