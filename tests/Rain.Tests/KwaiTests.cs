@@ -208,11 +208,15 @@ namespace Rain.Tests
                 Assert.Equal(new[] { 100, 30 }, new[] { devices.GetMicDeviceVolume(), devices.GetSpeakerDeviceVolume() });
 
                 var volumes = new BlockingCollection<int>();
+                var testVolumes = new BlockingCollection<int>();
                 engine.EngineContext.OnMicrophoneInfo += (ch, info) => volumes.Add(info.CurrentVolume);
+                engine.OnTestMicVolume += testVolumes.Add;
                 Assert.True(devices.SetMicDeviceVolume(60));
                 Assert.True(devices.StartMicDeviceTest(100));
                 Assert.True(sdk.LoopbackTesting);
                 Assert.True(volumes.TryTake(out int volume, 3000));
+                Assert.Equal(60, volume);
+                Assert.True(testVolumes.TryTake(out volume, 3000));
                 Assert.Equal(60, volume);
                 Assert.True(devices.StopMicDeviceTest());
                 Assert.Equal(0, devices.StartRecordingDeviceTest(100));
@@ -392,7 +396,7 @@ namespace Rain.Tests
         {
             string channel = NewChannel();
             using (RainKwaiRtcEngine teacher = Initialized("9001"), student = Initialized("9002"))
-            using (var all = new CountdownEvent(8))
+            using (var all = new CountdownEvent(9))
             {
                 var got = new ConcurrentDictionary<string, string>();
                 Action<string, string> add = (key, value) => { if (got.TryAdd(key, value)) all.Signal(); };
@@ -405,6 +409,7 @@ namespace Rain.Tests
                 context.OnRemoteVideoStats += (ch, s) => add("remote video", s.UserId + " " + s.Width + "x" + s.Height + " " + s.RendererOutputFrameRate);
                 context.OnMicrophoneInfo += (ch, info) => add("microphone", info.Mute + " " + info.CurrentVolume);
                 context.OnActiveSpeakersChanged += (ch, ids) => add("speakers", string.Join(",", ids));
+                teacher.OnAudioVolumeIndication += (speakers, n, total) => add("volumes", n + " " + (speakers[0].UserId ?? "me") + " " + total);
                 Assert.True(student.EnableLocalVideo(true));
                 Assert.True(student.MuteLocalAudio(true));
                 Assert.True(teacher.SetupRemoteVideo("9002", new IntPtr(0x9002)));
@@ -414,7 +419,8 @@ namespace Rain.Tests
                 Assert.Equal(new Dictionary<string, string>
                 {
                     { "rtc", "48 600 True" }, { "network", "True 48 600" }, { "local audio", "48 48000" }, { "local video", "0 0" },
-                    { "remote audio", "9002 0" }, { "remote video", "9002 640x360 15" }, { "microphone", "False 100" }, { "speakers", "0" }
+                    { "remote audio", "9002 0" }, { "remote video", "9002 640x360 15" }, { "microphone", "False 100" }, { "speakers", "0" },
+                    { "volumes", "1 me 100" }
                 }, got);
             }
         }

@@ -613,6 +613,14 @@ namespace Rain.Live.Kwai
       {
         OnMicrophoneInfo(channel_id, micInfo);
       }
+      //Engine's event: the local speaking volume, and the device tests' volumes
+      if (Engine != null && micInfo != null)
+      {
+        uint volume = (uint)micInfo.Energy;
+        Engine.DoAudioVolumeIndication(new RainRtcVolumeInfo[] { new RainRtcVolumeInfo(null, volume) }, 1, (int)volume);
+        if (Engine._TestingMic) { Engine.DoTestMicVolume((int)volume); }
+        if (Engine._TestingSpeaker) { Engine.DoTestSpeakerVolume((int)volume); }
+      }
     }
 
     private void DoNetworkQuality<T>(string channel_id, T stats)
