@@ -1,7 +1,7 @@
 // Stand-in for the vendor SDK wrapper: Agora's engine context (Rain.Agora.AgoraRtcEngineContext),
 // the app id, window context and area code an engine is initialised with, and the callbacks it fires.
 using System;
-using System.Reflection;
+using Rain.LiveSDK;
 
 namespace Rain.Agora
 {
@@ -60,16 +60,11 @@ namespace Rain.Agora
 #pragma warning restore 67
 
         /// <summary>
-        /// Fires the callback of that name; what a handler throws stays on the SDK's side, as on its callback thread.
+        /// Fires the callback of that name.
         /// </summary>
         internal void Raise(string name, params object[] args)
         {
-            var handler = (Delegate)GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(this);
-            if (handler != null)
-            {
-                try { handler.DynamicInvoke(args); }
-                catch (TargetInvocationException) { }
-            }
+            Callbacks.Raise(this, name, args);
         }
         #endregion
     }

@@ -1,8 +1,8 @@
 // Stand-in for the vendor SDK wrapper: Kwai's engine context (Rain.Kwai.KwaiRtcEngineContext), the app name,
 // version and user id an engine is initialised with, and the callbacks the engine fires through it.
 using System;
-using System.Reflection;
 using System.Threading;
+using Rain.LiveSDK;
 
 namespace Rain.Kwai
 {
@@ -59,16 +59,11 @@ namespace Rain.Kwai
 #pragma warning restore 67
 
         /// <summary>
-        /// Fires the callback of that name; what a handler throws stays on the SDK's side, as on its callback thread.
+        /// Fires the callback of that name.
         /// </summary>
         internal void Raise(string name, params object[] args)
         {
-            var handler = (Delegate)GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(this);
-            if (handler != null)
-            {
-                try { handler.DynamicInvoke(args); }
-                catch (TargetInvocationException) { }
-            }
+            Callbacks.Raise(this, name, args);
         }
 
         /// <summary>

@@ -2,6 +2,7 @@
 // Rain.Tencent.TencentRtcCloudCallback hands it on in .NET events; the cloud it is given to raises them.
 using System;
 using System.Reflection;
+using Rain.LiveSDK;
 
 namespace Rain.Tencent
 {
@@ -73,15 +74,11 @@ namespace Rain.Tencent
         }
 
         /// <summary>
-        /// Raises event name with args, as the SDK calls back.
+        /// Fires the callback of that name.
         /// </summary>
         internal void Raise(string name, params object[] args)
         {
-            var handler = (Delegate)GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(this);
-            if (handler != null)
-            {
-                handler.DynamicInvoke(args);
-            }
+            Callbacks.Raise(this, name, args);
         }
     }
 }
