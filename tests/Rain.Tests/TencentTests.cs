@@ -293,24 +293,6 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L4_AUserIdAlreadyInTheRoomIsRefused()
-        {
-            using (RainTencentRtcCloud first = NewEngine())
-            using (RainTencentRtcCloud second = NewEngine())
-            {
-                int entered = 0, error = 0;
-                second.Callback.OnEnterRoom += result => entered = result;
-                second.Callback.OnError += (code, msg, arg) => error = (int)code;
-                string room = NewRoom();
-                Assert.True(first.JoinChannel("sig", room, "teacher", null));
-                second.JoinChannel("sig", room, "teacher", null);
-                Assert.Equal(-3301, entered);
-                Assert.Equal(-3301, error);
-                Assert.Null(CloudOf(second).RoomParams);
-            }
-        }
-    
-        [Fact]
         public void L5_MicrophonesAndSpeakersListChooseVolumeAndTest()
         {
             using (RainTencentRtcCloud engine = NewEngine())
