@@ -378,7 +378,7 @@ namespace Rain.Agora
             _accounted = TimeSpan.Zero;
             _txAudio = _txVideo = _rxAudio = _rxVideo = _videoFrames = 0;
             _activeSpeaker = 0;
-            _cpuAt = Process.GetCurrentProcess().TotalProcessorTime;
+            _cpu.Restart();
             Raise("OnJoinChannelSuccess", channelId, uid, (int)joining.ElapsedMilliseconds);
             ChannelTable.Agora.Join(channelId, me);
             _statsTicker.Start(Ticker.DefaultInterval, Report);
@@ -791,10 +791,10 @@ namespace Rain.Agora
         internal const int VIDEO_CODEC_H264 = 2;
         internal const int QUALITY_EXCELLENT = 1;
 
-        // bytes sent and received, frames sent, and the time and process CPU time they were counted to
+        // bytes sent and received, frames sent, and the time they were counted to; the process's CPU usage
         private TimeSpan _accounted;
         private double _txAudio, _txVideo, _rxAudio, _rxVideo, _videoFrames;
-        private TimeSpan _cpuAt;
+        private readonly CpuMeter _cpu = new CpuMeter();
 
         private int TxAudioKbps { get { return SendsAudio ? AUDIO_KBPS : 0; } }
         private int TxVideoKbps { get { return !SendsVideo ? 0 : ScreenCapturing && CaptureParameters.Bitrate > 0 ? CaptureParameters.Bitrate : VIDEO_KBPS; } }
@@ -827,12 +827,8 @@ namespace Rain.Agora
         {
             lock (_lock)
             {
-                TimeSpan wall = _inChannel.Elapsed - _accounted;
                 Account();
                 Process self = Process.GetCurrentProcess();
-                TimeSpan cpu = self.TotalProcessorTime;
-                double cpuUsage = wall.TotalMilliseconds > 0 ? 100 * (cpu - _cpuAt).TotalMilliseconds / wall.TotalMilliseconds / Environment.ProcessorCount : 0;
-                _cpuAt = cpu;
                 return new AgoraRtcStats
                 {
                     Duration = (uint)_inChannel.Elapsed.TotalSeconds,
@@ -849,7 +845,7 @@ namespace Rain.Agora
                     RxVideoKBitRate = (ushort)RxVideoKbps,
                     RxKBitRate = (ushort)(RxAudioKbps + RxVideoKbps),
                     UserCount = (uint)_remotes.Count + 1,
-                    CPUAppUsage = Math.Min(100, cpuUsage),
+                    CPUAppUsage = _cpu.Read(),
                     MemoryAppUsageInKbytes = (int)(self.WorkingSet64 / 1024)
                 };
             }

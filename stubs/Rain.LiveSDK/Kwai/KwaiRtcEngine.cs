@@ -43,8 +43,7 @@ namespace Rain.Kwai
         private readonly HashSet<ulong> _mutedVideo = new HashSet<ulong>();
         private readonly List<string> _publishUrls = new List<string>();
         private readonly Ticker _ticker = new Ticker();
-        private readonly Stopwatch _sinceTick = new Stopwatch();
-        private TimeSpan _cpuAtTick;
+        private readonly CpuMeter _cpu = new CpuMeter();
 
         public static KwaiRtcEngine CreateKwaiRtcEngine()
         {
@@ -197,8 +196,7 @@ namespace Rain.Kwai
             _me = me;
             Context.Raise("OnJoinChannel", channelId, true, 0);
             ChannelTable.Kwai.Join(channelId, me);
-            _cpuAtTick = Process.GetCurrentProcess().TotalProcessorTime;
-            _sinceTick.Restart();
+            _cpu.Restart();
             _ticker.Start(0, Tick);
             return 0;
         }
@@ -651,11 +649,8 @@ namespace Rain.Kwai
                 EncodedFrameWidth = SendsVideo ? VideoWidth : 0, EncodedFrameHeight = SendsVideo ? VideoHeight : 0
             });
             Process process = Process.GetCurrentProcess();
-            TimeSpan cpu = process.TotalProcessorTime;
             // The stand-in sees only its own process: the total is what the process uses.
-            uint cpuUsage = (uint)Math.Min(100, 100 * (cpu - _cpuAtTick).TotalMilliseconds / Math.Max(1, _sinceTick.ElapsedMilliseconds) / Environment.ProcessorCount);
-            _cpuAtTick = cpu;
-            _sinceTick.Restart();
+            uint cpuUsage = _cpu.Read();
             Raise("OnRtcStats", channel, new KwaiRtcStats
             {
                 TxAudioKBitrate = txAudio, TxVideoKBitrate = txVideo, RxAudioKBitrate = rxAudio, RxVideoKBitrate = rxVideo,
