@@ -138,6 +138,7 @@ namespace Rain.Tests
                 var events = new List<string>();
                 engine.OnMuteLocalAudio += muted => events.Add("audio muted " + muted);
                 engine.OnMuteLocalVideo += muted => events.Add("video muted " + muted);
+                engine.OnFirstVideoFrame += (uid, type, width, height) => events.Add("first frame of " + (uid ?? "me") + " " + width + "x" + height);
                 Assert.True(engine.EnableLocalVideo(true));
                 Assert.True(engine.EnableLocalAudio(false));
                 Assert.True(engine.MuteLocalAudio(true));
@@ -149,7 +150,7 @@ namespace Rain.Tests
                     new object[] { sdk.LocalVideoEnabled, sdk.LocalAudioEnabled, sdk.LocalAudioMuted, sdk.LocalVideoMuted, sdk.LocalCanvas.View, sdk.Previewing });
                 Assert.True(engine.StopPreview());
                 Assert.False(sdk.Previewing);
-                Assert.Equal(new[] { "video muted False", "audio muted True" }, events);
+                Assert.Equal(new[] { "video muted False", "audio muted True", "first frame of me 640x360" }, events);
             }
         }
     
@@ -166,6 +167,9 @@ namespace Rain.Tests
                 teacher.OnRemoteVideoStateChanged += (uid, on) => seen.Add("video " + uid + " " + on);
                 teacher.OnUserOffline += (uid, reason) => seen.Add("offline " + uid);
                 teacher.EngineContext.OnRemoteAudioStateChanged += (uid, state, reason, elapsed) => reasons.Add((int)reason);
+                teacher.OnFirstVideoFrame += (uid, type, width, height) => seen.Add("first frame of " + uid + " " + width + "x" + height);
+                student.OnSendFirstLocalAudioFrame += () => seen.Add("2 sent audio");
+                student.OnSendFirstLocalVideoFrame += type => seen.Add("2 sent video");
                 Assert.True(teacher.JoinChannel(null, channel, "1", null));
                 Assert.True(student.JoinChannel(null, channel, "2", null));
                 Assert.True(student.EnableLocalVideo(true));
@@ -174,9 +178,10 @@ namespace Rain.Tests
                 Assert.True(teacher.MuteAllRemoteVideo(true));
                 Assert.True(teacher.SetupRemoteVideo("2", new IntPtr(0x5a2)));
                 Assert.Equal(new IntPtr(0x5a2), Sdk(teacher).RemoteCanvas(2).View);
+                Assert.True(teacher.MuteAllRemoteVideo(false));
                 Assert.True(student.LeaveChannel());
-                Assert.Equal(new[] { "joined 2", "audio 2 True", "video 2 False", "video 2 True", "audio 2 False", "video 2 False",
-                    "audio 2 False", "video 2 False", "offline 2" }, seen);
+                Assert.Equal(new[] { "joined 2", "audio 2 True", "video 2 False", "2 sent audio", "2 sent video", "video 2 True", "audio 2 False", "video 2 False",
+                    "video 2 True", "first frame of 2 640x360", "audio 2 False", "video 2 False", "offline 2" }, seen);
                 Assert.Equal(new[] { 0, 3, 7 }, reasons);
             }
         }
@@ -373,6 +378,7 @@ namespace Rain.Tests
                 var localVideo = new First<RainAgoraLocalVideoStats>(s => true);
                 var remoteVideo = new First<RainAgoraRemoteVideoStats>(s => s.UId == 2);
                 var quality = new First<string>(uid => uid == "2");
+                var audioQuality = new First<string>(uid => uid == "2");
                 var agoraVolumes = new First<RainAgoraAudioVolumeInfos>(v => v.Count > 0 && v[0].UId == 2);
                 var remoteVolumes = new First<RainRtcVolumeInfo[]>(v => Array.Exists(v, i => i.UserId == "2"));
                 var localVolumes = new First<RainRtcVolumeInfo[]>(v => Array.Exists(v, i => i.UserId == null));
@@ -380,6 +386,7 @@ namespace Rain.Tests
                 teacher.EngineContext.OnLocalVideoStats += localVideo.Offer;
                 teacher.EngineContext.OnRemoteVideoStats += remoteVideo.Offer;
                 teacher.EngineContext.OnNetworkQuality += (uid, tx, rx) => quality.Offer(uid.ToString());
+                teacher.EngineContext.OnAudioQuality += (uid, q, delay, lost) => audioQuality.Offer(uid.ToString());
                 teacher.EngineContext.OnAudioVolumeIndication += (speakers, count, total) => agoraVolumes.Offer(speakers);
                 teacher.OnAudioVolumeIndication += (speakers, count, total) => { remoteVolumes.Offer(speakers); localVolumes.Offer(speakers); };
                 Assert.True(teacher.JoinChannel(null, channel, "1", null));
@@ -395,6 +402,7 @@ namespace Rain.Tests
                 RainAgoraRemoteVideoStats video = remoteVideo.Wait();
                 Assert.Equal(new[] { 640, 360, 400 }, new[] { video.Width, video.Height, video.ReceivedBitrate });
                 quality.Wait();
+                audioQuality.Wait();
             }
         }
     }

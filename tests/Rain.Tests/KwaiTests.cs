@@ -11,7 +11,9 @@ namespace Rain.Tests
 {
     /// <summary>
     /// Kwai's jobs through RainKwaiRtcEngine and the other RainKwai classes, against the Rain.LiveSDK stand-in.
+    /// Not beside TencentTests: both list the process's windows and show their own.
     /// </summary>
+    [Collection("Windows")]
     public class KwaiTests
     {
         private static Sdk.KwaiRtcEngine Sdk(RainKwaiRtcEngine engine)
@@ -30,7 +32,7 @@ namespace Rain.Tests
         /// <summary>
         /// Shows a window of that title (a WinForms form, which this project does not reference).
         /// </summary>
-        private static IDisposable ShowWindow(string title)
+        internal static IDisposable ShowWindow(string title)
         {
             Type form = Type.GetType("System.Windows.Forms.Form, System.Windows.Forms, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089");
             var window = (IDisposable)Activator.CreateInstance(form);

@@ -14,6 +14,7 @@ namespace Rain.Tests
     /// Tencent TRTC through RainTencentRtcCloud and the other RainTencent classes, over the Rain.LiveSDK stand-in.
     /// One class: its tests run one after another (the device manager belongs to the cloud made last).
     /// </summary>
+    [Collection("Windows")]
     public class TencentTests
     {
         private static RainTencentRtcCloud NewEngine()
@@ -158,6 +159,8 @@ namespace Rain.Tests
                 bool? audioMuted = null, videoMuted = null;
                 engine.OnMuteLocalAudio += muted => audioMuted = muted;
                 engine.OnMuteLocalVideo += muted => videoMuted = muted;
+                var frames = new List<string>();
+                engine.OnFirstVideoFrame += (id, type, width, height) => frames.Add("'" + id + "' " + type + " " + width + "x" + height);
 
                 Assert.True(engine.EnableLocalAudio(false));
                 Assert.False(cloud.LocalAudioStarted);
@@ -182,6 +185,7 @@ namespace Rain.Tests
                 Assert.Null(cloud.LocalPreview);
                 Assert.True(engine.SetupLocalVideo(IntPtr.Zero));
                 Assert.Null(cloud.LocalPreview);
+                Assert.Equal(new[] { "'' 0 640x360", "'' 0 640x360", "'' 0 640x360" }, frames);
 
                 var main = new RainTencentRTCVideoEncParam { VideoResolution = TRTCVideoResolution.TRTCVideoResolution_1280_720, VideoFps = 20, VideoBitrate = 1200, EnableAdjustRes = true };
                 engine.SetVideoEncoderParam(ref main);
@@ -246,22 +250,27 @@ namespace Rain.Tests
                 teacher.OnRemoteAudioStateChanged += (id, available) => seen.Add("remote audio " + id + " " + available);
                 teacher.OnRemoteVideoStateChanged += (id, available) => seen.Add("remote video " + id + " " + available);
                 teacher.OnUserMuteVideo += (id, muted) => seen.Add("mute video " + id + " " + muted);
+                callback.OnFirstAudioFrame += id => seen.Add("first audio " + id);
+                teacher.OnFirstVideoFrame += (id, type, width, height) => seen.Add("first frame " + id + " " + type + " " + width + "x" + height);
                 var studentSaw = new List<string>();
                 student.OnUserJoined += id => studentSaw.Add(id);
+                student.OnSendFirstLocalAudioFrame += () => studentSaw.Add("sent audio");
+                student.OnSendFirstLocalVideoFrame += type => studentSaw.Add("sent video " + type);
                 string room = NewRoom();
 
                 Assert.True(teacher.JoinChannel("sig", room, "teacher", null));
+                Assert.True(teacher.SetupRemoteVideo("student", new IntPtr(301)));
                 Assert.True(student.JoinChannel("sig", room, "student", null));
                 Assert.True(student.SetupLocalVideo(new IntPtr(201)));
                 Assert.True(student.MuteLocalVideo(false));
                 Assert.True(student.MuteLocalAudio(true));
                 Assert.True(student.LeaveChannel());
 
-                Assert.Equal(new[] { "teacher" }, studentSaw);
+                Assert.Equal(new[] { "teacher", "sent audio", "sent video 0" }, studentSaw);
                 Assert.Equal(new[]
                 {
-                    "enter student", "joined student", "audio student True", "remote audio student True",
-                    "video student True", "remote video student True", "mute video student False",
+                    "enter student", "joined student", "audio student True", "remote audio student True", "first audio student",
+                    "video student True", "remote video student True", "mute video student False", "first frame student 0 640x360",
                     "audio student False", "remote audio student False", "leave student", "offline student"
                 }, seen);
             }
@@ -409,8 +418,9 @@ namespace Rain.Tests
                 var thumb = new RainSize(160, 90);
                 var icon = new RainSize(32, 32);
                 List<RainRtcScreenCaptureSourceInfo> sources = engine.GetScreenCaptureSources(null, ref thumb, ref icon);
-                Assert.NotEmpty(sources);
-                Assert.Equal(Enumerable.Range(1, sources.Count).Select(i => "显示器-" + i), sources.Select(source => source.Title));
+                List<RainRtcScreenCaptureSourceInfo> screens = sources.FindAll(source => source.Type == RainRtcScreenCaptureSourceInfo._TypeSource.Screen);
+                Assert.NotEmpty(screens);
+                Assert.Equal(Enumerable.Range(1, screens.Count).Select(i => "显示器-" + i), screens.Select(source => source.Title));
                 RainRtcScreenCaptureSourceInfo first = sources[0];
                 Assert.Equal(RainRtcScreenCaptureSourceInfo._TypeSource.Screen, first.Type);
                 Assert.Equal(new System.Drawing.Size(160, 90), first.ThumbPic.Size);
@@ -419,7 +429,6 @@ namespace Rain.Tests
                 var tthumb = new RainTencentSIZE(80, 45);
                 var ticon = new RainTencentSIZE(16, 16);
                 RainTencentRTCScreenCaptureSourceList list = engine.GetScreenCaptureSources(ref tthumb, ref ticon);
-                Assert.Equal(sources.Count, list.Count);
                 RainTencentRTCScreenCaptureSourceInfo info = list.GetSourceInfo(0);
                 Assert.Equal("Screen1", info.SourceName);
                 Assert.Equal(first.SourceId, info.SourceId);
@@ -430,15 +439,21 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L7_ScreensAreNotExcludedAndUnsetSizesTakeTheDefaults()
+        public void L7_AWindowIsListedAndExcludedAScreenIsNotAndUnsetSizesTakeTheDefaults()
         {
+            string title = "Tencent " + Guid.NewGuid();
             using (RainTencentRtcCloud engine = NewEngine())
+            using (KwaiTests.ShowWindow(title))
             {
                 var thumb = new RainSize();
                 var icon = new RainSize();
-                IntPtr screen = engine.GetScreenCaptureSources(null, ref thumb, ref icon)[0].SourceId;
-                List<RainRtcScreenCaptureSourceInfo> sources = engine.GetScreenCaptureSources(new List<IntPtr> { screen }, ref thumb, ref icon);
+                List<RainRtcScreenCaptureSourceInfo> all = engine.GetScreenCaptureSources(null, ref thumb, ref icon);
+                IntPtr screen = all[0].SourceId;
+                RainRtcScreenCaptureSourceInfo window = all.Single(source => source.Title == title);
+                Assert.Equal(RainRtcScreenCaptureSourceInfo._TypeSource.Window, window.Type);
+                List<RainRtcScreenCaptureSourceInfo> sources = engine.GetScreenCaptureSources(new List<IntPtr> { screen, window.SourceId }, ref thumb, ref icon);
                 Assert.Equal(screen, sources[0].SourceId);
+                Assert.DoesNotContain(sources, source => source.SourceId == window.SourceId);
                 Assert.Equal(new RainSize(120, 70), thumb);
                 Assert.Equal(new RainSize(20, 20), icon);
                 Assert.Equal(new System.Drawing.Size(120, 70), sources[0].ThumbPic.Size);

@@ -32,6 +32,9 @@ namespace Rain.Agora
         private readonly List<string> _publishUrls = new List<string>();
         private readonly Ticker _statsTicker = new Ticker();
         private readonly Ticker _volumeTicker = new Ticker();
+        // what has shown or been sent so far: the local video, remote users' videos; in the channel, video and audio
+        private bool _localShown, _videoSent, _audioSent;
+        private readonly HashSet<uint> _remotesShown = new HashSet<uint>();
 
         public static AgoraRtcEngine CreateAgoraRtcEngine()
         {
@@ -217,6 +220,7 @@ namespace Rain.Agora
                     return -ERR_INVALID_ARGUMENT;
                 }
                 LocalCanvas = canvas.Copy();
+                FirstFrames();
                 return 0;
             });
         }
@@ -233,13 +237,14 @@ namespace Rain.Agora
                     return -ERR_NOT_READY;
                 }
                 Previewing = true;
+                FirstFrames();
                 return 0;
             });
         }
 
         public int StopPreview()
         {
-            return Call(() => Previewing = false);
+            return Call(() => { Previewing = false; FirstFrames(); });
         }
 
         /// <summary>
@@ -253,6 +258,7 @@ namespace Rain.Agora
         /// </summary>
         private void MediaChanged()
         {
+            FirstFrames();
             Member me = _me;
             if (me == null)
             {
@@ -268,6 +274,48 @@ namespace Rain.Agora
                 me.VideoMuted = !SendsVideo;
                 ChannelTable.Agora.VideoChanged(Channel, me);
             }
+        }
+
+        /// <summary>
+        /// The first-frame callbacks of what started since the last look: the local video on its canvas while previewed,
+        /// each remote user's video on the canvas set up for them, and, once in a channel, the first video and audio sent there.
+        /// </summary>
+        private void FirstFrames()
+        {
+            var firsts = new List<Action>();
+            lock (_lock)
+            {
+                bool local = LocalCanvas != null && LocalCanvas.View != IntPtr.Zero && VideoEnabled && LocalVideoEnabled && Previewing;
+                if (local && !_localShown)
+                {
+                    firsts.Add(() => Raise("OnFirstLocalVideoFrame", VideoSize.Width, VideoSize.Height, Elapsed));
+                }
+                _localShown = local;
+                var shown = new HashSet<uint>();
+                foreach (Remote remote in _remotes.Values)
+                {
+                    uint uid = UidOf(remote.Member);
+                    AgoraVideoCanvas canvas;
+                    if (_remoteCanvases.TryGetValue(uid, out canvas) && canvas.View != IntPtr.Zero && Sees(remote.Member) && shown.Add(uid) && !_remotesShown.Contains(uid))
+                    {
+                        Size size = remote.Member.Engine.TxVideoSize;
+                        firsts.Add(() => Raise("OnFirstRemoteVideoFrame", uid, size.Width, size.Height, Elapsed));
+                    }
+                }
+                _remotesShown.Clear();
+                _remotesShown.UnionWith(shown);
+                if (_me != null && SendsVideo && !_videoSent)
+                {
+                    _videoSent = true;
+                    firsts.Add(() => Raise("OnFirstLocalVideoFramePublished", Elapsed));
+                }
+                if (_me != null && SendsAudio && !_audioSent)
+                {
+                    _audioSent = true;
+                    firsts.Add(() => Raise("OnFirstLocalAudioFramePublished", Elapsed));
+                }
+            }
+            firsts.ForEach(first => first());
         }
         #endregion
 
@@ -378,9 +426,12 @@ namespace Rain.Agora
             _accounted = TimeSpan.Zero;
             _txAudio = _txVideo = _rxAudio = _rxVideo = _videoFrames = 0;
             _activeSpeaker = 0;
+            _videoSent = _audioSent = false;
+            _remotesShown.Clear();
             _cpu.Restart();
             Raise("OnJoinChannelSuccess", channelId, uid, (int)joining.ElapsedMilliseconds);
             ChannelTable.Agora.Join(channelId, me);
+            FirstFrames();
             _statsTicker.Start(Ticker.DefaultInterval, Report);
             StartVolumeTicker();
             return 0;
@@ -620,6 +671,7 @@ namespace Rain.Agora
                 {
                     _remoteCanvases[canvas.UId] = canvas.Copy();
                 }
+                FirstFrames();
                 return 0;
             });
         }
@@ -649,6 +701,7 @@ namespace Rain.Agora
             {
                 AllRemoteVideoMuted = mute;
                 Array.ForEach(Remotes(), peer => RemoteVideo(peer, mute ? REMOTE_REASON_LOCAL_MUTED : REMOTE_REASON_LOCAL_UNMUTED));
+                FirstFrames();
             });
         }
 
@@ -667,6 +720,7 @@ namespace Rain.Agora
             {
                 changed(remote.Member, mute ? REMOTE_REASON_LOCAL_MUTED : REMOTE_REASON_LOCAL_UNMUTED);
             }
+            FirstFrames();
         }
 
         private Member[] Remotes()
@@ -739,6 +793,7 @@ namespace Rain.Agora
             Raise("OnUserJoined", UidOf(peer), Elapsed);
             RemoteAudio(peer, peer.AudioMuted ? REMOTE_REASON_REMOTE_MUTED : REMOTE_REASON_INTERNAL);
             RemoteVideo(peer, peer.VideoMuted ? REMOTE_REASON_REMOTE_MUTED : REMOTE_REASON_INTERNAL);
+            FirstFrames();
         }
 
         private void PeerLeft(Member peer)
@@ -750,6 +805,7 @@ namespace Rain.Agora
             Raise("OnRemoteAudioStateChanged", UidOf(peer), REMOTE_STATE_STOPPED, REMOTE_REASON_REMOTE_OFFLINE, Elapsed);
             Raise("OnRemoteVideoStateChanged", UidOf(peer), REMOTE_STATE_STOPPED, REMOTE_REASON_REMOTE_OFFLINE, Elapsed);
             Raise("OnUserOffline", UidOf(peer), USER_OFFLINE_QUIT);
+            FirstFrames();
         }
 
         private void PeerAudioChanged(Member peer)
@@ -761,6 +817,7 @@ namespace Rain.Agora
         {
             Raise("OnUserMuteVideo", UidOf(peer), peer.VideoMuted);
             RemoteVideo(peer, peer.VideoMuted ? REMOTE_REASON_REMOTE_MUTED : REMOTE_REASON_REMOTE_UNMUTED);
+            FirstFrames();
         }
 
         /// <summary>
@@ -892,7 +949,8 @@ namespace Rain.Agora
         }
 
         /// <summary>
-        /// Every 2 s in a channel: call statistics, network quality of each user, local and remote video statistics.
+        /// Every 2 s in a channel: call statistics, network quality of each user, audio quality of each remote user who
+        /// sends audio, local and remote video statistics.
         /// </summary>
         private void Report()
         {
@@ -907,6 +965,10 @@ namespace Rain.Agora
             foreach (Remote remote in remotes)
             {
                 Raise("OnNetworkQuality", UidOf(remote.Member), QUALITY_EXCELLENT, QUALITY_EXCELLENT);
+                if (!remote.Member.AudioMuted)
+                {
+                    Raise("OnAudioQuality", UidOf(remote.Member), QUALITY_EXCELLENT, (ushort)0, (ushort)0);
+                }
                 Raise("OnRemoteVideoStats", RemoteVideoStats(remote));
             }
         }

@@ -306,7 +306,7 @@ namespace Rain.Kwai
         public int GetScreenWindowsInfo()
         {
             string app = Process.GetCurrentProcess().ProcessName;
-            return ListSources(OpenWindows().ConvertAll(form =>
+            return ListSources(DisplayWindows.Open().ConvertAll(form =>
                 new KwaiScreenCaptureInfo { CaptureId = WindowId(form), WindowName = form.Text, AppName = app, Area = form.Bounds }).ToArray());
         }
 
@@ -321,7 +321,7 @@ namespace Rain.Kwai
 
         public int StartScreenCaptureByWindow(string channelId, uint windowId)
         {
-            if (!OpenWindows().Exists(form => WindowId(form) == windowId))
+            if (!DisplayWindows.Open().Exists(form => WindowId(form) == windowId))
             {
                 return -ERR_INVALID_ARGUMENT;
             }
@@ -532,23 +532,6 @@ namespace Rain.Kwai
                 return new object[] { true, sources };
             });
             return 0;
-        }
-
-        /// <summary>
-        /// The windows that can be shared: the process's open forms (the stand-in cannot see other programs' windows).
-        /// </summary>
-        private static List<Form> OpenWindows()
-        {
-            var forms = new List<Form>();
-            try
-            {
-                foreach (Form form in Application.OpenForms)
-                {
-                    forms.Add(form);
-                }
-            }
-            catch (InvalidOperationException) { }
-            return forms;
         }
 
         private static uint WindowId(Form form)

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
+using System.Windows.Forms;
 using Rain.LiveSDK;
 
 namespace Rain.Tencent
@@ -47,10 +48,10 @@ namespace Rain.Tencent
                 Cloud = cloud;
             }
 
-            internal override void PeerJoined(ChannelMember peer) { Cloud.PeerJoined((Member)peer); }
-            internal override void PeerLeft(ChannelMember peer) { Cloud.Raise("OnRemoteUserLeaveRoom", peer.UserId, 0); }
-            internal override void PeerAudioChanged(ChannelMember peer) { Cloud.Raise("OnUserAudioAvailable", peer.UserId, !peer.AudioMuted); }
-            internal override void PeerVideoChanged(ChannelMember peer) { Cloud.Raise("OnUserVideoAvailable", peer.UserId, !peer.VideoMuted); }
+            internal override void PeerJoined(ChannelMember peer) { Cloud.PeerJoined((Member)peer); Cloud.FirstFrames(); }
+            internal override void PeerLeft(ChannelMember peer) { Cloud.Raise("OnRemoteUserLeaveRoom", peer.UserId, 0); Cloud.FirstFrames(); }
+            internal override void PeerAudioChanged(ChannelMember peer) { Cloud.Raise("OnUserAudioAvailable", peer.UserId, !peer.AudioMuted); Cloud.FirstFrames(); }
+            internal override void PeerVideoChanged(ChannelMember peer) { Cloud.Raise("OnUserVideoAvailable", peer.UserId, !peer.VideoMuted); Cloud.FirstFrames(); }
         }
 
         private readonly object _sync = new object();
@@ -61,6 +62,11 @@ namespace Rain.Tencent
         private TimeSpan _cpuTime;
         private long _cpuAt;
         private TencentRtcCloudCallback _callback;
+        // what has shown or been sent in the room so far: remote streams in views, remote users heard, local streams sent
+        private readonly HashSet<Tuple<string, int>> _shownStreams = new HashSet<Tuple<string, int>>();
+        private readonly HashSet<string> _heardUsers = new HashSet<string>();
+        private readonly HashSet<int> _sentStreams = new HashSet<int>();
+        private bool _sentAudio;
 
         private TencentRtcCloud()
         {
@@ -174,6 +180,67 @@ namespace Rain.Tencent
             {
                 ChannelTable.Tencent.VideoChanged(room, _member);
             }
+            FirstFrames();
+        }
+
+        /// <summary>
+        /// The size of this user's video on stream type (TRTCVideoStreamType).
+        /// </summary>
+        private Size VideoSize(int type)
+        {
+            TencentRTCLocalStatistics stream = Stream<TencentRTCLocalStatistics>(type, type == StreamSub ? SubStreamEncParam : VideoEncParam);
+            return new Size((int)stream.Width, (int)stream.Height);
+        }
+
+        /// <summary>
+        /// The first-frame callbacks of what started since the last look, in a room: each stream of a remote user that
+        /// shows in a view here, each remote user first heard, and the first audio and each stream of video sent there.
+        /// </summary>
+        private void FirstFrames()
+        {
+            var shown = new HashSet<Tuple<string, int>>();
+            var heard = new HashSet<string>();
+            var firsts = new List<Action>();
+            lock (_sync)
+            {
+                Member[] others = Others();
+                foreach (Member other in others)
+                {
+                    foreach (int type in new[] { StreamBig, StreamSub })
+                    {
+                        var stream = Tuple.Create(other.UserId, type);
+                        if (RemoteViews.ContainsKey(stream) && (type == StreamSub ? other.Cloud.SubStreamOn : !other.VideoMuted) && shown.Add(stream) && !_shownStreams.Contains(stream))
+                        {
+                            Size size = other.Cloud.VideoSize(type);
+                            firsts.Add(() => Raise("OnFirstVideoFrame", stream.Item1, stream.Item2, size.Width, size.Height));
+                        }
+                    }
+                    if (!other.AudioMuted && HearsAudioOf(other.UserId) && heard.Add(other.UserId) && !_heardUsers.Contains(other.UserId))
+                    {
+                        firsts.Add(() => Raise("OnFirstAudioFrame", other.UserId));
+                    }
+                }
+                _shownStreams.Clear();
+                _shownStreams.UnionWith(shown);
+                _heardUsers.RemoveWhere(id => !Array.Exists(others, other => other.UserId == id));
+                _heardUsers.UnionWith(heard);
+                if (Room != null)
+                {
+                    foreach (int type in new[] { StreamBig, StreamSub })
+                    {
+                        if ((type == StreamSub ? SubStreamOn : !VideoOff) && _sentStreams.Add(type))
+                        {
+                            firsts.Add(() => Raise("OnSendFirstLocalVideoFrame", type));
+                        }
+                    }
+                    if (!AudioOff && !_sentAudio)
+                    {
+                        _sentAudio = true;
+                        firsts.Add(() => Raise("OnSendFirstLocalAudioFrame"));
+                    }
+                }
+            }
+            firsts.ForEach(first => first());
         }
 
         internal void Raise(string name, params object[] args)
@@ -219,8 +286,10 @@ namespace Rain.Tencent
                 foreach (ChannelMember other in ChannelTable.Tencent.Others(room, _member))
                 {
                     ((Member)other).Cloud.Raise("OnUserSubStreamAvailable", _member.UserId, SubStreamOn);
+                    ((Member)other).Cloud.FirstFrames();
                 }
             }
+            FirstFrames();
         }
 
         public void Initialize(TencentRtcCloudCallback callback)
@@ -264,9 +333,14 @@ namespace Rain.Tencent
                 _member.UserId = param.UserId;
                 _member.AudioMuted = AudioOff;
                 _member.VideoMuted = VideoOff;
+                _shownStreams.Clear();
+                _heardUsers.Clear();
+                _sentStreams.Clear();
+                _sentAudio = false;
             }
             Raise("OnEnterRoom", Math.Max(1, (int)watch.ElapsedMilliseconds));
             ChannelTable.Tencent.Join(Room, _member);
+            FirstFrames();
             _inRoom.Restart();
             _statistics.Start(Ticker.DefaultInterval, ReportStatistics);
             StartVolumes();
@@ -332,8 +406,15 @@ namespace Rain.Tencent
             }
         }
 
+        /// <summary>
+        /// Starts the microphone: OnMicDidReady, unless it runs already.
+        /// </summary>
         public void StartLocalAudio()
         {
+            if (!LocalAudioStarted)
+            {
+                Raise("OnMicDidReady");
+            }
             LocalAudioStarted = true;
             Publish();
         }
@@ -357,10 +438,17 @@ namespace Rain.Tencent
         }
 
         /// <summary>
-        /// Starts the camera, shown in rendHwnd (Zero: not shown).
+        /// Starts the camera, shown in rendHwnd (Zero: not shown): OnCameraDidReady and the local user's (id "")
+        /// OnFirstVideoFrame, unless it runs already.
         /// </summary>
         public void StartLocalPreview(IntPtr rendHwnd)
         {
+            if (LocalPreview == null)
+            {
+                Size size = VideoSize(StreamBig);
+                Raise("OnCameraDidReady");
+                Raise("OnFirstVideoFrame", "", StreamBig, size.Width, size.Height);
+            }
             LocalPreview = rendHwnd;
             Publish();
         }
@@ -416,6 +504,7 @@ namespace Rain.Tencent
             {
                 RemoteViews[Tuple.Create(userId, streamType)] = rendHwnd;
             }
+            FirstFrames();
         }
 
         public void StopRemoteView(string userId, int streamType)
@@ -424,6 +513,7 @@ namespace Rain.Tencent
             {
                 RemoteViews.Remove(Tuple.Create(userId, streamType));
             }
+            FirstFrames();
         }
 
         public void MuteRemoteAudio(string userId, bool mute)
@@ -432,6 +522,7 @@ namespace Rain.Tencent
             {
                 Mute(MutedRemoteAudio, userId, mute);
             }
+            FirstFrames();
         }
 
         public void MuteRemoteVideoStream(string userId, bool mute)
@@ -457,6 +548,7 @@ namespace Rain.Tencent
         public void MuteAllRemoteAudio(bool mute)
         {
             AllRemoteAudioMuted = mute;
+            FirstFrames();
         }
 
         public void MuteAllRemoteVideoStreams(bool mute)
@@ -465,8 +557,8 @@ namespace Rain.Tencent
         }
     
         /// <summary>
-        /// The display's screens (Screen1, Screen2, ...; source ids 1, 2, ...) with their thumbnails and icons
-        /// of the sizes asked.
+        /// The display's screens (Screen1, Screen2, ...; source ids 1, 2, ...), then the open windows (their handles
+        /// and titles), with their thumbnails and icons of the sizes asked.
         /// </summary>
         public TencentRTCScreenCaptureSourceList GetScreenCaptureSources(TencentSIZE thumbSize, TencentSIZE iconSize)
         {
@@ -483,15 +575,26 @@ namespace Rain.Tencent
                     IconBGRA = Picture(screens[i], iconSize)
                 });
             }
+            foreach (Form window in DisplayWindows.Open())
+            {
+                sources.Add(new TencentRTCScreenCaptureSourceInfo
+                {
+                    Type = SourceWindow,
+                    SourceId = window.Handle,
+                    SourceName = window.Text,
+                    ThumbBGRA = Picture(window.Bounds, thumbSize),
+                    IconBGRA = Picture(window.Bounds, iconSize)
+                });
+            }
             return new TencentRTCScreenCaptureSourceList(sources);
         }
 
-        private static TencentRTCImageBuffer Picture(Rectangle screen, TencentSIZE size)
+        private static TencentRTCImageBuffer Picture(Rectangle area, TencentSIZE size)
         {
             var picture = new TencentRTCImageBuffer();
             if (size != null && size.CX > 0 && size.CY > 0)
             {
-                picture.Buffer = DisplayScreens.Thumbnail(screen, size.CX, size.CY);
+                picture.Buffer = DisplayScreens.Thumbnail(area, size.CX, size.CY);
                 picture.Length = (uint)picture.Buffer.Length;
                 picture.Width = (uint)size.CX;
                 picture.Height = (uint)size.CY;

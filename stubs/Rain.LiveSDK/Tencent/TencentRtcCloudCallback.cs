@@ -8,7 +8,7 @@ namespace Rain.Tencent
 {
     public sealed class TencentRtcCloudCallback : IDisposable
     {
-#pragma warning disable 67 // bound by the wrapper, raised by no call of the stand-in
+#pragma warning disable 67 // bound by the wrapper; those the stand-in fires are raised by name, through Raise
         public event Action<int, int> OnAudioEffectFinished;
         public event Action OnCameraDidReady;
         public event Action OnConnectionLost;
