@@ -59,8 +59,7 @@ namespace Rain.Tencent
         private readonly Ticker _statistics = new Ticker();
         private readonly Ticker _volumes = new Ticker();
         private readonly Stopwatch _inRoom = new Stopwatch();
-        private TimeSpan _cpuTime;
-        private long _cpuAt;
+        private readonly CpuMeter _cpu = new CpuMeter();
         private TencentRtcCloudCallback _callback;
         // what has shown or been sent in the room so far: remote streams in views, remote users heard, local streams sent
         private readonly HashSet<Tuple<string, int>> _shownStreams = new HashSet<Tuple<string, int>>();
@@ -342,6 +341,7 @@ namespace Rain.Tencent
             ChannelTable.Tencent.Join(Room, _member);
             FirstFrames();
             _inRoom.Restart();
+            _cpu.Restart();
             _statistics.Start(Ticker.DefaultInterval, ReportStatistics);
             StartVolumes();
         }
@@ -829,7 +829,7 @@ namespace Rain.Tencent
 
         /// <summary>
         /// OnStatistics and OnNetworkQuality: what this user sends and receives since it entered the room,
-        /// at the bitrates set; the process's share of the CPU since the last report.
+        /// at the bitrates set; the process's share of the CPU since the last report or entering the room (CpuMeter, as Agora and Kwai).
         /// </summary>
         private void ReportStatistics()
         {
@@ -847,12 +847,7 @@ namespace Rain.Tencent
                 }
                 qualities.Add(new TencentRTCQualityInfo { UserId = other.UserId, Quality = QualityExcellent });
             }
-            TimeSpan cpu = Process.GetCurrentProcess().TotalProcessorTime;
-            long now = Stopwatch.GetTimestamp();
-            double wall = (double)(now - _cpuAt) / Stopwatch.Frequency * Environment.ProcessorCount;
-            uint usage = _cpuAt == 0 ? 0 : (uint)Math.Min(100, (cpu - _cpuTime).TotalSeconds / wall * 100);
-            _cpuTime = cpu;
-            _cpuAt = now;
+            uint usage = _cpu.Read();
             if (Room == null)
             {
                 return;
