@@ -295,8 +295,8 @@ namespace Rain.Agora
                 foreach (Remote remote in _remotes.Values)
                 {
                     uint uid = UidOf(remote.Member);
-                    AgoraVideoCanvas canvas;
-                    if (_remoteCanvases.TryGetValue(uid, out canvas) && canvas.View != IntPtr.Zero && Sees(remote.Member) && shown.Add(uid) && !_remotesShown.Contains(uid))
+                    AgoraVideoCanvas canvas = RemoteCanvas(uid);
+                    if (canvas != null && canvas.View != IntPtr.Zero && Sees(remote.Member) && shown.Add(uid) && !_remotesShown.Contains(uid))
                     {
                         Size size = remote.Member.Engine.TxVideoSize;
                         firsts.Add(() => Raise("OnFirstRemoteVideoFrame", uid, size.Width, size.Height, Elapsed));
@@ -683,7 +683,7 @@ namespace Rain.Agora
 
         public int MuteRemoteVideoStream(uint uid, bool mute)
         {
-            return Call(() => MuteRemote(_mutedVideo, uid, mute, RemoteVideo));
+            return Call(() => { MuteRemote(_mutedVideo, uid, mute, RemoteVideo); FirstFrames(); });
         }
 
         public int MuteAllRemoteAudioStreams(bool mute)
@@ -720,7 +720,6 @@ namespace Rain.Agora
             {
                 changed(remote.Member, mute ? REMOTE_REASON_LOCAL_MUTED : REMOTE_REASON_LOCAL_UNMUTED);
             }
-            FirstFrames();
         }
 
         private Member[] Remotes()

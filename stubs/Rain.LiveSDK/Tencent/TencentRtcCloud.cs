@@ -183,6 +183,14 @@ namespace Rain.Tencent
         }
 
         /// <summary>
+        /// Whether the room gets this user's video on stream type (TRTCVideoStreamType): the camera's on the big one, the screen on the sub one.
+        /// </summary>
+        private bool SendsVideo(int type)
+        {
+            return type == StreamSub ? SubStreamOn : !VideoOff;
+        }
+
+        /// <summary>
         /// The size of this user's video on stream type (TRTCVideoStreamType).
         /// </summary>
         private Size VideoSize(int type)
@@ -208,7 +216,7 @@ namespace Rain.Tencent
                     foreach (int type in new[] { StreamBig, StreamSub })
                     {
                         var stream = Tuple.Create(other.UserId, type);
-                        if (RemoteViews.ContainsKey(stream) && (type == StreamSub ? other.Cloud.SubStreamOn : !other.VideoMuted) && shown.Add(stream) && !_shownStreams.Contains(stream))
+                        if (RemoteViews.ContainsKey(stream) && other.Cloud.SendsVideo(type) && shown.Add(stream) && !_shownStreams.Contains(stream))
                         {
                             Size size = other.Cloud.VideoSize(type);
                             firsts.Add(() => Raise("OnFirstVideoFrame", stream.Item1, stream.Item2, size.Width, size.Height));
@@ -227,7 +235,7 @@ namespace Rain.Tencent
                 {
                     foreach (int type in new[] { StreamBig, StreamSub })
                     {
-                        if ((type == StreamSub ? SubStreamOn : !VideoOff) && _sentStreams.Add(type))
+                        if (SendsVideo(type) && _sentStreams.Add(type))
                         {
                             firsts.Add(() => Raise("OnSendFirstLocalVideoFrame", type));
                         }
