@@ -14,7 +14,7 @@ namespace Rain.Live
         internal object Instance { get { return _instance; } }
         #endregion
 
-        protected bool _isJoinedChannel;
+        protected internal bool _isJoinedChannel;
         protected IntPtr _localVideoView;
 
         #region Events

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Threading;
 using Rain.Live;
 using Rain.Live.Kwai;
@@ -102,6 +103,18 @@ namespace Rain.Tests
                 Assert.False(second.JoinChannel(null, channel, "2101", null));
                 Assert.False(second.IsJoined());
                 Assert.Single(errors);
+            }
+            using (RainKwaiRtcEngine engine = Initialized("2301"))
+            {
+                bool joined = false;
+                engine.OnJoinChannelSuccess += () => joined = true;
+                Assert.True(engine.JoinChannel(null, NewChannel(), "2301", null));
+                joined = false;
+                // the SDK's join callback with a failure and its error code
+                typeof(Sdk.KwaiRtcEngineContext).GetMethod("Raise", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(Sdk(engine).Context, new object[] { "OnJoinChannel", new object[] { Sdk(engine).ChannelId, false, 17 } });
+                Assert.False(joined);
+                Assert.False(engine.IsJoined());
             }
             using (var engine = new RainKwaiRtcEngine())
             {

@@ -98,6 +98,14 @@ namespace Rain.Tests
                 Assert.Equal("key", cloud.RoomParams.PrivateMapKey);
                 engine.SwitchRole(TRTCRoleType.TRTCRoleAnchor);
                 Assert.Equal(0, switched);
+                using (RainTencentRtcCloud second = NewEngine())
+                {
+                    bool secondJoined = false;
+                    second.OnJoinChannelSuccess += () => secondJoined = true;
+                    Assert.True(second.JoinChannel("sig", room, "teacher", null));
+                    Assert.False(secondJoined);
+                    Assert.False(second.IsJoined());
+                }
 
                 Assert.True(engine.LeaveChannel());
                 Assert.False(engine.IsJoined());

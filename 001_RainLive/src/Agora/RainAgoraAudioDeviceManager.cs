@@ -329,6 +329,10 @@ namespace Rain.Live.Agora
                     devices.Add(new DeviceInfo(audioDevices[i].Id, audioDevices[i].Name));
                 }
             }
+            if (audioDevices != null)
+            {
+                audioDevices.Dispose();
+            }
             return devices;
         }
         public override System.Collections.Generic.List<DeviceInfo> GetMicDevices()
@@ -342,6 +346,10 @@ namespace Rain.Live.Agora
                 {
                     devices.Add(new DeviceInfo(audioDevices[i].Id, audioDevices[i].Name));
                 }
+            }
+            if (audioDevices != null)
+            {
+                audioDevices.Dispose();
             }
             return devices;
         }

@@ -136,6 +136,10 @@ namespace Rain.Live.Agora
                     devices.Add(new DeviceInfo(videoDevices[i].Id, videoDevices[i].Name));
                 }
             }
+            if (videoDevices != null)
+            {
+                videoDevices.Dispose();
+            }
             return devices;
         }
         public override bool SetVideoDevice(string deviceId)

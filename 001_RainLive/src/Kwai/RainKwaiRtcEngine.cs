@@ -535,6 +535,10 @@ namespace Rain.Live.Kwai
             if (!string.IsNullOrEmpty(_publishingUrl))
             {
                 result = kRemovePublishStreamUrl(_channelId, _publishingUrl) == 0;
+                if (result)
+                {
+                    _publishingUrl = null;
+                }
             }
             return result;
         }

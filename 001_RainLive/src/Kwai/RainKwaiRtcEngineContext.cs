@@ -400,7 +400,14 @@ namespace Rain.Live.Kwai
       }
       if (Engine != null)
       {
-        Engine.DoJoinChannelSuccess();
+        if (success)
+        {
+          Engine.DoJoinChannelSuccess();
+        }
+        else
+        {
+          Engine._isJoinedChannel = false;
+        }
       }
     }
 

@@ -520,7 +520,7 @@ namespace Rain.Live.Tencent
             if ( !_TestingSpeakerDevice )
             {
                 ret = _deviceManager.StartSpeakerDeviceTest(testAudioFilePath);
-                _TestingSpeakerDevice = true;
+                _TestingSpeakerDevice = (ret == 0);
             }
             
             return (ret == 0);
@@ -591,7 +591,7 @@ namespace Rain.Live.Tencent
             if ( !_TestingMicDevice )
             {
                 ret = _deviceManager.StartMicDeviceTest(interval);
-                _TestingMicDevice = true;
+                _TestingMicDevice = (ret == 0);
             }
             
             return (ret == 0);
@@ -752,7 +752,7 @@ namespace Rain.Live.Tencent
                 }
                 
                 ret = _deviceManager.StartCameraDeviceTest(hwnd);
-                _TestingVideoDevice = true;
+                _TestingVideoDevice = (ret == 0);
             }
 
             return (ret == 0);

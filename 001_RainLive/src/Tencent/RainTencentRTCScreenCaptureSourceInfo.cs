@@ -93,12 +93,12 @@ namespace Rain.Live.Tencent {
             set {
                 if (_instance == null) { throw new ObjectDisposedException("RainTencentRTCScreenCaptureSourceInfo", "Object is disposed."); }
                 if(value == null) {
-                    if (_thumbBGRA != null && _thumbBGRA.Instance != null) {
+                    if (ThumbBGRA != null) {
                         _thumbBGRA = null;
                         CurReflectedType.InvokeMember("ThumbBGRA", BindingFlags.SetProperty, null, _instance, new object[] { null });
                     }
                 } else {
-                    if (_thumbBGRA != null && _thumbBGRA.Instance != null) { _thumbBGRA = ThumbBGRA; }
+                    if (_thumbBGRA == null || _thumbBGRA.Instance == null) { _thumbBGRA = ThumbBGRA; }
                     if (_thumbBGRA == null ) {
                         CurReflectedType.InvokeMember("ThumbBGRA", BindingFlags.SetProperty, null, _instance, new object[] { value.Instance });
                         _thumbBGRA = value;
@@ -127,12 +127,12 @@ namespace Rain.Live.Tencent {
             set {
                 if (_instance == null) { throw new ObjectDisposedException("RainTencentRTCScreenCaptureSourceInfo", "Object is disposed."); }
                 if (value == null) {
-                    if (_iconBGRA != null && _iconBGRA.Instance != null) {
+                    if (IconBGRA != null) {
                         _iconBGRA = null;
                         CurReflectedType.InvokeMember("IconBGRA", BindingFlags.SetProperty, null, _instance, new object[] { null });
                     }
                 }else {
-                    if (_iconBGRA != null && _iconBGRA.Instance != null) { _iconBGRA = IconBGRA; }
+                    if (_iconBGRA == null || _iconBGRA.Instance == null) { _iconBGRA = IconBGRA; }
                     if (_iconBGRA == null) {
                         CurReflectedType.InvokeMember("IconBGRA", BindingFlags.SetProperty, null, _instance, new object[] { value.Instance });
                         _iconBGRA = value;

@@ -732,9 +732,9 @@ namespace Rain.Live.Tencent
                 _trtcParams.UserId = userId;
                 _trtcParams.RoomId = cid;
                 _trtcParams.PrivateMapKey = string.IsNullOrEmpty(privateMapKey) ? null : privateMapKey;
+                _isJoinedChannel = true;
                 EnterRoom(ref _trtcParams, _scene);
                 ret = true;
-                _isJoinedChannel = true;
                 if (_CurLocalPreview != null && _CurLocalPreview.Value != _localVideoView)
                 {
                     StartLocalPreview(_localVideoView);
@@ -1245,6 +1245,7 @@ namespace Rain.Live.Tencent
             if (!string.IsNullOrEmpty(_publishingUrl))
             {
                 StopPublishCDNStream();
+                _publishingUrl = null;
             }
             return ret;
         }

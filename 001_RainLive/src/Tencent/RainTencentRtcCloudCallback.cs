@@ -221,7 +221,14 @@ namespace Rain.Live.Tencent
             OnEnterRoom?.Invoke(result);
             if (Engine != null)
             {
-                Engine.DoJoinChannelSuccess();
+                if (result > 0)
+                {
+                    Engine.DoJoinChannelSuccess();
+                }
+                else
+                {
+                    Engine._isJoinedChannel = false;
+                }
             }
         }
         public delegate void ErrorEventHandler(TXLiteAVError errCode, string errMsg, IntPtr arg);
