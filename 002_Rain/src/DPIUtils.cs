@@ -212,9 +212,10 @@ namespace Rain
 
         public static Bitmap GetSreenShot(Rectangle rt, int designW, int designH)
         {
+            Bitmap printscreen = null;
             try
             {
-                Bitmap printscreen = new Bitmap(rt.Width, rt.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+                printscreen = new Bitmap(rt.Width, rt.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 
                 using (Graphics graphics = Graphics.FromImage(printscreen))
                 {
@@ -227,12 +228,22 @@ namespace Rain
 
                 Bitmap dstbmp = new Bitmap(w, h);
 
-                System.Drawing.Graphics.FromImage(dstbmp).DrawImage(printscreen, 0, 0, w, h);
+                using (Graphics graphics = System.Drawing.Graphics.FromImage(dstbmp))
+                {
+                    graphics.DrawImage(printscreen, 0, 0, w, h);
+                }
                 return dstbmp;
             }
             catch (Exception)
             {
 
+            }
+            finally
+            {
+                if (printscreen != null)
+                {
+                    printscreen.Dispose();
+                }
             }
 
             return null;

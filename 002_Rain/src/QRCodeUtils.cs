@@ -25,6 +25,8 @@ namespace Rain
             graphics.FillRectangle(brush, rect);
             graphics.DrawImage(source, border, border, rect, GraphicsUnit.Pixel);
             graphics.Dispose();
+            brush.Dispose();
+            source.Dispose();
             GC.Collect();
             return bitmap;
         }

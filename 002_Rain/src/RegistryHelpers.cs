@@ -121,7 +121,10 @@ namespace Rain
         //HKLM
         public static Object GetRegistryValue(string keyPath, string keyName)
         {
-            return GetRegistryKey(keyPath).GetValue(keyName);
+            using (RegistryKey key = GetRegistryKey(keyPath))
+            {
+                return key?.GetValue(keyName);
+            }
         }
 
         internal static string GetRegistryValue(string regSubKeyStr, string name, RegistryValueKind valueKind)
@@ -277,6 +280,10 @@ namespace Rain
                         installPath = GetInstallPath2(log_handle);
                     }
                 }
+                else
+                {
+                    installPath = GetInstallPath2(log_handle);
+                }
             }
             catch (Exception ex)
             {
@@ -360,7 +367,7 @@ namespace Rain
                 installPath = GetRegistryValue("Software\\RainClassroom", "", RegistryValueKind.String);
                 if (string.IsNullOrEmpty(installPath))
                 {
-                    installPath = GetRegistryValue("Software\\RainClassroom", "", RegistryValueKind.String);
+                    installPath = GetRegistryValue("Software\\Wow6432Node\\RainClassroom", "", RegistryValueKind.String);
                 }
 
                 if (string.IsNullOrEmpty(installPath) || !Directory.Exists(installPath))

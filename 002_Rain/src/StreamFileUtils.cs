@@ -78,6 +78,10 @@ namespace Rain
                     count = BytesToInt(temp);
                     start_index += 4;
                 }
+                else
+                {
+                    break;
+                }
             }
         }
 
@@ -148,7 +152,7 @@ namespace Rain
                 }
                 catch
                 {
-
+                    throw;
                 }
             }
 

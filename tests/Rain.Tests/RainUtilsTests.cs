@@ -1,6 +1,7 @@
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Threading.Tasks;
 using Rain;
 using Xunit;
 
@@ -46,6 +47,12 @@ namespace Rain.Tests
             Assert.Equal(new Size(3, 2), StreamFileUtils.CheckFile(0).Size);
             Assert.Equal(new Size(5, 7), StreamFileUtils.CheckFile(1).Size);
             Assert.Null(StreamFileUtils.CheckFile(2));
+
+            // a bundle with an empty id and no pictures
+            StreamFileUtils.FileToStream("", new string[0], bundle);
+            Assert.True(Task.Run(() => StreamFileUtils.GetStream(bundle)).Wait(5000));
+            Assert.Equal("", StreamFileUtils.ID);
+            Assert.Empty(StreamFileUtils.imageList);
             Directory.Delete(dir, true);
         }
 

@@ -22,6 +22,8 @@ namespace Rain.Tests
             Assert.Equal("stable", RegistryHelpers.GetRegistryValue_HKLM(key, "Channel", RegistryValueKind.String));
             Assert.NotNull(RegistryHelpers.GetRegistryKey(key));
             Assert.Equal(3, RegistryHelpers.GetRegistryValue(key, "Count"));
+            Assert.Null(RegistryHelpers.GetRegistryValue(key + "\\Missing", "Count"));
+            Assert.Null(RegistryHelpers.GetRegistryValue("", "Count"));
             // a value of another kind reads as null
             Assert.Null(RegistryHelpers.GetRegistryValue(key, "Theme", RegistryValueKind.DWord));
             Assert.Null(RegistryHelpers.GetRegistryValue_HKLM(key, "Count", RegistryValueKind.String));
