@@ -14,7 +14,7 @@ namespace Rain.Live
         internal object Instance { get { return _instance; } }
         #endregion
 
-        protected internal bool _isJoinedChannel;
+        protected bool _isJoinedChannel;
         protected IntPtr _localVideoView;
 
         #region Events
@@ -56,6 +56,8 @@ namespace Rain.Live
         public event ReasonEventHandler OnScreenCaptureStoped;
 
         internal void DoJoinChannelSuccess() { if (OnJoinChannelSuccess != null) OnJoinChannelSuccess(); }
+        /// <summary>The SDK's answer to a join: the join event on success, else out of the channel.</summary>
+        internal void JoinChannelResult(bool success) { if (success) DoJoinChannelSuccess(); else _isJoinedChannel = false; }
         internal void DoRejoinChannelSuccess() { if (OnRejoinChannelSuccess != null) OnRejoinChannelSuccess(); }
         internal void DoLeaveChannel() { if (OnLeaveChannel != null) OnLeaveChannel(); }
         internal void DoConnectionLost() { if (OnConnectionLost != null) OnConnectionLost(); }

@@ -400,14 +400,7 @@ namespace Rain.Live.Kwai
       }
       if (Engine != null)
       {
-        if (success)
-        {
-          Engine.DoJoinChannelSuccess();
-        }
-        else
-        {
-          Engine._isJoinedChannel = false;
-        }
+        Engine.JoinChannelResult(success);
       }
     }
 

@@ -221,14 +221,7 @@ namespace Rain.Live.Tencent
             OnEnterRoom?.Invoke(result);
             if (Engine != null)
             {
-                if (result > 0)
-                {
-                    Engine.DoJoinChannelSuccess();
-                }
-                else
-                {
-                    Engine._isJoinedChannel = false;
-                }
+                Engine.JoinChannelResult(result > 0);
             }
         }
         public delegate void ErrorEventHandler(TXLiteAVError errCode, string errMsg, IntPtr arg);
