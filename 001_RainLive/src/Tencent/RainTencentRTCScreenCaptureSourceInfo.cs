@@ -98,7 +98,7 @@ namespace Rain.Live.Tencent {
                         CurReflectedType.InvokeMember("ThumbBGRA", BindingFlags.SetProperty, null, _instance, new object[] { null });
                     }
                 } else {
-                    if (_thumbBGRA == null || _thumbBGRA.Instance == null) { _thumbBGRA = ThumbBGRA; }
+                    _thumbBGRA = ThumbBGRA;
                     if (_thumbBGRA == null ) {
                         CurReflectedType.InvokeMember("ThumbBGRA", BindingFlags.SetProperty, null, _instance, new object[] { value.Instance });
                         _thumbBGRA = value;
@@ -132,7 +132,7 @@ namespace Rain.Live.Tencent {
                         CurReflectedType.InvokeMember("IconBGRA", BindingFlags.SetProperty, null, _instance, new object[] { null });
                     }
                 }else {
-                    if (_iconBGRA == null || _iconBGRA.Instance == null) { _iconBGRA = IconBGRA; }
+                    _iconBGRA = IconBGRA;
                     if (_iconBGRA == null) {
                         CurReflectedType.InvokeMember("IconBGRA", BindingFlags.SetProperty, null, _instance, new object[] { value.Instance });
                         _iconBGRA = value;
