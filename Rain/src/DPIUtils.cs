@@ -222,7 +222,7 @@ namespace Rain
                     graphics.CopyFromScreen(rt.X, rt.Y, 0, 0, rt.Size, CopyPixelOperation.SourceCopy);
                 }
 
-                float s = (float)Math.Min((float)designW / rt.Width, (float)designH / rt.Height);
+                float s = Math.Min((float)designW / rt.Width, (float)designH / rt.Height);
                 int w = (int)(rt.Width * s);
                 int h = (int)(rt.Height * s);
 

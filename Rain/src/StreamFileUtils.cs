@@ -146,14 +146,7 @@ namespace Rain
             }
             catch
             {
-                try
-                {
-                    _Buffer = File.ReadAllBytes(_FileName);
-                }
-                catch
-                {
-                    throw;
-                }
+                _Buffer = File.ReadAllBytes(_FileName);
             }
 
 
