@@ -119,8 +119,7 @@ namespace Rain.Live.Kwai
                 {
                     throw new ObjectDisposedException("RainKwaiRtcStats", "Object is disposed.");
                 }
-                var getValue = CurReflectedType.InvokeMember("TxKBitrate", BindingFlags.GetProperty, null, _instance, null);
-                return (uint)getValue;
+                return (uint)CurReflectedType.InvokeMember("TxKBitrate", BindingFlags.GetProperty, null, _instance, null);
             }
         }
 
@@ -135,8 +134,7 @@ namespace Rain.Live.Kwai
                 {
                     throw new ObjectDisposedException("RainKwaiRtcStats", "Object is disposed.");
                 }
-                var getValue = CurReflectedType.InvokeMember("RxKBitrate", BindingFlags.GetProperty, null, _instance, null);
-                return (uint)getValue;
+                return (uint)CurReflectedType.InvokeMember("RxKBitrate", BindingFlags.GetProperty, null, _instance, null);
             }
         }
 
@@ -151,8 +149,7 @@ namespace Rain.Live.Kwai
                 {
                     throw new ObjectDisposedException("RainKwaiRtcStats", "Object is disposed.");
                 }
-                var getValue = CurReflectedType.InvokeMember("TxAudioKBitrate", BindingFlags.GetProperty, null, _instance, null);
-                return (uint)getValue;
+                return (uint)CurReflectedType.InvokeMember("TxAudioKBitrate", BindingFlags.GetProperty, null, _instance, null);
             }
         }
 
@@ -167,8 +164,7 @@ namespace Rain.Live.Kwai
                 {
                     throw new ObjectDisposedException("RainKwaiRtcStats", "Object is disposed.");
                 }
-                var getValue = CurReflectedType.InvokeMember("RxAudioKBitrate", BindingFlags.GetProperty, null, _instance, null);
-                return (uint)getValue;
+                return (uint)CurReflectedType.InvokeMember("RxAudioKBitrate", BindingFlags.GetProperty, null, _instance, null);
             }
         }
 
@@ -183,8 +179,7 @@ namespace Rain.Live.Kwai
                 {
                     throw new ObjectDisposedException("RainKwaiRtcStats", "Object is disposed.");
                 }
-                var getValue = CurReflectedType.InvokeMember("TxVideoKBitrate", BindingFlags.GetProperty, null, _instance, null);
-                return (uint)getValue;
+                return (uint)CurReflectedType.InvokeMember("TxVideoKBitrate", BindingFlags.GetProperty, null, _instance, null);
             }
         }
 
@@ -199,8 +194,7 @@ namespace Rain.Live.Kwai
                 {
                     throw new ObjectDisposedException("RainKwaiRtcStats", "Object is disposed.");
                 }
-                var getValue = CurReflectedType.InvokeMember("RxVideoKBitrate", BindingFlags.GetProperty, null, _instance, null);
-                return (uint)getValue;
+                return (uint)CurReflectedType.InvokeMember("RxVideoKBitrate", BindingFlags.GetProperty, null, _instance, null);
             }
         }
 
@@ -215,8 +209,7 @@ namespace Rain.Live.Kwai
                 {
                     throw new ObjectDisposedException("RainKwaiRtcStats", "Object is disposed.");
                 }
-                var getValue = CurReflectedType.InvokeMember("CPUAppUsage", BindingFlags.GetProperty, null, _instance, null);
-                return (uint)getValue;
+                return (uint)CurReflectedType.InvokeMember("CPUAppUsage", BindingFlags.GetProperty, null, _instance, null);
             }
         }
 
@@ -231,8 +224,7 @@ namespace Rain.Live.Kwai
                 {
                     throw new ObjectDisposedException("RainKwaiRtcStats", "Object is disposed.");
                 }
-                var getValue = CurReflectedType.InvokeMember("CPUTotalUsage", BindingFlags.GetProperty, null, _instance, null);
-                return (uint)getValue;
+                return (uint)CurReflectedType.InvokeMember("CPUTotalUsage", BindingFlags.GetProperty, null, _instance, null);
             }
         }
 
@@ -247,8 +239,7 @@ namespace Rain.Live.Kwai
                 {
                     throw new ObjectDisposedException("RainKwaiRtcStats", "Object is disposed.");
                 }
-                var getValue = CurReflectedType.InvokeMember("MemoryAppUsageKBytes", BindingFlags.GetProperty, null, _instance, null);
-                return (uint)getValue;
+                return (uint)CurReflectedType.InvokeMember("MemoryAppUsageKBytes", BindingFlags.GetProperty, null, _instance, null);
             }
         }
         #endregion

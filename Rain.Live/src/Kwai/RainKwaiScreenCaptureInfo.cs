@@ -119,8 +119,7 @@ namespace Rain.Live.Kwai
                 {
                     throw new ObjectDisposedException("RainKwaiScreenCaptureInfo", "Object is disposed.");
                 }
-                var getValue = CurReflectedType.InvokeMember("CaptureId", BindingFlags.GetProperty, null, _instance, null);
-                return (long)getValue;
+                return (long)CurReflectedType.InvokeMember("CaptureId", BindingFlags.GetProperty, null, _instance, null);
             }
         }
 
@@ -135,8 +134,7 @@ namespace Rain.Live.Kwai
                 {
                     throw new ObjectDisposedException("RainKwaiScreenCaptureInfo", "Object is disposed.");
                 }
-                var getValue = CurReflectedType.InvokeMember("WindowName", BindingFlags.GetProperty, null, _instance, null);
-                return (string)getValue;
+                return (string)CurReflectedType.InvokeMember("WindowName", BindingFlags.GetProperty, null, _instance, null);
             }
         }
 
@@ -151,8 +149,7 @@ namespace Rain.Live.Kwai
                 {
                     throw new ObjectDisposedException("RainKwaiScreenCaptureInfo", "Object is disposed.");
                 }
-                var getValue = CurReflectedType.InvokeMember("AppName", BindingFlags.GetProperty, null, _instance, null);
-                return (string)getValue;
+                return (string)CurReflectedType.InvokeMember("AppName", BindingFlags.GetProperty, null, _instance, null);
             }
         }
 
@@ -167,8 +164,7 @@ namespace Rain.Live.Kwai
                 {
                     throw new ObjectDisposedException("RainKwaiScreenCaptureInfo", "Object is disposed.");
                 }
-                var getValue = CurReflectedType.InvokeMember("ThumbnailData", BindingFlags.GetProperty, null, _instance, null);
-                return (byte[])getValue;
+                return (byte[])CurReflectedType.InvokeMember("ThumbnailData", BindingFlags.GetProperty, null, _instance, null);
             }
         }
         #endregion

@@ -136,8 +136,7 @@ namespace Rain.Live.Kwai
                 {
                     throw new ObjectDisposedException("RainKwaiVideoCanvas", "Object is disposed.");
                 }
-                var getValue = CurReflectedType.InvokeMember("View", BindingFlags.GetProperty, null, _instance, null);
-                return (IntPtr?)getValue;
+                return (IntPtr?)CurReflectedType.InvokeMember("View", BindingFlags.GetProperty, null, _instance, null);
             }
             set
             {
@@ -160,8 +159,7 @@ namespace Rain.Live.Kwai
                 {
                     throw new ObjectDisposedException("RainKwaiVideoCanvas", "Object is disposed.");
                 }
-                var getValue = CurReflectedType.InvokeMember("RenderScaleMode", BindingFlags.GetProperty, null, _instance, null);
-                return (RenderScaleMode)getValue;
+                return (RenderScaleMode)CurReflectedType.InvokeMember("RenderScaleMode", BindingFlags.GetProperty, null, _instance, null);
             }
             set
             {
@@ -184,8 +182,7 @@ namespace Rain.Live.Kwai
                 {
                     throw new ObjectDisposedException("RainKwaiVideoCanvas", "Object is disposed.");
                 }
-                var getValue = CurReflectedType.InvokeMember("Mirror", BindingFlags.GetProperty, null, _instance, null);
-                return (bool)getValue;
+                return (bool)CurReflectedType.InvokeMember("Mirror", BindingFlags.GetProperty, null, _instance, null);
             }
             set
             {
@@ -208,8 +205,7 @@ namespace Rain.Live.Kwai
                 {
                     throw new ObjectDisposedException("RainKwaiVideoCanvas", "Object is disposed.");
                 }
-                var getValue = CurReflectedType.InvokeMember("ChannelId", BindingFlags.GetProperty, null, _instance, null);
-                return (string)getValue;
+                return (string)CurReflectedType.InvokeMember("ChannelId", BindingFlags.GetProperty, null, _instance, null);
             }
             set
             {
@@ -232,8 +228,7 @@ namespace Rain.Live.Kwai
                 {
                     throw new ObjectDisposedException("RainKwaiVideoCanvas", "Object is disposed.");
                 }
-                var getValue = CurReflectedType.InvokeMember("UserId", BindingFlags.GetProperty, null, _instance, null);
-                return (ulong)getValue;
+                return (ulong)CurReflectedType.InvokeMember("UserId", BindingFlags.GetProperty, null, _instance, null);
             }
             set
             {

@@ -128,8 +128,7 @@ namespace Rain.Live.Kwai
             {
                 throw new ObjectDisposedException("RainKwaiVideoDeviceManager", "Object is disposed.");
             }
-            var getValue = CurReflectedType.InvokeMember("GetVideoDevices", BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, _instance, null);
-            return (int)getValue;
+            return (int)CurReflectedType.InvokeMember("GetVideoDevices", BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, _instance, null);
         }
 
         /// <summary>
@@ -143,8 +142,7 @@ namespace Rain.Live.Kwai
             {
                 throw new ObjectDisposedException("RainKwaiVideoDeviceManager", "Object is disposed.");
             }
-            var getValue = CurReflectedType.InvokeMember("SetDevice", BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, _instance, new object[] { deviceId });
-            return (int)getValue;
+            return (int)CurReflectedType.InvokeMember("SetDevice", BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, _instance, new object[] { deviceId });
         }
 
         /// <summary>
@@ -158,8 +156,7 @@ namespace Rain.Live.Kwai
             {
                 throw new ObjectDisposedException("RainKwaiVideoDeviceManager", "Object is disposed.");
             }
-            var getValue = CurReflectedType.InvokeMember("SetDeviceWithResult", BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, _instance, new object[] { deviceId });
-            return (int)getValue;
+            return (int)CurReflectedType.InvokeMember("SetDeviceWithResult", BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, _instance, new object[] { deviceId });
         }
 
         /// <summary>
@@ -172,8 +169,7 @@ namespace Rain.Live.Kwai
             {
                 throw new ObjectDisposedException("RainKwaiVideoDeviceManager", "Object is disposed.");
             }
-            var getValue = CurReflectedType.InvokeMember("GetDevice", BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, _instance, null);
-            return (int)getValue;
+            return (int)CurReflectedType.InvokeMember("GetDevice", BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, _instance, null);
         }
 
         /// <summary>
@@ -187,8 +183,7 @@ namespace Rain.Live.Kwai
             {
                 throw new ObjectDisposedException("RainKwaiVideoDeviceManager", "Object is disposed.");
             }
-            var getValue = CurReflectedType.InvokeMember("StartDeviceTest", BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, _instance, new object[] { hwnd });
-            return (int)getValue;
+            return (int)CurReflectedType.InvokeMember("StartDeviceTest", BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, _instance, new object[] { hwnd });
         }
 
         /// <summary>
@@ -201,8 +196,7 @@ namespace Rain.Live.Kwai
             {
                 throw new ObjectDisposedException("RainKwaiVideoDeviceManager", "Object is disposed.");
             }
-            var getValue = CurReflectedType.InvokeMember("StopDeviceTest", BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, _instance, null);
-            return (int)getValue;
+            return (int)CurReflectedType.InvokeMember("StopDeviceTest", BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod, null, _instance, null);
         }
 
         private void EngineContext_OnGetDevices(RainKwaiDeviceInfo[] deviceInfos)

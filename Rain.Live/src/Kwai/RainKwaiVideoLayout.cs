@@ -116,8 +116,7 @@ namespace Rain.Live.Kwai
                 {
                     throw new ObjectDisposedException("RainKwaiVideoLayout", "Object is disposed.");
                 }
-                var getValue = CurReflectedType.InvokeMember("UserId", BindingFlags.GetProperty, null, _instance, null);
-                return (ulong)getValue;
+                return (ulong)CurReflectedType.InvokeMember("UserId", BindingFlags.GetProperty, null, _instance, null);
             }
             set
             {
@@ -159,8 +158,7 @@ namespace Rain.Live.Kwai
                 {
                     throw new ObjectDisposedException("RainKwaiVideoLayout", "Object is disposed.");
                 }
-                var getValue = CurReflectedType.InvokeMember("X", BindingFlags.GetProperty, null, _instance, null);
-                return (int)getValue;
+                return (int)CurReflectedType.InvokeMember("X", BindingFlags.GetProperty, null, _instance, null);
             }
             set
             {
@@ -183,8 +181,7 @@ namespace Rain.Live.Kwai
                 {
                     throw new ObjectDisposedException("RainKwaiVideoLayout", "Object is disposed.");
                 }
-                var getValue = CurReflectedType.InvokeMember("Y", BindingFlags.GetProperty, null, _instance, null);
-                return (int)getValue;
+                return (int)CurReflectedType.InvokeMember("Y", BindingFlags.GetProperty, null, _instance, null);
             }
             set
             {
@@ -207,8 +204,7 @@ namespace Rain.Live.Kwai
                 {
                     throw new ObjectDisposedException("RainKwaiVideoLayout", "Object is disposed.");
                 }
-                var getValue = CurReflectedType.InvokeMember("W", BindingFlags.GetProperty, null, _instance, null);
-                return (int)getValue;
+                return (int)CurReflectedType.InvokeMember("W", BindingFlags.GetProperty, null, _instance, null);
             }
             set
             {
@@ -231,8 +227,7 @@ namespace Rain.Live.Kwai
                 {
                     throw new ObjectDisposedException("RainKwaiVideoLayout", "Object is disposed.");
                 }
-                var getValue = CurReflectedType.InvokeMember("H", BindingFlags.GetProperty, null, _instance, null);
-                return (int)getValue;
+                return (int)CurReflectedType.InvokeMember("H", BindingFlags.GetProperty, null, _instance, null);
             }
             set
             {
@@ -287,8 +282,7 @@ namespace Rain.Live.Kwai
                 {
                     throw new ObjectDisposedException("RainKwaiVideoLayout", "Object is disposed.");
                 }
-                var getValue = CurReflectedType.InvokeMember("IsScreenSharing", BindingFlags.GetProperty, null, _instance, null);
-                return (bool)getValue;
+                return (bool)CurReflectedType.InvokeMember("IsScreenSharing", BindingFlags.GetProperty, null, _instance, null);
             }
             set
             {
@@ -311,8 +305,7 @@ namespace Rain.Live.Kwai
                 {
                     throw new ObjectDisposedException("RainKwaiVideoLayout", "Object is disposed.");
                 }
-                var getValue = CurReflectedType.InvokeMember("IsMuted", BindingFlags.GetProperty, null, _instance, null);
-                return (bool)getValue;
+                return (bool)CurReflectedType.InvokeMember("IsMuted", BindingFlags.GetProperty, null, _instance, null);
             }
             set
             {
