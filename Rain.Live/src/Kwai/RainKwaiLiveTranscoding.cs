@@ -536,11 +536,11 @@ namespace Rain.Live.Kwai
             {
                 nArr = Activator.CreateInstance(typeof(List<>).MakeGenericType(new Type[] { RainKwaiVideoLayout.ReflectedType }));
 
-                var nInvoker = nArr.GetType().GetMethod("Add");
+                var nAdd = nArr.GetType().GetMethod("Add");
 
                 foreach (RainKwaiVideoLayout nUser in users)
                 {
-                    nInvoker.Invoke(nArr, new object[] { nUser.Instance });
+                    nAdd.Invoke(nArr, new object[] { nUser.Instance });
                 }
             }
 
@@ -579,19 +579,19 @@ namespace Rain.Live.Kwai
                                         nArr,
                                         null);
 
-                var nInvoker = nArr.GetType().GetProperty("Item");
+                var nItem = nArr.GetType().GetProperty("Item");
 
-                if (nCount > 0 && nInvoker != null)
+                if (nCount > 0 && nItem != null)
                 {
                     nList = new List<RainKwaiVideoLayout>();
 
                     for (int i = 0; i < nCount; i++)
                     {
-                        var nRain = nInvoker.GetValue(nArr, new object[] { i });
+                        var nUser = nItem.GetValue(nArr, new object[] { i });
 
-                        if (nRain != null)
+                        if (nUser != null)
                         {
-                            nList.Add(new RainKwaiVideoLayout(nRain, true));
+                            nList.Add(new RainKwaiVideoLayout(nUser, true));
                         }
                     }
                 }

@@ -100,7 +100,7 @@ namespace Rain.Live.Kwai
         public int Initialize(RainKwaiRtcEngineContext rtcEngineContext)
         {
             if (_instance == null) { throw new ObjectDisposedException("RainKwaiRtcEngine", "Object is disposed."); }
-            if (rtcEngineContext == null || (rtcEngineContext as RainKwaiRtcEngineContext).Instance == null)
+            if (rtcEngineContext == null || rtcEngineContext.Instance == null)
             { throw new ArgumentNullException("rtcEngineContext", "Argument is null."); }
             _rtcEngineContext = rtcEngineContext;
             _rtcEngineContext.Engine = this;
@@ -206,7 +206,7 @@ namespace Rain.Live.Kwai
         public int kSetupLocalVideo(RainKwaiVideoCanvas canvas)
         {
             if (_instance == null) { throw new ObjectDisposedException("RainKwaiRtcEngine", "Object is disposed."); }
-            if (canvas == null || (canvas as RainKwaiVideoCanvas).Instance == null)
+            if (canvas == null || canvas.Instance == null)
             { throw new ArgumentNullException("canvas", "Argument is null."); }
             return (int)CurReflectedType.InvokeMember("SetupLocalVideo",
                         BindingFlags.InvokeMethod | BindingFlags.Instance | BindingFlags.Public,
@@ -215,7 +215,7 @@ namespace Rain.Live.Kwai
         public int kSetupRemoteVideo(RainKwaiVideoCanvas canvas)
         {
             if (_instance == null) { throw new ObjectDisposedException("RainKwaiRtcEngine", "Object is disposed."); }
-            if (canvas == null || (canvas as RainKwaiVideoCanvas).Instance == null)
+            if (canvas == null || canvas.Instance == null)
             { throw new ArgumentNullException("canvas", "Argument is null."); }
             return (int)CurReflectedType.InvokeMember("SetupRemoteVideo",
                         BindingFlags.InvokeMethod | BindingFlags.Instance | BindingFlags.Public,
@@ -224,7 +224,7 @@ namespace Rain.Live.Kwai
         public int kSetupRemoteScreenCapture(RainKwaiVideoCanvas canvas)
         {
             if (_instance == null) { throw new ObjectDisposedException("RainKwaiRtcEngine", "Object is disposed."); }
-            if (canvas == null || (canvas as RainKwaiVideoCanvas).Instance == null)
+            if (canvas == null || canvas.Instance == null)
             { throw new ArgumentNullException("canvas", "Argument is null."); }
             return (int)CurReflectedType.InvokeMember("SetupRemoteScreenCapture",
                         BindingFlags.InvokeMethod | BindingFlags.Instance | BindingFlags.Public,
@@ -282,7 +282,7 @@ namespace Rain.Live.Kwai
         public int kSetLiveTranscoding(string channelId, RainKwaiLiveTranscoding transcoding)
         {
             if (_instance == null) { throw new ObjectDisposedException("RainKwaiRtcEngine", "Object is disposed."); }
-            if (transcoding == null || (transcoding as RainKwaiLiveTranscoding).Instance == null)
+            if (transcoding == null || transcoding.Instance == null)
             { throw new ArgumentNullException("transcoding", "Argument is null."); }
             return (int)CurReflectedType.InvokeMember("SetLiveTranscoding",
                         BindingFlags.InvokeMethod | BindingFlags.Instance | BindingFlags.Public,
@@ -311,10 +311,10 @@ namespace Rain.Live.Kwai
         public bool SetParamsBeforeInit(string appName, string appVersion, string userId)
         {
             var result = false;
-            ulong _userId;
-            if (ulong.TryParse(userId, out _userId))
+            ulong uid;
+            if (ulong.TryParse(userId, out uid))
             {
-                this._userId = _userId;
+                this._userId = uid;
                 this._appName = appName;
                 this._appVersion = appVersion;
                 result = true;
@@ -344,10 +344,10 @@ namespace Rain.Live.Kwai
         public override bool JoinChannel(string token, string channelId, string userId, string privateMapKey)
         {
             var result = false;
-            ulong _userId;
-            if (ulong.TryParse(userId, out _userId))
+            ulong uid;
+            if (ulong.TryParse(userId, out uid))
             {
-                result = kJoinChannel(token, _initialisedAppId, _userId, channelId) == 0;
+                result = kJoinChannel(token, _initialisedAppId, uid, channelId) == 0;
                 if (result)
                 {
                     this._channelId = channelId;
@@ -380,15 +380,15 @@ namespace Rain.Live.Kwai
         public override bool SetupRemoteVideo(string userId, IntPtr handle)
         {
             var result = false;
-            ulong _userId;
-            if (ulong.TryParse(userId, out _userId))
+            ulong remoteUid;
+            if (ulong.TryParse(userId, out remoteUid))
             {
-                if (!_remoteVideoCanvas.ContainsKey(_userId) || _remoteVideoCanvas[_userId] == null)
+                if (!_remoteVideoCanvas.ContainsKey(remoteUid) || _remoteVideoCanvas[remoteUid] == null)
                 {
-                    _remoteVideoCanvas[_userId] = new RainKwaiVideoCanvas(null, RenderScaleMode.FitWithLetterBoxing, false, _channelId, _userId);
+                    _remoteVideoCanvas[remoteUid] = new RainKwaiVideoCanvas(null, RenderScaleMode.FitWithLetterBoxing, false, _channelId, remoteUid);
                 }
-                _remoteVideoCanvas[_userId].View = handle;
-                result = kSetupRemoteVideo(_remoteVideoCanvas[_userId]) == 0;
+                _remoteVideoCanvas[remoteUid].View = handle;
+                result = kSetupRemoteVideo(_remoteVideoCanvas[remoteUid]) == 0;
             }
             return result;
         }
@@ -436,10 +436,10 @@ namespace Rain.Live.Kwai
         public override bool MuteRemoteAudio(string userId, bool mute)
         {
             var result = false;
-            ulong _userId;
-            if (ulong.TryParse(userId, out _userId))
+            ulong remoteUid;
+            if (ulong.TryParse(userId, out remoteUid))
             {
-                result = kMuteRemoteAudioStream(_channelId, _userId, mute) == 0;
+                result = kMuteRemoteAudioStream(_channelId, remoteUid, mute) == 0;
             }
             return result;
         }
@@ -447,10 +447,10 @@ namespace Rain.Live.Kwai
         public override bool MuteRemoteVideo(string userId, bool mute)
         {
             var result = false;
-            ulong _userId;
-            if (ulong.TryParse(userId, out _userId))
+            ulong remoteUid;
+            if (ulong.TryParse(userId, out remoteUid))
             {
-                result = kMuteRemoteVideoStream(_channelId, _userId, mute) == 0;
+                result = kMuteRemoteVideoStream(_channelId, remoteUid, mute) == 0;
             }
             return result;
         }
@@ -486,7 +486,6 @@ namespace Rain.Live.Kwai
                     }
                 case RainRtcScreenCaptureSourceInfo._TypeSource.Screen:
                     {
-                        var bounds = source.Bounds;
                         result = kStartScreenCaptureByDisplay(_channelId, (long)source.SourceId, null);
                         break;
                     }

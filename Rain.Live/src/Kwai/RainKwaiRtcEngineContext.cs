@@ -464,11 +464,11 @@ namespace Rain.Live.Kwai
       }
     }
 
-    private void DoSetDevice(string channel_id, bool success, int errCode)
+    private void DoSetDevice(string device_id, bool success, int errCode)
     {
       if (OnSetDevice != null)
       {
-        OnSetDevice(channel_id, success, errCode);
+        OnSetDevice(device_id, success, errCode);
       }
     }
 
