@@ -197,15 +197,15 @@ namespace Rain.Live.Tencent
                 {
                     int length = (int)array.GetType().InvokeMember("Length", BindingFlags.GetProperty, null, array, null);
 
-                    PropertyInfo pp = array.GetType().GetProperty("Item");
+                    PropertyInfo propItem = array.GetType().GetProperty("Item");
 
-                    if (length > 0 && pp != null)
+                    if (length > 0 && propItem != null)
                     {
                         _localStatistics = new List<RainTencentRTCLocalStatistics>();
 
                         for (int i = 0; i < length; i++)
                         {
-                            var obj = pp.GetValue(array, new object[] { i });
+                            var obj = propItem.GetValue(array, new object[] { i });
 
                             if (obj != null)
                                 _localStatistics.Add(new RainTencentRTCLocalStatistics(obj));
@@ -235,15 +235,15 @@ namespace Rain.Live.Tencent
                 {
                     int length = (int)array.GetType().InvokeMember("Length", BindingFlags.GetProperty, null, array, null);
 
-                    PropertyInfo pp = array.GetType().GetProperty("Item");
+                    PropertyInfo propItem = array.GetType().GetProperty("Item");
 
-                    if (length > 0 && pp != null)
+                    if (length > 0 && propItem != null)
                     {
                         _remoteStatistics = new List<RainTencentRTCRemoteStatistics>();
 
                         for (int i = 0; i < length; i++)
                         {
-                            var obj = pp.GetValue(array, new object[] { i });
+                            var obj = propItem.GetValue(array, new object[] { i });
 
                             if (obj != null)
                                 _remoteStatistics.Add(new RainTencentRTCRemoteStatistics(obj));

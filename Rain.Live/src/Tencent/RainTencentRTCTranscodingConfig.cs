@@ -238,8 +238,7 @@ namespace Rain.Live.Tencent
         public override void SetBackgroundImage(object image)
         {
             if (_instance == null) throw new ObjectDisposedException("RainTencentRTCTranscodingConfig", "Object is disposed.");
-            String textstring = image as String;
-            CurReflectedType.InvokeMember("BackgroundImage", (BindingFlags.Instance | BindingFlags.SetProperty | BindingFlags.Public), null, _instance, new object[] { textstring });
+            CurReflectedType.InvokeMember("BackgroundImage", (BindingFlags.Instance | BindingFlags.SetProperty | BindingFlags.Public), null, _instance, new object[] { image as String });
         }
 
         public override object GetBackgroundImage()
@@ -316,12 +315,12 @@ namespace Rain.Live.Tencent
         {
             get
             {
-                return (Rain.Live.AudioChannels)TAudioChannels;
+                return TAudioChannels;
             }
 
             set
             {
-                TAudioChannels = (AudioChannels)value;
+                TAudioChannels = value;
             }
         }
 
@@ -331,26 +330,26 @@ namespace Rain.Live.Tencent
         public System.Collections.Generic.List<RainTencentRTCMixUser> GetMixUsersArray()
         {
             if (_instance == null) throw new ObjectDisposedException("RainTencentRTCTranscodingConfig", "Object is disposed.");
-            object textobjects = CurReflectedType.InvokeMember("GetMixUsersArray", (BindingFlags.Instance | BindingFlags.InvokeMethod | BindingFlags.Public), null, _instance, null);
-            System.Collections.Generic.List<RainTencentRTCMixUser> textusers = null;
-            if (textobjects != null)
+            object lUsers = CurReflectedType.InvokeMember("GetMixUsersArray", (BindingFlags.Instance | BindingFlags.InvokeMethod | BindingFlags.Public), null, _instance, null);
+            System.Collections.Generic.List<RainTencentRTCMixUser> mixUsers = null;
+            if (lUsers != null)
             {
-                int lCount = (int)textobjects.GetType().InvokeMember("Count", (BindingFlags.Instance | BindingFlags.GetProperty | BindingFlags.Public), null, textobjects, null);
-                System.Reflection.PropertyInfo textProperty = textobjects.GetType().GetProperty("Item");
-                if ((lCount > 0) && (textProperty != null))
+                int lCount = (int)lUsers.GetType().InvokeMember("Count", (BindingFlags.Instance | BindingFlags.GetProperty | BindingFlags.Public), null, lUsers, null);
+                System.Reflection.PropertyInfo propItem = lUsers.GetType().GetProperty("Item");
+                if ((lCount > 0) && (propItem != null))
                 {
-                    textusers = new System.Collections.Generic.List<RainTencentRTCMixUser>();
+                    mixUsers = new System.Collections.Generic.List<RainTencentRTCMixUser>();
                     for (int i = 0; i < lCount; i++)
                     {
-                        object lUser = textProperty.GetValue(textobjects, new object[] { i });
+                        object lUser = propItem.GetValue(lUsers, new object[] { i });
                         if (lUser != null)
                         {
-                            textusers.Add(new RainTencentRTCMixUser(lUser, true));
+                            mixUsers.Add(new RainTencentRTCMixUser(lUser, true));
                         }
                     }
                 }
             }
-            return textusers;
+            return mixUsers;
         }
 
         //设置混流时每一路主播画面的位置和大小，以及对应的音频和自定义消息内容。结果会替代 setVideoMuteImage 设置的画面
@@ -373,27 +372,27 @@ namespace Rain.Live.Tencent
 
         public override void SetUsers(System.Collections.Generic.List<RainRtcTranscodingUser> users)
         {
-            System.Collections.Generic.List<RainTencentRTCMixUser> textusers = null;
+            System.Collections.Generic.List<RainTencentRTCMixUser> mixUsers = null;
             if ((users != null) && (users.Count > 0))
             {
-                textusers = new System.Collections.Generic.List<RainTencentRTCMixUser>();
+                mixUsers = new System.Collections.Generic.List<RainTencentRTCMixUser>();
                 for (int i = 0; i < users.Count; i++)
                 {
                     if ((users[i] is RainTencentRTCMixUser) && (users[i].Instance != null))
-                        textusers.Add(users[i] as RainTencentRTCMixUser);
+                        mixUsers.Add(users[i] as RainTencentRTCMixUser);
                 }
             }
-            SetMixUsersArray(textusers);
+            SetMixUsersArray(mixUsers);
         }
 
         //获取混流时每一路主播画面的位置和大小，以及对应的音频绑定和自定义消息内容（如果之前有设置过）
         public override System.Collections.Generic.List<RainRtcTranscodingUser> GetUsers()
         {
             System.Collections.Generic.List<RainRtcTranscodingUser> result = null;
-            System.Collections.Generic.List<RainTencentRTCMixUser> textusers = GetMixUsersArray();
-            if ((textusers != null) && (textusers.Count > 0))
+            System.Collections.Generic.List<RainTencentRTCMixUser> mixUsers = GetMixUsersArray();
+            if ((mixUsers != null) && (mixUsers.Count > 0))
             {
-                result = new System.Collections.Generic.List<RainRtcTranscodingUser>(textusers);
+                result = new System.Collections.Generic.List<RainRtcTranscodingUser>(mixUsers);
             }
             return result;
         }

@@ -749,13 +749,12 @@ namespace Rain.Live.Tencent
         /// <returns></returns>
         public override bool LeaveChannel()
         {
-            bool ret = true;
             if(_isJoinedChannel)
             {
                 ExitRoom();
                 _isJoinedChannel = false;
             }
-            return ret;
+            return true;
         }
 
         /// <summary>
@@ -1241,13 +1240,12 @@ namespace Rain.Live.Tencent
         /// <returns></returns>
         public override bool StopPublishing()
         {
-            bool ret = true;
             if (!string.IsNullOrEmpty(_publishingUrl))
             {
                 StopPublishCDNStream();
                 _publishingUrl = null;
             }
-            return ret;
+            return true;
         }
         #endregion
     }

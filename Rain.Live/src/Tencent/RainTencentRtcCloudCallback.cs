@@ -500,35 +500,32 @@ namespace Rain.Live.Tencent
         {
             if (OnUserVoiceVolume != null || Engine != null)
             {
-                var volume = new RainTencentRTCVolumeInfo[userVolumesCount];
+                var volumes = new RainTencentRTCVolumeInfo[userVolumesCount];
                 if (userVolumesCount > 0 && userVolumes != null)
                 {
                     for (int i = 0; i < userVolumesCount; i++)
                     {
                         if (userVolumes[i] != null)
                         {
-                            volume[i] = new RainTencentRTCVolumeInfo(userVolumes[i]);
+                            volumes[i] = new RainTencentRTCVolumeInfo(userVolumes[i]);
                         }
                     }
                 }
-                OnUserVoiceVolume?.Invoke(volume, userVolumesCount, totalVolume);
+                OnUserVoiceVolume?.Invoke(volumes, userVolumesCount, totalVolume);
                 if (Engine != null)
                 {
                     var infos = new List<RainRtcVolumeInfo>();
-                    if (volume.Length > 0)
+                    if (volumes.Length > 0)
                     {
-                        for (int i = 0; i < volume.Length; i++)
+                        for (int i = 0; i < volumes.Length; i++)
                         {
-                            if (volume[i] != null && (volume[i].Volume > 0 || string.IsNullOrEmpty(volume[i].UserId)))
+                            if (volumes[i] != null && (volumes[i].Volume > 0 || string.IsNullOrEmpty(volumes[i].UserId)))
                             {
-                                infos.Add(new RainRtcVolumeInfo(volume[i].UserId, volume[i].Volume));
+                                infos.Add(new RainRtcVolumeInfo(volumes[i].UserId, volumes[i].Volume));
                             }
                         }
                     }
-                    if (Engine != null)
-                    {
-                        Engine.DoAudioVolumeIndication(infos.ToArray(), (uint)infos.Count, (int)totalVolume);
-                    }
+                    Engine.DoAudioVolumeIndication(infos.ToArray(), (uint)infos.Count, (int)totalVolume);
                 }
             }
         }
