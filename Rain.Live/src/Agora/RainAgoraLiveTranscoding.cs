@@ -329,8 +329,8 @@ namespace Rain.Live.Agora
         /// </summary>
         public override Rain.Live.AudioSampleRateType AudioSampleRate
         {
-            get { return (Rain.Live.AudioSampleRateType)AAudioSampleRate; }
-            set { AAudioSampleRate = (AudioSampleRateType)value; }
+            get { return AAudioSampleRate; }
+            set { AAudioSampleRate = value; }
         }
 
         /// <summary>

@@ -132,10 +132,9 @@ namespace Rain.Live.Agora
 
             _rtcEngineContext = rtcEngineContext;
             _rtcEngineContext.Engine = this;
-            var iret = CurReflectedType.InvokeMember("Initialize",
+            return (int)CurReflectedType.InvokeMember("Initialize",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { rtcEngineContext.Instance });
-            return (int)iret;
         }
 
         /// <summary>
@@ -157,10 +156,9 @@ namespace Rain.Live.Agora
         public int JoinChannel(string token, string channelId, string info, uint uid)
         {
             if (_instance == null) throw new ObjectDisposedException("RainAgoraRtcEngine", "Object is disposed.");
-            var iret = CurReflectedType.InvokeMember("JoinChannel",
+            return (int)CurReflectedType.InvokeMember("JoinChannel",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { token, channelId, info, uid });
-            return (int)iret;
         }
 
         /// <summary>
@@ -176,10 +174,9 @@ namespace Rain.Live.Agora
         public int SwitchChannel(string token, string channelId)
         {
             if (_instance == null) throw new ObjectDisposedException("RainAgoraRtcEngine", "Object is disposed.");
-            var iret = CurReflectedType.InvokeMember("SwitchChannel",
+            return (int)CurReflectedType.InvokeMember("SwitchChannel",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { token, channelId });
-            return (int)iret;
         }
 
         /// <summary>
@@ -189,10 +186,9 @@ namespace Rain.Live.Agora
         public int iLeaveChannel()
         {
             if (_instance == null) throw new ObjectDisposedException("RainAgoraRtcEngine", "Object is disposed.");
-            var iret = CurReflectedType.InvokeMember("LeaveChannel",
+            return (int)CurReflectedType.InvokeMember("LeaveChannel",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { });
-            return (int)iret;
         }
 
         /// <summary>
@@ -218,10 +214,9 @@ namespace Rain.Live.Agora
         public int RenewToken(string token)
         {
             if (_instance == null) throw new ObjectDisposedException("RainAgoraRtcEngine", "Object is disposed.");
-            var iret = CurReflectedType.InvokeMember("RenewToken",
+            return (int)CurReflectedType.InvokeMember("RenewToken",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { token });
-            return (int)iret;
         }
 
         /// <summary>
@@ -233,11 +228,9 @@ namespace Rain.Live.Agora
         {
             if (_instance == null) throw new ObjectDisposedException("RainAgoraRtcEngine", "Object is disposed.");
 
-            var iret = CurReflectedType.InvokeMember("SetChannelProfile",
+            return (int)CurReflectedType.InvokeMember("SetChannelProfile",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { (int)profile });
-
-            return (int)iret;
         }
 
         /// <summary>
@@ -249,11 +242,9 @@ namespace Rain.Live.Agora
         {
             if (_instance == null) throw new ObjectDisposedException("RainAgoraRtcEngine", "Object is disposed.");
 
-            var iret = CurReflectedType.InvokeMember("SetClientRole",
+            return (int)CurReflectedType.InvokeMember("SetClientRole",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { (int)role });
-
-            return (int)iret;
         }
 
         /// <summary>
@@ -278,11 +269,9 @@ namespace Rain.Live.Agora
         {
             if (_instance == null) throw new ObjectDisposedException("RainAgoraRtcEngine", "Object is disposed.");
 
-            var iret = CurReflectedType.InvokeMember("EnableAudioVolumeIndication",
+            return (int)CurReflectedType.InvokeMember("EnableAudioVolumeIndication",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { interval, smooth, report_vad });
-
-            return (int)iret;
         }
 
         /// <summary>
@@ -301,11 +290,9 @@ namespace Rain.Live.Agora
         {
             if (_instance == null) throw new ObjectDisposedException("RainAgoraRtcEngine", "Object is disposed.");
 
-            var iret = CurReflectedType.InvokeMember("EnableVideo",
+            return (int)CurReflectedType.InvokeMember("EnableVideo",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { enable });
-
-            return (int)iret;
         }
 
         /// <summary>
@@ -320,11 +307,9 @@ namespace Rain.Live.Agora
         {
             if (_instance == null) throw new ObjectDisposedException("RainAgoraRtcEngine", "Object is disposed.");
 
-            var iret = CurReflectedType.InvokeMember("EnableAudio",
+            return (int)CurReflectedType.InvokeMember("EnableAudio",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { enable });
-
-            return (int)iret;
         }
 
         /// <summary>
@@ -345,11 +330,9 @@ namespace Rain.Live.Agora
         {
             if (_instance == null) throw new ObjectDisposedException("RainAgoraRtcEngine", "Object is disposed.");
 
-            var iret = CurReflectedType.InvokeMember("EnableLocalVideo",
+            return (int)CurReflectedType.InvokeMember("EnableLocalVideo",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { enable });
-
-            return (int)iret;
         }
 
         /// <summary>
@@ -370,11 +353,9 @@ namespace Rain.Live.Agora
         {
             if (_instance == null) throw new ObjectDisposedException("RainAgoraRtcEngine", "Object is disposed.");
 
-            var iret = CurReflectedType.InvokeMember("MuteLocalVideoStream",
+            return (int)CurReflectedType.InvokeMember("MuteLocalVideoStream",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { mute });
-
-            return (int)iret;
         }
 
         /// <summary>
@@ -388,11 +369,9 @@ namespace Rain.Live.Agora
         {
             if (_instance == null) throw new ObjectDisposedException("RainAgoraRtcEngine", "Object is disposed.");
 
-            var iret = CurReflectedType.InvokeMember("MuteRemoteVideoStream",
+            return (int)CurReflectedType.InvokeMember("MuteRemoteVideoStream",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { uid, mute });
-
-            return (int)iret;
         }
 
         /// <summary>
@@ -407,11 +386,9 @@ namespace Rain.Live.Agora
         {
             if (_instance == null) throw new ObjectDisposedException("RainAgoraRtcEngine", "Object is disposed.");
 
-            var iret = CurReflectedType.InvokeMember("MuteAllRemoteVideoStreams",
+            return (int)CurReflectedType.InvokeMember("MuteAllRemoteVideoStreams",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { mute });
-
-            return (int)iret;
         }
 
         /// <summary>
@@ -428,11 +405,9 @@ namespace Rain.Live.Agora
         {
             if (_instance == null) throw new ObjectDisposedException("RainAgoraRtcEngine", "Object is disposed.");
 
-            var iret = CurReflectedType.InvokeMember("EnableLocalAudio",
+            return (int)CurReflectedType.InvokeMember("EnableLocalAudio",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { enable });
-
-            return (int)iret;
         }
 
         /// <summary>
@@ -449,11 +424,9 @@ namespace Rain.Live.Agora
         {
             if (_instance == null) throw new ObjectDisposedException("RainAgoraRtcEngine", "Object is disposed.");
 
-            var iret = CurReflectedType.InvokeMember("MuteLocalAudioStream",
+            return (int)CurReflectedType.InvokeMember("MuteLocalAudioStream",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { mute });
-
-            return (int)iret;
         }
 
         /// <summary>
@@ -469,11 +442,9 @@ namespace Rain.Live.Agora
         {
             if (_instance == null) throw new ObjectDisposedException("RainAgoraRtcEngine", "Object is disposed.");
 
-            var iret = CurReflectedType.InvokeMember("MuteRemoteAudioStream",
+            return (int)CurReflectedType.InvokeMember("MuteRemoteAudioStream",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { uid, mute });
-
-            return (int)iret;
         }
 
         /// <summary>
@@ -488,11 +459,9 @@ namespace Rain.Live.Agora
         {
             if (_instance == null) throw new ObjectDisposedException("RainAgoraRtcEngine", "Object is disposed.");
 
-            var iret = CurReflectedType.InvokeMember("MuteAllRemoteAudioStreams",
+            return (int)CurReflectedType.InvokeMember("MuteAllRemoteAudioStreams",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { mute });
-
-            return (int)iret;
         }
 
         /// <summary>
@@ -515,11 +484,9 @@ namespace Rain.Live.Agora
             if (canvas == null || canvas.Instance == null)
                 throw new ArgumentNullException("canvas", "Argument is null.");
 
-            var iret = CurReflectedType.InvokeMember("SetupLocalVideo",
+            return (int)CurReflectedType.InvokeMember("SetupLocalVideo",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { canvas.Instance });
-
-            return (int)iret;
         }
 
         /// <summary>
@@ -537,11 +504,9 @@ namespace Rain.Live.Agora
             if (canvas == null || canvas.Instance == null)
                 throw new ArgumentNullException("canvas", "Argument is null.");
 
-            var iret = CurReflectedType.InvokeMember("SetupRemoteVideo",
+            return (int)CurReflectedType.InvokeMember("SetupRemoteVideo",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { canvas.Instance });
-
-            return (int)iret;
         }
 
         /// <summary>
@@ -559,11 +524,9 @@ namespace Rain.Live.Agora
         {
             if (_instance == null) throw new ObjectDisposedException("RainAgoraRtcEngine", "Object is disposed.");
 
-            var iret = CurReflectedType.InvokeMember("StartPreview",
+            return (int)CurReflectedType.InvokeMember("StartPreview",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] {});
-
-            return (int)iret;
         }
 
         /// <summary>
@@ -583,11 +546,9 @@ namespace Rain.Live.Agora
         {
             if (_instance == null) throw new ObjectDisposedException("RainAgoraRtcEngine", "Object is disposed.");
 
-            var iret = CurReflectedType.InvokeMember("StopPreview",
+            return (int)CurReflectedType.InvokeMember("StopPreview",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { });
-
-            return (int)iret;
         }
 
         /// <summary>
@@ -611,11 +572,9 @@ namespace Rain.Live.Agora
             object reg = null;
             if (regionRect != null && regionRect.Instance != null) reg = regionRect.Instance;
 
-            var iret = CurReflectedType.InvokeMember("StartScreenCaptureByScreenRect",
+            return (int)CurReflectedType.InvokeMember("StartScreenCaptureByScreenRect",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { screenRect.Instance, reg, captureParams.Instance });
-
-            return (int)iret;
         }
 
         /// <summary>
@@ -639,11 +598,9 @@ namespace Rain.Live.Agora
             object reg = null;
             if (regionRect != null && regionRect.Instance != null) reg = regionRect.Instance;
 
-            var iret = CurReflectedType.InvokeMember("StartScreenCaptureByWindowId",
+            return (int)CurReflectedType.InvokeMember("StartScreenCaptureByWindowId",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { windowId, reg, captureParams.Instance });
-
-            return (int)iret;
         }
 
         /// <summary>
@@ -660,11 +617,9 @@ namespace Rain.Live.Agora
         {
             if (_instance == null) throw new ObjectDisposedException("RainAgoraRtcEngine", "Object is disposed.");
 
-            var iret = CurReflectedType.InvokeMember("SetScreenCaptureContentHint",
+            return (int)CurReflectedType.InvokeMember("SetScreenCaptureContentHint",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { (int)contentHint });
-
-            return (int)iret;
         }
 
         /// <summary>
@@ -678,11 +633,9 @@ namespace Rain.Live.Agora
             if (captureParams == null || captureParams.Instance == null)
                 throw new ArgumentNullException("captureParams", "Argument is null.");
 
-            var iret = CurReflectedType.InvokeMember("UpdateScreenCaptureParameters",
+            return (int)CurReflectedType.InvokeMember("UpdateScreenCaptureParameters",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { captureParams.Instance });
-
-            return (int)iret;
         }
 
         /// <summary>
@@ -698,11 +651,9 @@ namespace Rain.Live.Agora
             object reg = null;
             if (regionRect != null && regionRect.Instance != null) reg = regionRect.Instance;
 
-            var iret = CurReflectedType.InvokeMember("UpdateScreenCaptureRegion",
+            return (int)CurReflectedType.InvokeMember("UpdateScreenCaptureRegion",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { reg });
-
-            return (int)iret;
         }
 
         /// <summary>
@@ -713,11 +664,9 @@ namespace Rain.Live.Agora
         {
             if (_instance == null) throw new ObjectDisposedException("RainAgoraRtcEngine", "Object is disposed.");
 
-            var iret = CurReflectedType.InvokeMember("StopScreenCapture",
+            return (int)CurReflectedType.InvokeMember("StopScreenCapture",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { });
-
-            return (int)iret;
         }
 
         /// <summary>
@@ -737,11 +686,9 @@ namespace Rain.Live.Agora
         {
             if (_instance == null) throw new ObjectDisposedException("RainAgoraRtcEngine", "Object is disposed.");
 
-            var iret = CurReflectedType.InvokeMember("AddPublishStreamUrl",
+            return (int)CurReflectedType.InvokeMember("AddPublishStreamUrl",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { url, transcodingEnabled });
-
-            return (int)iret;
         }
 
         /// <summary>
@@ -763,11 +710,9 @@ namespace Rain.Live.Agora
         {
             if (_instance == null) throw new ObjectDisposedException("RainAgoraRtcEngine", "Object is disposed.");
 
-            var iret = CurReflectedType.InvokeMember("RemovePublishStreamUrl",
+            return (int)CurReflectedType.InvokeMember("RemovePublishStreamUrl",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { url });
-
-            return (int)iret;
         }
 
         /// <summary>
@@ -802,11 +747,9 @@ namespace Rain.Live.Agora
             if (transcoding == null || transcoding.Instance == null)
                 throw new ArgumentNullException("transcoding", "Argument is null.");
 
-            var iret = CurReflectedType.InvokeMember("SetLiveTranscoding",
+            return (int)CurReflectedType.InvokeMember("SetLiveTranscoding",
                 BindingFlags.Public | BindingFlags.Instance | BindingFlags.InvokeMethod,
                 null, _instance, new object[] { transcoding.Instance });
-
-            return (int)iret;
         }
         #endregion
         
@@ -1212,12 +1155,12 @@ namespace Rain.Live.Agora
 
             switch (source.Type)
             {
-                case 0:
+                case RainRtcScreenCaptureSourceInfo._TypeSource.Window:
                     iret = StartScreenCaptureByWindowId(source.SourceId,
                         new RainAgoraRectangle(regionRect.X, regionRect.Y, regionRect.Width, regionRect.Height),
                         _screenCaptureParams);
                     break;
-                case 1:
+                case RainRtcScreenCaptureSourceInfo._TypeSource.Screen:
                     RainRectangle scr = source.Bounds;
                     iret = StartScreenCaptureByScreenRect(new RainAgoraRectangle(scr.X, scr.Y, scr.Width, scr.Height),
                         new RainAgoraRectangle(regionRect.X, regionRect.Y, regionRect.Width, regionRect.Height),

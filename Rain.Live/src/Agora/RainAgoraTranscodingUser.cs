@@ -303,18 +303,18 @@ namespace Rain.Live.Agora
             }
             set
             {
-                int rightAdd = this.X + this.Width;
+                int right = this.X + this.Width;
                 if (value)
                 {
-                    if (rightAdd > 0)
+                    if (right > 0)
                     {
                         this._lastViewX = this.X;
-                        this.X -= (rightAdd + 1);
+                        this.X -= (right + 1);
                     }
                 }
                 else
                 {
-                    if (rightAdd <= 0)
+                    if (right <= 0)
                     {
                         this.X = this._lastViewX;
                     }
