@@ -68,7 +68,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L1_InitializeSetsUpTheSdkAndDisposeReleasesIt()
+        public void InitializeSetsUpTheSdkAndDisposeReleasesIt()
         {
             var engine = new RainAgoraRtcEngine();
             Assert.True(engine.Initialize("agora-app"));
@@ -85,7 +85,7 @@ namespace Rain.Tests
         }
     
         [Fact]
-        public void L2_JoinAndLeaveAChannelWithTheirEvents()
+        public void JoinAndLeaveAChannelWithTheirEvents()
         {
             string channel = NewChannel(), other = NewChannel();
             using (RainAgoraRtcEngine engine = Initialized())
@@ -112,7 +112,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L2_JoinAndLeaveAreRefusedWhereTheyCannotBe()
+        public void JoinAndLeaveAreRefusedWhereTheyCannotBe()
         {
             string channel = NewChannel();
             using (RainAgoraRtcEngine first = Initialized(), second = Initialized())
@@ -131,7 +131,7 @@ namespace Rain.Tests
         }
     
         [Fact]
-        public void L3_LocalAudioAndVideoAreEnabledMutedAndPreviewedOnAWindow()
+        public void LocalAudioAndVideoAreEnabledMutedAndPreviewedOnAWindow()
         {
             using (RainAgoraRtcEngine engine = Initialized())
             {
@@ -155,7 +155,7 @@ namespace Rain.Tests
         }
     
         [Fact]
-        public void L4_RemoteUsersArriveChangeAreMutedAndLeave()
+        public void RemoteUsersArriveChangeAreMutedAndLeave()
         {
             string channel = NewChannel();
             using (RainAgoraRtcEngine teacher = Initialized(), student = Initialized())
@@ -187,7 +187,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L4_RemoteCallsRefuseANonNumericUserId()
+        public void RemoteCallsRefuseANonNumericUserId()
         {
             using (RainAgoraRtcEngine engine = Initialized())
             {
@@ -198,7 +198,7 @@ namespace Rain.Tests
         }
     
         [Fact]
-        public void L5_MicrophonesAndSpeakersAreListedChosenSetAndTested()
+        public void MicrophonesAndSpeakersAreListedChosenSetAndTested()
         {
             using (RainAgoraRtcEngine engine = Initialized())
             {
@@ -242,7 +242,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L5_L6_UnknownDevicesAreRefusedAndVolumesKeptInRange()
+        public void UnknownDevicesAreRefusedAndVolumesKeptInRange()
         {
             using (RainAgoraRtcEngine engine = Initialized())
             {
@@ -259,7 +259,7 @@ namespace Rain.Tests
         }
     
         [Fact]
-        public void L6_CamerasAreListedChosenAndTestedOnAWindow()
+        public void CamerasAreListedChosenAndTestedOnAWindow()
         {
             using (RainAgoraRtcEngine engine = Initialized())
             {
@@ -284,7 +284,7 @@ namespace Rain.Tests
         }
     
         [Fact]
-        public void L7_AScreenRegionOrAWindowIsSharedUpdatedAndStopped()
+        public void AScreenRegionOrAWindowIsSharedUpdatedAndStopped()
         {
             using (RainAgoraRtcEngine engine = Initialized())
             {
@@ -311,7 +311,7 @@ namespace Rain.Tests
         }
     
         [Fact]
-        public void L8_AMixedLayoutIsSetAndPublishedToAUrl()
+        public void AMixedLayoutIsSetAndPublishedToAUrl()
         {
             string channel = NewChannel();
             using (RainAgoraRtcEngine engine = Initialized())
@@ -351,7 +351,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L8_PublishingNeedsAUrlAndAChannelAndStoppingWithoutOneDoesNothing()
+        public void PublishingNeedsAUrlAndAChannelAndStoppingWithoutOneDoesNothing()
         {
             using (RainAgoraRtcEngine engine = Initialized())
             {
@@ -365,7 +365,7 @@ namespace Rain.Tests
         }
     
         [Fact]
-        public void L9_StatisticsQualityAndVolumesComeWhileInAChannel()
+        public void StatisticsQualityAndVolumesComeWhileInAChannel()
         {
             string channel = NewChannel();
             using (RainAgoraRtcEngine teacher = Initialized(), student = Initialized())

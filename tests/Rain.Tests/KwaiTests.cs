@@ -48,7 +48,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L1_InitializeSetsUpTheSdkAndDisposeReleasesIt()
+        public void InitializeSetsUpTheSdkAndDisposeReleasesIt()
         {
             var engine = new RainKwaiRtcEngine();
             Assert.True(engine.SetParamsBeforeInit("RainClassroom", "5.0", "1001"));
@@ -66,7 +66,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L2_JoinAndLeaveAChannelWithTheirEvents()
+        public void JoinAndLeaveAChannelWithTheirEvents()
         {
             string channel = NewChannel();
             using (RainKwaiRtcEngine engine = Initialized("2001"))
@@ -88,7 +88,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L2_JoinAndLeaveAreRefusedWhereWrong()
+        public void JoinAndLeaveAreRefusedWhereWrong()
         {
             string channel = NewChannel();
             using (RainKwaiRtcEngine first = Initialized("2101"), second = Initialized("2101"))
@@ -123,7 +123,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L3_LocalAudioAndVideoOnALocalCanvas()
+        public void LocalAudioAndVideoOnALocalCanvas()
         {
             using (RainKwaiRtcEngine engine = Initialized("3001"))
             {
@@ -150,7 +150,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L4_RemoteUsersArriveChangeTheirMediaAndLeaveAndAreMuted()
+        public void RemoteUsersArriveChangeTheirMediaAndLeaveAndAreMuted()
         {
             string channel = NewChannel();
             using (RainKwaiRtcEngine teacher = Initialized("4001"))
@@ -191,7 +191,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L4_RemoteCallsRefuseWhatIsNoUserIdOrOutsideAChannel()
+        public void RemoteCallsRefuseWhatIsNoUserIdOrOutsideAChannel()
         {
             using (RainKwaiRtcEngine engine = Initialized("4101"))
             {
@@ -204,7 +204,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L5_MicrophonesAndSpeakersAreListedChosenSetAndTested()
+        public void MicrophonesAndSpeakersAreListedChosenSetAndTested()
         {
             using (RainKwaiRtcEngine engine = Initialized("5001"))
             {
@@ -244,7 +244,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L5_L6_DevicesRefuseUnknownIdsAndChooseWithoutTheResultEventBeforeInitialize()
+        public void DevicesRefuseUnknownIdsAndChooseWithoutTheResultEventBeforeInitialize()
         {
             using (var engine = new RainKwaiRtcEngine())
             {
@@ -263,7 +263,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L6_CamerasAreListedChosenAndTestedOnAWindow()
+        public void CamerasAreListedChosenAndTestedOnAWindow()
         {
             using (RainKwaiRtcEngine engine = Initialized("6001"))
             {
@@ -288,7 +288,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L7_ScreensAndWindowsAreListedSharedAndStopped()
+        public void ScreensAndWindowsAreListedSharedAndStopped()
         {
             string channel = NewChannel();
             using (RainKwaiRtcEngine teacher = Initialized("7001"), student = Initialized("7002"))
@@ -328,7 +328,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L7_ScreenCaptureRefusesUnknownSourcesAndStoppingWhatIsNotShared()
+        public void ScreenCaptureRefusesUnknownSourcesAndStoppingWhatIsNotShared()
         {
             using (RainKwaiRtcEngine engine = Initialized("7101"))
             {
@@ -344,7 +344,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L8_TranscodingWithLayoutsAndPublishingWithItsStreamingStates()
+        public void TranscodingWithLayoutsAndPublishingWithItsStreamingStates()
         {
             string channel = NewChannel();
             using (RainKwaiRtcEngine engine = Initialized("8001"))
@@ -391,7 +391,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L8_PublishingRefusesNoUrlNoTranscodingAndOutsideAChannel()
+        public void PublishingRefusesNoUrlNoTranscodingAndOutsideAChannel()
         {
             using (RainKwaiRtcEngine engine = Initialized("8101"))
             using (var transcoding = new RainKwaiLiveTranscoding())
@@ -407,7 +407,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L9_StatisticsQualityMicrophoneAndSpeakersWhileInAChannel()
+        public void StatisticsQualityMicrophoneAndSpeakersWhileInAChannel()
         {
             string channel = NewChannel();
             using (RainKwaiRtcEngine teacher = Initialized("9001"), student = Initialized("9002"))

@@ -38,7 +38,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L1_InitializeSetsUpTheCloudAndDisposeReleasesIt()
+        public void InitializeSetsUpTheCloudAndDisposeReleasesIt()
         {
             RainTencentRtcCloud engine = NewEngine();
             TencentRtcCloud cloud = CloudOf(engine);
@@ -59,7 +59,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L1_AppIdThatIsNotANumberIsRefused()
+        public void AppIdThatIsNotANumberIsRefused()
         {
             var engine = new RainTencentRtcCloud();
             try
@@ -73,7 +73,7 @@ namespace Rain.Tests
         }
     
         [Fact]
-        public void L2_JoinAndLeaveARoom()
+        public void JoinAndLeaveARoom()
         {
             using (RainTencentRtcCloud engine = NewEngine())
             {
@@ -116,7 +116,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L2_RoomIdThatIsNotANumberIsRefusedAndLeavingThenDoesNothing()
+        public void RoomIdThatIsNotANumberIsRefusedAndLeavingThenDoesNothing()
         {
             using (RainTencentRtcCloud engine = NewEngine())
             {
@@ -132,7 +132,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L2_EnterRoomWithParamsAndItsErrors()
+        public void EnterRoomWithParamsAndItsErrors()
         {
             using (RainTencentRtcCloud engine = NewEngine())
             {
@@ -159,7 +159,7 @@ namespace Rain.Tests
         }
     
         [Fact]
-        public void L3_LocalAudioVideoPreviewAndEncoders()
+        public void LocalAudioVideoPreviewAndEncoders()
         {
             using (RainTencentRtcCloud engine = NewEngine())
             {
@@ -209,7 +209,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L3_PreviewInARoomKeepsTheCameraAndComesBackOnRejoin()
+        public void PreviewInARoomKeepsTheCameraAndComesBackOnRejoin()
         {
             using (RainTencentRtcCloud engine = NewEngine())
             {
@@ -226,7 +226,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L3_CustomVideoCaptureTakesI420FramesWhileOn()
+        public void CustomVideoCaptureTakesI420FramesWhileOn()
         {
             using (RainTencentRtcCloud engine = NewEngine())
             {
@@ -242,7 +242,7 @@ namespace Rain.Tests
         }
     
         [Fact]
-        public void L4_ASecondCloudInTheRoomIsSeenArrivingChangingAndLeaving()
+        public void ASecondCloudInTheRoomIsSeenArrivingChangingAndLeaving()
         {
             using (RainTencentRtcCloud teacher = NewEngine())
             using (RainTencentRtcCloud student = NewEngine())
@@ -285,7 +285,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L4_RemoteViewsAndMutes()
+        public void RemoteViewsAndMutes()
         {
             using (RainTencentRtcCloud engine = NewEngine())
             {
@@ -310,7 +310,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L5_MicrophonesAndSpeakersListChooseVolumeAndTest()
+        public void MicrophonesAndSpeakersListChooseVolumeAndTest()
         {
             using (RainTencentRtcCloud engine = NewEngine())
             {
@@ -364,7 +364,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L5_UnknownDevicesVolumesPastAHundredAndMissingTestFilesAreRefused()
+        public void UnknownDevicesVolumesPastAHundredAndMissingTestFilesAreRefused()
         {
             using (RainTencentRtcCloud engine = NewEngine())
             {
@@ -380,7 +380,7 @@ namespace Rain.Tests
         }
     
         [Fact]
-        public void L6_CamerasListChooseAndTestOnAWindowStoppingThePreview()
+        public void CamerasListChooseAndTestOnAWindowStoppingThePreview()
         {
             using (RainTencentRtcCloud engine = NewEngine())
             {
@@ -403,7 +403,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L6_CameraTestOnThePreviewWindowKeepsThePreviewAndNeedsAWindow()
+        public void CameraTestOnThePreviewWindowKeepsThePreviewAndNeedsAWindow()
         {
             using (RainTencentRtcCloud engine = NewEngine())
             {
@@ -419,7 +419,7 @@ namespace Rain.Tests
         }
     
         [Fact]
-        public void L7_ScreensAreListedWithPicturesOfTheAskedSizes()
+        public void ScreensAreListedWithPicturesOfTheAskedSizes()
         {
             using (RainTencentRtcCloud engine = NewEngine())
             {
@@ -447,7 +447,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L7_AWindowIsListedAndExcludedAScreenIsNotAndUnsetSizesTakeTheDefaults()
+        public void AWindowIsListedAndExcludedAScreenIsNotAndUnsetSizesTakeTheDefaults()
         {
             string title = "Tencent " + Guid.NewGuid();
             using (RainTencentRtcCloud engine = NewEngine())
@@ -469,7 +469,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L7_ShareARegionOfAScreenWithAndWithoutSystemSound()
+        public void ShareARegionOfAScreenWithAndWithoutSystemSound()
         {
             using (RainTencentRtcCloud engine = NewEngine())
             {
@@ -513,7 +513,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L7_TheRoomSeesTheSubStreamAndAnUnknownScreenIsAnError()
+        public void TheRoomSeesTheSubStreamAndAnUnknownScreenIsAnError()
         {
             using (RainTencentRtcCloud teacher = NewEngine())
             using (RainTencentRtcCloud student = NewEngine())
@@ -552,7 +552,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L8_MixLayoutAndPublishing()
+        public void MixLayoutAndPublishing()
         {
             using (RainTencentRtcCloud engine = NewEngine())
             {
@@ -597,7 +597,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L8_PublishingNeedsALayoutARoomAndAUrl()
+        public void PublishingNeedsALayoutARoomAndAUrl()
         {
             using (RainTencentRtcCloud engine = NewEngine())
             {
@@ -645,7 +645,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L9_StatisticsNetworkQualityAndVolumesWhileInARoom()
+        public void StatisticsNetworkQualityAndVolumesWhileInARoom()
         {
             using (RainTencentRtcCloud teacher = NewEngine())
             using (RainTencentRtcCloud student = NewEngine())
@@ -681,7 +681,7 @@ namespace Rain.Tests
         }
 
         [Fact]
-        public void L9_AMutedUserIsHeardSilentAndReportsStopOutOfTheRoom()
+        public void AMutedUserIsHeardSilentAndReportsStopOutOfTheRoom()
         {
             using (RainTencentRtcCloud teacher = NewEngine())
             using (RainTencentRtcCloud student = NewEngine())
