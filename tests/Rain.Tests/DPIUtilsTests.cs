@@ -8,7 +8,9 @@ using Xunit;
 
 namespace Rain.Tests
 {
-    // run under the README's Xvfb display, 1280x720 at 96 DPI; one class, so its tests take turns on it
+    // run under the README's Xvfb display, 1280x720 at 96 DPI; one class, so its tests take turns on it,
+    // and in the collection of the tests that open windows, which would cover the screenshot
+    [Collection("Windows")]
     public class DPIUtilsTests : IDisposable
     {
         [DllImport("libX11")]
